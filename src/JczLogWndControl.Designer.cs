@@ -1,0 +1,33 @@
+namespace LanveVio
+{
+    partial class JczLogWndControl
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // JczLogWndControl
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.DoubleBuffered = true;
+            this.Name = "CQLogWndControl";
+            this.Size = new System.Drawing.Size(445, 386);
+            this.Load += new System.EventHandler(this.CQLogWndControl_Load);
+            this.SizeChanged += new System.EventHandler(this.CQLogWndControl_SizeChanged);
+            this.Paint += new System.Windows.Forms.PaintEventHandler(this.CQLogWndControl_Paint);
+            this.ResumeLayout(false);
+        }
+    }
+}
