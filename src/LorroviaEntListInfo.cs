@@ -1,5 +1,5 @@
-using LorroviaEz3Base.Ez3Kernel;
-using LorroviaMath;
+using static JczEz3Base.Ez3Kernel;
+using JczMath;
 using System;
 using System.Runtime.InteropServices;
 

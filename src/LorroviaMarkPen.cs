@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 
 using System.Drawing;
-using LorroviaEz3Base;
+using JczEz3Base;
 
 namespace LanveVio
 {

@@ -1,4 +1,4 @@
-using LorroviaEz3Base.Ez3Kernel;
+using static JczEz3Base.Ez3Kernel;
 
 namespace LanveVio
 {

@@ -1,0 +1,33 @@
+// Plain stand-in for the marking kernel (JczEz3Base), a CAD kernel that cannot be had: the ids,
+// error codes and enums LanveVio names. The document model and the controller come in other files.
+namespace JczEz3Base
+{
+    public static partial class Ez3Kernel
+    {
+        /// <summary>The id of a kernel object; 0 is no object.</summary>
+        public enum E3_ID : ulong
+        {
+        }
+
+        public enum E3_ERR
+        {
+            noerr = 0,
+            E3_ERR_NOERROR = 0,
+            E3_ERR_IO_INVALID_IO = 1,
+        }
+    }
+
+    public enum LaserTypeEnum
+    {
+        LTE_LPC,
+        MopfaRFConst,
+        MopfaRFPulse,
+    }
+
+    public enum FiberTypeEnum
+    {
+        FTE_Default,
+        YLR,
+        IPG,
+    }
+}
