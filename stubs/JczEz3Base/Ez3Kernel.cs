@@ -14,6 +14,11 @@ namespace JczEz3Base
             noerr = 0,
             E3_ERR_NOERROR = 0,
             E3_ERR_IO_INVALID_IO = 1,
+
+            // The marking controller's refusals (stubs/JczEz3Base/Ez3Marker*.cs).
+            E3_ERR_MARKER_LISTNOTREADY = 101,
+            E3_ERR_MARKER_PARAM = 102,
+            E3_ERR_MARKER_NOTFOUND = 103,
         }
     }
 
