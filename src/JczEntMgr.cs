@@ -20,7 +20,7 @@ namespace LanveVio
 	public class JczEntMgr
 	{
 		E3_ID m_idEM = (E3_ID)0;
-		JczEntListInfo[] m_infoAllEnt = null;
+		LorroviaEntListInfo[] m_infoAllEnt = null;
 		GuideLine[] m_guildLines = null;
 
 		public List<String> LayerNameList
@@ -112,8 +112,8 @@ namespace LanveVio
 			set { m_stuPenParamExpandList = value; }
 		}
 
-		JczFontMgr m_fontMgr = new JczFontMgr();
-		public JczFontMgr FontMgr
+		LorroviaFontMgr m_fontMgr = new LorroviaFontMgr();
+		public LorroviaFontMgr FontMgr
 		{
 			get { return m_fontMgr; }
 			set { m_fontMgr = value; }
@@ -276,7 +276,7 @@ namespace LanveVio
 		public GuideLine[] GuildLines { get { return m_guildLines; }set { m_guildLines = value; } }
 
 		public E3_ID ID { get { return m_idEM; } set { m_idEM = value; } }
-		public JczEntListInfo[] InfoAllEnt { get { return m_infoAllEnt; } set { m_infoAllEnt = value; } }
+		public LorroviaEntListInfo[] InfoAllEnt { get { return m_infoAllEnt; } set { m_infoAllEnt = value; } }
 		public int CurLayerIndex { get { return m_nCurLayerIndex; } }
 		public int PickEntPenNo { get { return m_nPickEntPenNo; } }
 		public int AllEntCount
@@ -859,9 +859,9 @@ namespace LanveVio
 			RefreshAllEnInfo();
 		}
 
-		public JczNodePosParam GetPickPtNodeParamOnEnt(Pt2d pt, E3_ID pEnt, double dTol)
+		public LorroviaNodePosParam GetPickPtNodeParamOnEnt(Pt2d pt, E3_ID pEnt, double dTol)
 		{
-			JczNodePosParam stu = new JczNodePosParam();
+			LorroviaNodePosParam stu = new LorroviaNodePosParam();
 			E3_ERR ret = Ez3KernelPrime.E3_GetPickPtNodeParamOnEnt(pEnt, pt, dTol, ref stu.m_pEntity,
 				ref stu.m_pSectChain, ref stu.m_pSect, ref stu.m_nNodeIndex);
 			if (ret != E3_ERR.noerr)
@@ -2001,9 +2001,9 @@ namespace LanveVio
 			return ret == E3_ERR.noerr;
 		}
 
-		public JczMarkPen GetMarkerPen(int nPenNo, bool ExtMode)
+		public LorroviaMarkPen GetMarkerPen(int nPenNo, bool ExtMode)
 		{
-			JczMarkPen pen = new JczMarkPen();
+			LorroviaMarkPen pen = new LorroviaMarkPen();
 			GetMarkerPenParam(nPenNo, ExtMode, ref pen);
 			return pen;
 		}
@@ -2014,7 +2014,7 @@ namespace LanveVio
 		public bool GetMarkerPenBaseParam(int nPenNo, ref string strPenName, ref Color clrColor,
 			ref bool bDisableMark, ref bool bUseDefParam, ref int nMarkLoop)
 		{
-			JczMarkPen pen = new JczMarkPen();
+			LorroviaMarkPen pen = new LorroviaMarkPen();
 			StringBuilder strbuild = new StringBuilder("", 256);
 			int nColor = 0;
 			E3_ERR ret = Ez3Kernel.E3_GetPenParam(m_idEM, nPenNo, strbuild, ref nColor, ref bDisableMark, ref bUseDefParam,
@@ -2038,7 +2038,7 @@ namespace LanveVio
 		public bool SetMarkerPenBaseParam(int nPenNo, string strPenName, Color clrColor,
 			bool bDisableMark, bool bUseDefParam, int nMarkLoop)
 		{
-			JczMarkPen pen = new JczMarkPen();
+			LorroviaMarkPen pen = new LorroviaMarkPen();
 			StringBuilder strbuild = new StringBuilder("", 256);
 			int nColor = 0;
 			bool bTempDisableMark = false;
@@ -2074,7 +2074,7 @@ namespace LanveVio
 		}
 
 		//包含扩展信息
-		public bool GetMarkerPenParam(int nPenNo, bool ExtMode, ref JczMarkPen pen)
+		public bool GetMarkerPenParam(int nPenNo, bool ExtMode, ref LorroviaMarkPen pen)
 		{
 			StringBuilder strbuild = new StringBuilder("", 256);
 			int nColor = 0;
@@ -2155,7 +2155,7 @@ namespace LanveVio
 			return true;
 		}
 
-		public bool SetMarkerPenParam(int nPenNo, bool ExtMode, JczMarkPen pen)
+		public bool SetMarkerPenParam(int nPenNo, bool ExtMode, LorroviaMarkPen pen)
 		{
 			E3_ERR ret = Ez3Kernel.E3_SetPenParam(m_idEM, nPenNo, pen.PenName, Ez3Kernel.RGB(pen.PenColor), pen.DisableMark, pen.UseDefParam,
 				pen.nMarkLoop, pen.dMarkSpeed, pen.dPowerRatio,
@@ -2222,7 +2222,7 @@ namespace LanveVio
 			{
 				if (IsSplitPen)
 				{
-					JczMarkPen pen = new JczMarkPen();
+					LorroviaMarkPen pen = new LorroviaMarkPen();
 					if (!this.GetMarkerPenParam(nPenNo, false, ref pen))
 					{
 						strErr = "SetSplitPen->GetMarkerPenParam->Fail,PenNo=" + nPenNo.ToString();
@@ -2240,7 +2240,7 @@ namespace LanveVio
 				}
 				else
 				{
-					JczMarkPen pen = new JczMarkPen();
+					LorroviaMarkPen pen = new LorroviaMarkPen();
 					if (!this.GetMarkerPenParam(nPenNo, false, ref pen))
 					{
 						strErr = "SetSplitPen->GetMarkerPenParam->Fail,PenNo=" + nPenNo.ToString();
@@ -2820,7 +2820,7 @@ namespace LanveVio
 		{
 			E3_ERR err = Ez3Kernel.E3_CreateText(m_idEM, nPen, Ez3KernelPrime.Pt2d_To_PT_2D(ptBase), str, nFontId, dTextHeight, dTextWidthRatio,
 										  nTextSpaceType, dTextSpace, dTextAngle, nAlignType, dNullCharWidthRatio, dLineSpace,
-										  bVerText, bBold, bItalic, bPick, bUndo, strUndo);
+										  bVerText, bBold, bItalic, bEnableVarText, bPick, bUndo, strUndo);
 			RefreshAllEnInfo();
 			RefreshCurPickEntInfo();
 			m_bIsModify = true;

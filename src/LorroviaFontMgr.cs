@@ -1,4 +1,4 @@
-using LorroviaEz3Base;
+using JczEz3Base;
 
 namespace LanveVio
 {

@@ -14,6 +14,18 @@ namespace JczEz3Base
             noerr = 0,
             E3_ERR_NOERROR = 0,
             E3_ERR_IO_INVALID_IO = 1,
+            /// <summary>The call is declared but the stand-in does not do it yet.</summary>
+            E3_ERR_NOTIMPL = 2,
+            /// <summary>An id names no document, layer or entity of the stand-in.</summary>
+            E3_ERR_INVALID_ID = 3,
+            /// <summary>A value is out of its range (an index, a pen number, a count …).</summary>
+            E3_ERR_PARAM = 4,
+            /// <summary>The entity is not of the type the call works on.</summary>
+            E3_ERR_ENTTYPE = 5,
+            /// <summary>A file is missing, unreadable or not in the expected format.</summary>
+            E3_ERR_FILE = 6,
+            /// <summary>A name (entity, parameter-library entry …) is not found.</summary>
+            E3_ERR_NOTFOUND = 7,
         }
     }
 
