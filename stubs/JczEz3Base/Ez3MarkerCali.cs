@@ -61,7 +61,7 @@ namespace JczEz3Base
         public static E3_ERR E3_MarkCorStdPoint2(E3_ID idMarker, double dScanField, double dCaliField)
         {
             if (dCaliField <= 0 || dCaliField > dScanField)
-                return E3Marker.Find(idMarker) == null ? E3_ERR.E3_ERR_IO_INVALID_IO : E3_ERR.E3_ERR_MARKER_PARAM;
+                return E3Marker.Find(idMarker) == null ? E3_ERR.E3_ERR_IO_INVALID_IO : E3_ERR.E3_ERR_PARAM;
             return MarkStdPoints(idMarker, dCaliField / 2, dCaliField / 20);
         }
 
@@ -84,7 +84,7 @@ namespace JczEz3Base
             if (m == null)
                 return E3_ERR.E3_ERR_IO_INVALID_IO;
             if (nPt < 0 || nPt > ptCoor.GetLength(0))
-                return E3_ERR.E3_ERR_MARKER_PARAM;
+                return E3_ERR.E3_ERR_PARAM;
             List<Pt2d> cens = new List<Pt2d>();
             for (int i = 0; i < nPt; i++)
                 cens.Add(new Pt2d(ptCoor[i, 0], ptCoor[i, 1]));
@@ -99,7 +99,7 @@ namespace JczEz3Base
             if (m == null)
                 return E3_ERR.E3_ERR_IO_INVALID_IO;
             if (ptCoor.GetLength(0) != 9 || ptCoor.GetLength(1) != 2)
-                return E3_ERR.E3_ERR_MARKER_PARAM;
+                return E3_ERR.E3_ERR_PARAM;
             m.Cor3x3 = (double[,])ptCoor.Clone();
             m.Cor3x3DaSize = nDaSize;
             m.Cor3x3Mode = nMode;
@@ -112,7 +112,7 @@ namespace JczEz3Base
             if (m == null)
                 return E3_ERR.E3_ERR_IO_INVALID_IO;
             if (nRow < 2 || nCol < 2 || ptCoor.GetLength(0) != nRow * nCol || ptCoor.GetLength(1) != 2)
-                return E3_ERR.E3_ERR_MARKER_PARAM;
+                return E3_ERR.E3_ERR_PARAM;
             m.Grid = (double[,])ptCoor.Clone();
             m.GridRows = nRow;
             m.GridCols = nCol;
@@ -139,7 +139,7 @@ namespace JczEz3Base
             if (m == null)
                 return E3_ERR.E3_ERR_IO_INVALID_IO;
             if (m.Grid == null)
-                return E3_ERR.E3_ERR_MARKER_NOTFOUND;
+                return E3_ERR.E3_ERR_NOTFOUND;
             Box2d box = new Box2d();
             for (int i = 0; i < m.Grid.GetLength(0); i++)
                 box.AddPoint(new Pt2d(m.Grid[i, 0], m.Grid[i, 1]));

@@ -108,7 +108,7 @@ namespace JczEz3Base
                 return E3_ERR.E3_ERR_IO_INVALID_IO;
             E3Doc doc = E3Store.Find<E3Doc>(idEntMgr);
             if (doc == null)
-                return E3_ERR.E3_ERR_MARKER_NOTFOUND;
+                return E3_ERR.E3_ERR_INVALID_ID;
             m.ListDoc = doc;
             m.List = new List<E3MarkCmd>();
             m.ListOpen = true;
@@ -133,7 +133,7 @@ namespace JczEz3Base
                 return err;
             LorroviaMarkPen pen = m.ListDoc.GetPen(nPen);
             if (pen == null || nCount < 1 || nCount > pts.GetLength(0))
-                return E3_ERR.E3_ERR_MARKER_PARAM;
+                return E3_ERR.E3_ERR_PARAM;
             Pt2d[] ptBuf = new Pt2d[nCount];
             for (int i = 0; i < nCount; i++)
                 ptBuf[i] = new Pt2d(pts[i, 0], pts[i, 1]);
@@ -202,7 +202,7 @@ namespace JczEz3Base
                 return err;
             E3Ent ent = E3Store.Find<E3Ent>((E3_ID)idEnt);
             if (ent == null)
-                return E3_ERR.E3_ERR_MARKER_NOTFOUND;
+                return E3_ERR.E3_ERR_INVALID_ID;
             E3Marker.AddEnt(m.List, m.ListDoc, ent, dMatrix == null ? null : new Matrix2d { Values = dMatrix },
                 (m.ListFlag & E3Marker.FLAG_REDLIGHT) != 0);
             return E3_ERR.E3_ERR_NOERROR;
@@ -252,11 +252,11 @@ namespace JczEz3Base
                 return E3_ERR.E3_ERR_IO_INVALID_IO;
             E3Doc doc = E3Store.Find<E3Doc>(idEntMgr);
             if (doc == null)
-                return E3_ERR.E3_ERR_MARKER_NOTFOUND;
+                return E3_ERR.E3_ERR_INVALID_ID;
             List<E3Ent> ents = new List<E3Ent>();
             E3Ent ent = idEnt == 0 ? doc.CurLayer : E3Store.Find<E3Ent>(idEnt);
             if (ent == null || doc.LayerOf(ent) == null)
-                return E3_ERR.E3_ERR_MARKER_NOTFOUND;
+                return E3_ERR.E3_ERR_INVALID_ID;
             ents.AddRange(ent.Type == JEntType.LAYER ? ent.Children : new List<E3Ent> { ent });
             if ((nFlag & E3Marker.FLAG_SELECT) != 0)
                 ents.RemoveAll(e => !e.IsPick);
@@ -291,7 +291,7 @@ namespace JczEz3Base
             }
             int nParts = (nFlag & E3Marker.FLAG_CONTMODE) != 0 ? nMaxPart - nStartPart : 1;
             if (nStartPart < 0 || nStartPart >= nMaxPart)
-                return E3_ERR.E3_ERR_MARKER_PARAM;
+                return E3_ERR.E3_ERR_PARAM;
             m.RunParts(cmds, vFly, nParts, true);
             return E3_ERR.E3_ERR_NOERROR;
         }
@@ -335,7 +335,7 @@ namespace JczEz3Base
             if (m == null)
                 return E3_ERR.E3_ERR_IO_INVALID_IO;
             if (dSpeed <= 0)
-                return E3_ERR.E3_ERR_MARKER_PARAM;
+                return E3_ERR.E3_ERR_PARAM;
             m.Pos = new Pt2d(x, y);
             m.Z = z;
             m.Log("jump to " + x + ":" + y + ":" + z + " at " + dSpeed + " mm/s");
@@ -400,7 +400,7 @@ namespace JczEz3Base
         static E3Axis FindAxis(E3_ID idMarker, int nAxis, out E3_ERR err)
         {
             E3Marker m = E3Marker.Find(idMarker);
-            err = m == null ? E3_ERR.E3_ERR_IO_INVALID_IO : nAxis < 0 || nAxis >= m.Axes.Length ? E3_ERR.E3_ERR_MARKER_PARAM : E3_ERR.E3_ERR_NOERROR;
+            err = m == null ? E3_ERR.E3_ERR_IO_INVALID_IO : nAxis < 0 || nAxis >= m.Axes.Length ? E3_ERR.E3_ERR_PARAM : E3_ERR.E3_ERR_NOERROR;
             return err == E3_ERR.E3_ERR_NOERROR ? m.Axes[nAxis] : null;
         }
 
