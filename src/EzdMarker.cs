@@ -722,7 +722,7 @@ namespace LanveVio
             {
                 return false;
             }
-            JczMarkPen MP = new JczMarkPen();
+            LorroviaMarkPen MP = new LorroviaMarkPen();
             // Per-pen tables are indexed by line.Pen. A pen outside 0..255 throws.
             int[] MarkList = new int[256];
             int[] ProCoolTime = new int[256];
@@ -897,7 +897,7 @@ namespace LanveVio
                 JczTool.JLogFile.Log("MarkCurveGroup false,MarkID 0 ");
                 return false;
             }
-            JczMarkPen MP = new JczMarkPen();
+            LorroviaMarkPen MP = new LorroviaMarkPen();
             EM.GetMarkerPenParam(PenIndex, true, ref MP);
             double dEndAdd = MP.dAccDist;
             double dEndCompAdd = MP.dEndComp;
@@ -1267,9 +1267,9 @@ namespace LanveVio
 
             int offsetPenIndex = PenIndex + PenOffset;
 
-            JczMarkPen MPbeta = new JczMarkPen();
+            LorroviaMarkPen MPbeta = new LorroviaMarkPen();
             EM.GetMarkerPenParam(PenIndex, true, ref MPbeta);
-            JczMarkPen MPalpha = new JczMarkPen();
+            LorroviaMarkPen MPalpha = new LorroviaMarkPen();
             EM.GetMarkerPenParam(offsetPenIndex, true, ref MPalpha);
 
             double dEndAdd = MPbeta.dAccDist;
@@ -1483,7 +1483,7 @@ namespace LanveVio
                 JczTool.JLogFile.Log("Mark PointeGroup false,No marker ");
                 return false;
             }
-            JczMarkPen MP = new JczMarkPen();
+            LorroviaMarkPen MP = new LorroviaMarkPen();
             int[] MarkList = new int[256];
             int[] ProCoolTime = new int[256];
             double[] dEndAdd = new double[256];
@@ -1619,7 +1619,7 @@ namespace LanveVio
                 JczTool.JLogFile.Log("MarkCurveGroup false ");
                 return false;
             }
-            JczMarkPen MP = new JczMarkPen();
+            LorroviaMarkPen MP = new LorroviaMarkPen();
             int[] MarkList = new int[256];
             int[] ProCoolTime = new int[256];
             double[] dEndAdd = new double[256];
@@ -1859,7 +1859,7 @@ namespace LanveVio
                 return false;
             }
 
-            JczMarkPen MP = new JczMarkPen();
+            LorroviaMarkPen MP = new LorroviaMarkPen();
             int[] MarkList = new int[256];
             for (int pen = 0; pen < 256; pen++)
             {

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Forms;
 using JczMath;
 using JczTool;
@@ -242,8 +243,8 @@ namespace JczEz3Base
                         break;
                 }
                 if (bMove)
-                    Log(cmd.Kind + (cmd.Red ? " (red light)" : "") + (cmd.Pts != null ? " " + cmd.Pts.Length + " pt" : " " + cmd.Value + " us") + " -> "
-                        + pos.X.ToString("0.00000") + ":" + pos.Y.ToString("0.00000") + " at " + (t * 1000).ToString("0.000") + " ms");
+                    Log(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2} -> {3:0.00000}:{4:0.00000} at {5:0.000} ms", cmd.Kind, cmd.Red ? " (red light)" : "",
+                        cmd.Pts != null ? cmd.Pts.Length + " pt" : cmd.Value + " us", pos.X, pos.Y, t * 1000));
             }
             if (bMove)
                 Pos = pos;
