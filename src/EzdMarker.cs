@@ -1924,10 +1924,9 @@ namespace LanveVio
                                 double[,] special_pts = new double[curve.Points.Length, 2];
                                 for (int starIndex = 0; starIndex < (curve.Points).Length; starIndex++)
                                 {
-                                    // The curves are shifted only by dOffsetX/dOffsetY. matrixMove
-                                    // is not applied to them.
-                                    special_pts[starIndex, 0] = (curve.Points)[starIndex].X + dOffsetX;
-                                    special_pts[starIndex, 1] = (curve.Points)[starIndex].Y + dOffsetY;
+                                    // matrixMove (the point plus the offset) moves the curves there.
+                                    special_pts[starIndex, 0] = (curve.Points)[starIndex].X + matrixMove[4];
+                                    special_pts[starIndex, 1] = (curve.Points)[starIndex].Y + matrixMove[5];
                                 }
                                 if (JczEz3Base.Ez3Kernel.E3_MarkerCurveToList(m_idMarker, curve.Type, curve.Pen, curve.Points.Length, nFlag, special_pts) != JczEz3Base.Ez3Kernel.E3_ERR.E3_ERR_NOERROR)
                                 {
