@@ -1142,7 +1142,8 @@ namespace LanveVio
 					Ez3KernelPrime.E3_GetEntChildCount(idGroup, ref nCountChild);
 				}
 			}
-			return false;
+			TextIdList = IDList.ToArray();
+			return true;
 		}
 		private bool IsTextExistInFile(string strFileName, string strTextData, ref string strErr)
 		{
@@ -1981,13 +1982,14 @@ namespace LanveVio
 		//hide one pen ent
 		public void HidePenEnt(int Pen,bool Hide)
 		{
-			// Hide() changes only the cached entries. The refresh that follows reloads the cache
-			// from the kernel.
+			// Hide() changes the cached entry, and ChangeEntProp pushes that status to the kernel
+			// before the refresh reloads the cache.
 			for (int i = 0; i < this.m_infoAllEnt.Length; i++)
 			{
 				if (m_infoAllEnt[i].penNo == Pen)
 				{
 					m_infoAllEnt[i].Hide(Hide);
+					ChangeEntProp(i, m_infoAllEnt[i].Name(), m_infoAllEnt[i].status, false);
 				}
 			}
 			RefreshAllEnInfo();

@@ -59,13 +59,48 @@ namespace JczEz3Base
         public List<E3Ent> Children = new List<E3Ent>();
         public E3Ent Parent;
 
+        /// <summary>A layer's own values (null for every other type).</summary>
+        public E3LayerParam LayerParam;
+
         public E3Ent(JEntType type)
         {
             Type = type;
             Id = E3Store.Add(this);
+            if (type == JEntType.LAYER)
+                LayerParam = new E3LayerParam();
+        }
+
+        /// <summary>The live entity (or layer) with that id; null when there is none.</summary>
+        public static E3Ent Find(E3_ID id)
+        {
+            return E3Store.Find<E3Ent>(id);
         }
 
         public bool IsHide { get { return (Status & STATUS_HIDE) != 0; } }
+
+        /// <summary>Hidden and locked entities are not picked.</summary>
+        public bool CanPick { get { return !IsHide && !Lock; } }
+
+        public bool IsText
+        {
+            get { return Type == JEntType.TEXT || Type == JEntType.SUPERTEXT || Type == JEntType.PATHTEXT || Type == JEntType.CIRCLETEXT; }
+        }
+
+        /// <summary>Takes it and its children out of the id registry and off its parent.</summary>
+        public void Delete()
+        {
+            if (Parent != null)
+                Parent.Children.Remove(this);
+            Parent = null;
+            Release();
+        }
+
+        void Release()
+        {
+            E3Store.Remove(Id);
+            foreach (E3Ent child in Children)
+                child.Release();
+        }
 
         public bool IsPick
         {
@@ -131,6 +166,7 @@ namespace JczEz3Base
             E3Ent ent = new E3Ent(Type)
             {
                 Name = Name, Pen = Pen, Status = Status, Lock = Lock, Z = Z, A = A, IoHigh = IoHigh, IoLow = IoLow,
+                LayerParam = LayerParam?.Clone(),
             };
             foreach (Pt2d[] line in Lines)
                 ent.Lines.Add((Pt2d[])line.Clone());
@@ -139,6 +175,26 @@ namespace JczEz3Base
             foreach (E3Ent child in Children)
                 ent.AddChild(child.Clone());
             return ent;
+        }
+    }
+
+    /// <summary>A layer's base parameters, base parameters 2 (mark mode bits, z) and guide lines.</summary>
+    internal class E3LayerParam
+    {
+        public int ArrayFlag, ArrayX = 1, ArrayY = 1;
+        public double ArraySpacingX, ArraySpacingY, Diameter;
+        public bool EnableSplit;
+        public int SplitType;
+        public double SplitSize;
+        public int MarkMode;
+        public double BaseZ;
+        public List<GuideLine> GuideLines = new List<GuideLine>();
+
+        public E3LayerParam Clone()
+        {
+            E3LayerParam param = (E3LayerParam)MemberwiseClone();
+            param.GuideLines = new List<GuideLine>(GuideLines);
+            return param;
         }
     }
 
@@ -161,7 +217,50 @@ namespace JczEz3Base
             AddLayer();
         }
 
+        public int UnitType;
+
+        /// <summary>The live document with that id; null when there is none.</summary>
+        public static E3Doc Find(E3_ID id)
+        {
+            return E3Store.Find<E3Doc>(id);
+        }
+
         public E3Ent CurLayer { get { return Layers[CurLayerIndex]; } }
+
+        /// <summary>The current layer's entities in order: what the index calls work on.</summary>
+        public List<E3Ent> Ents { get { return CurLayer.Children; } }
+
+        /// <summary>The picked entities of the current layer, in order.</summary>
+        public List<E3Ent> Picked()
+        {
+            return Ents.FindAll(e => e.IsPick);
+        }
+
+        /// <summary>Adds the entity to the current layer; with bPick it becomes the only pick.</summary>
+        public void AddEnt(E3Ent ent, bool bPick)
+        {
+            if (bPick)
+                foreach (E3Ent other in Ents)
+                    other.IsPick = false;
+            CurLayer.AddChild(ent);
+            ent.IsPick = bPick;
+        }
+
+        /// <summary>The entity of this document (any layer, any depth) with that id, or null.</summary>
+        public E3Ent FindEnt(E3_ID id)
+        {
+            E3Ent ent = E3Ent.Find(id);
+            return ent != null && LayerOf(ent) != null ? ent : null;
+        }
+
+        /// <summary>Takes the document, its layers and entities out of the id registry.</summary>
+        public void Free()
+        {
+            foreach (E3Ent layer in Layers)
+                layer.Delete();
+            Layers.Clear();
+            E3Store.Remove(Id);
+        }
 
         public E3Ent AddLayer()
         {
