@@ -157,7 +157,14 @@ namespace LanveVio.Tests
             same.ShowDev();
             same.RefreshCfgParam();
             Assert.Equal(7, same.Cfg.AfterY);
+
+            JczEntMgr doc = new JczEntMgr(0);
+            SetPen(doc, -1, p => p.MarkSpeed = 123);
+            Assert.Equal(123, doc.GetMarkerPen(-1, false).MarkSpeed);
+            same.UpDataDefultPenFromParamLib(doc.ID);
+            Assert.Equal(new LorroviaMarkPen().MarkSpeed, doc.GetMarkerPen(-1, false).MarkSpeed);
             same.Dispose();
+            doc.Dispose();
         }
 
         [Fact]
@@ -173,7 +180,10 @@ namespace LanveVio.Tests
             AssertPos(m, 5, 5);
             Assert.True(m.MarkCrossLines(new[] { new Pt2d(5, 5) }, 2, false, true));
             AssertPos(m, 6, 5);
-            Assert.Equal(nCount + 5, m.GetCurListIndex());
+            JczEntMgr doc = new JczEntMgr(0);
+            Assert.Equal(2, Logged(m, () => Assert.True(m.MarkCircleLines(doc, new[] { new Pt2d(5, 5) }, 1.0, 0.3))).Count(l => l.StartsWith("Path")));
+            Assert.Equal(0.3, Pos(m).Dist(new Pt2d(5, 5)), 6);
+            Assert.Equal(nCount + 6, m.GetCurListIndex());
 
             Pt2d[] pt9 = Grid(3, 3, -40, 40, 1);
             Assert.True(m.Set3x3PointCor(26214, 0, pt9));
@@ -198,6 +208,7 @@ namespace LanveVio.Tests
             Assert.True(m.GetKxy(ref dKxy));
             Assert.Equal(1.01, dKxy, 9);
             m.Dispose();
+            doc.Dispose();
         }
 
         [Fact]
@@ -340,6 +351,146 @@ namespace LanveVio.Tests
             m.Cfg.MarkStartPort = 16;
             Assert.False(m.GetStartIn());
             m.Dispose();
+        }
+
+        [Fact]
+        public void MarkDocument_MarksTheLayerThePickTheBoxAndTheTime()
+        {
+            EzdMarker m = Open();
+            JczEntMgr doc = new JczEntMgr(0);
+            Assert.True(doc.CreateRect(0, new Pt2d(0, 0), new Pt2d(10, 10), false, false, ""));
+            Assert.True(doc.CreateLines(1, new[] { new Pt2d(20, 0), new Pt2d(30, 0) }, true, false, ""));
+            E3_ID idLine = 0;
+            Assert.True(doc.GetEntidByIndex(1, ref idLine));
+            string strErr = null;
+            int nCount = m.GetCurListIndex();
+            Assert.True(m.MarkEntity(doc.ID, 0, false, false, false, 0, 1, ref strErr));
+            int nAll = Time(m);
+            AssertPos(m, 30, 0);
+            Assert.True(m.MarkEntity(doc.ID, 0, true, false, false, 0, 1, ref strErr));
+            Assert.True(Time(m) < nAll / 2);
+            Assert.Equal(nCount + 2, m.GetCurListIndex());
+
+            bool bHave = false;
+            string strMsg = null;
+            int nParts = 0, nPartMs = 0, nCalcMs = 0;
+            Assert.True(m.MarkEntity(doc.ID, 0, false, true, false, 2, 5, ref strErr));
+            Assert.Equal(nCount + 5, m.GetCurListIndex());
+            Assert.True(m.GetMsg(ref bHave, ref strMsg, ref nParts, ref nPartMs));
+            Assert.True(bHave);
+            Assert.Equal(3, nParts);
+            Assert.True(m.GetMsg(ref bHave, ref strMsg, ref nParts, ref nPartMs));
+            Assert.False(bHave);
+            Assert.True(m.MarkEntity(doc.ID, 0, false, false, false, true, 0, 1, ref strErr));
+            Assert.True(m.GetCaliTime(ref nCalcMs, ref strErr));
+            Assert.InRange(nCalcMs, nPartMs - 1, nPartMs + 1);
+
+            Assert.True(m.MarkEntity(doc.ID, 0, false, false, true, 0, 1, ref strErr));
+            Assert.Equal(nCount + 5, m.GetCurListIndex());
+            Assert.Contains(Ends(Logged(m, () => m.MarkEntity(doc.ID, 0, false, false, true, 0, 1, ref strErr))), p => p.Equals(new Pt2d(0, 0)));
+
+            Assert.Equal(E3_ERR.noerr, m.MarkEntity(doc.ID, idLine, false, false, false, false, false, 0, 1));
+            AssertPos(m, 30, 0);
+            Assert.Equal(E3_ERR.noerr, m.MarkEntity(doc.ID, idLine, false, false, false, true, false, 0, 1));
+            Assert.InRange(Pos(m).X - 30, 0.1 * Time(m) - 0.05, 0.1 * Time(m) + 0.05);
+            Assert.Equal(0, Pos(m).Y, 9);
+            Assert.Equal(E3_ERR.noerr, m.MarkEntity(doc.ID, idLine, false, false, false, true, true, 0, 1));
+            Assert.True(Pos(m).Y > 0.1);
+            Assert.Equal(Pos(m).X - 30, Pos(m).Y, 6);
+            m.Dispose();
+            doc.Dispose();
+        }
+
+        [Fact]
+        public void MarkCurveGroups_PlainOffsetArcsLoopsAndCoolDelays()
+        {
+            EzdMarker m = Open();
+            JczEntMgr doc = new JczEntMgr(0);
+            Curve2dGroup line = Curves(Curve(0, 0, 0, 10, 0));
+            m.GotoCenter();
+            Assert.True(m.MarkCurveGroup(doc, line, 1, 2, 0));
+            AssertPos(m, 11, 2);
+            int nMs = Time(m);
+            doc.PenParamExpandList[0].nParamExpand0 = 5;
+            m.GotoCenter();
+            Assert.True(m.MarkCurveGroup(doc, line, 1, 2, 0));
+            Assert.InRange(Time(m), nMs + 4, nMs + 6);
+            doc.PenParamExpandList[0].nParamExpand0 = 0;
+
+            SetPen(doc, 0, p => { p.dAccDist = 0.5; p.dEndComp = 1; });
+            m.MarkDataSoftOffset = true;
+            m.GoToPos(new Pt2d(10.5, 0), 0, 1000);
+            Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, 10, 0, 0, 0)), 0, 0, 0));
+            AssertPos(m, -1, 0);
+            Assert.InRange(Time(m), 11, 12);
+            m.MarkDataSoftOffset = false;
+
+            double[] xy = new double[38];
+            for (int i = 0; i < 19; i++)
+            {
+                xy[2 * i] = 2 * Math.Cos(i * Math.PI / 36);
+                xy[2 * i + 1] = 2 * Math.Sin(i * Math.PI / 36);
+            }
+            m.MarkDataSoftCircleMode = true;
+            List<string> arcs = Logged(m, () => Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, xy)), 0, 0, 0)));
+            Assert.Equal(new[] { "Jump", "Arc" }, arcs.Take(2).Select(l => l.Split(' ')[0]));
+            Assert.True(Pos(m).Dist(new Pt2d(0, 2)) < 1e-6);
+            Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, xy)), 0, 0, 0, 0, 1, true));
+            m.MarkDataSoftCircleMode = false;
+
+            Curve2dGroup two = Curves(Curve(0, 0, 0, 10, 0), Curve(1, 0, 5, 10, 5));
+            Assert.Equal(new[] { new Pt2d(11, 0), new Pt2d(11, 0) }, Ends(Logged(m, () => m.MarkCurveGroup(doc, two, 0, 0, 0, 0, 2, false))).Take(2));
+            Assert.Equal(2, Ends(Logged(m, () => m.MarkCurveGroupAddOffset(doc, two, 0, 0, 0, 0, 1, true, 1))).Length);
+            AssertPos(m, 10, 5);
+            Assert.True(m.MarkCurveGroupAddOffset(doc, two, 0, 0, 0, 0, 1, false, 1));
+            AssertPos(m, 11, 5);
+            m.Dispose();
+            doc.Dispose();
+        }
+
+        [Fact]
+        public void PenLoops_InterleavePassesReverseOpenCurvesAndJoinClosedOnes()
+        {
+            EzdMarker m = Open();
+            JczEntMgr doc = new JczEntMgr(0);
+            SetPen(doc, 0, p => p.MarkLoop = 2);
+            Curve2dGroup two = Curves(Curve(0, 0, 0, 10, 0), Curve(1, 0, 5, 10, 5));
+            Assert.Equal(new[] { new Pt2d(10, 0), new Pt2d(10, 5), new Pt2d(10, 0) }, Ends(Logged(m, () => m.MarkCurveGroup(doc, two, 0, 0, 0))).Take(3));
+            Assert.Equal(new[] { new Pt2d(10, 0), new Pt2d(0, 0), new Pt2d(10, 0) }, Ends(Logged(m, () => m.MarkCurveGroup(doc, two, 0, 0, 0, 0, 3, true))).Take(3));
+            List<string> closed = Logged(m, () => m.MarkCurveGroup(doc, Curves(Curve(0, 0, 0, 4, 0, 4, 4, 0, 4, 0, 0)), 0, 0, 0, 0, 2, true));
+            Assert.StartsWith("Path 9 pt", closed[0]);
+            Assert.Equal(2, closed.Count);
+            m.Dispose();
+            doc.Dispose();
+        }
+
+        [Fact]
+        public void MarkPointGroupsAndSpirals_PlaceACopyAtEveryPoint()
+        {
+            EzdMarker m = Open();
+            JczEntMgr doc = new JczEntMgr(0);
+            Point2dGroup pts = Points(0, new Pt2d(1, 1), new Pt2d(2, 2), new Pt2d(3, 3));
+            m.GotoCenter();
+            Assert.True(m.MarkPointGroup(doc, pts, 0, 0, 0));
+            AssertPos(m, 3, 3);
+            Assert.InRange(Time(m), 30, 32);
+            Assert.Equal(2, Logged(m, () => m.MarkPointGroup(doc, pts, 1, 0, 0, -1, 2, true)).Count(l => l.StartsWith("Points 3 pt")));
+            AssertPos(m, 4, 3);
+            Assert.True(m.MarkPointGroup(doc, pts, 0, 0, 0, 0, 2, false));
+
+            Assert.True(doc.CreateCircle(0, new Pt2d(0, 0), new Pt2d(1, 0), false, false, ""));
+            E3_ID idCircle = 0;
+            Assert.True(doc.GetEntidByIndex(0, ref idCircle));
+            Pt2d[] ends = Ends(Logged(m, () => Assert.True(m.MarkSpiralGroup(doc, pts, idCircle, 10, 0, 0, false))));
+            Assert.True((ends[1] - ends[0]).Dist(new Pt2d(1, 1)) < 1e-4 && (ends[2] - ends[0]).Dist(new Pt2d(2, 2)) < 1e-4);
+            Func<Pt2d[], string> sorted = e => string.Join(";", e.Select(p => p.X.ToString("0.000", CultureInfo.InvariantCulture) + "," + p.Y.ToString("0.000", CultureInfo.InvariantCulture)).OrderBy(t => t));
+            Assert.Equal(sorted(ends), sorted(Ends(Logged(m, () => Assert.True(m.MarkSpiralGroup(doc, pts, idCircle, 10, 0, 0, true))))));
+            Assert.Equal(sorted(ends), sorted(Ends(Logged(m, () => Assert.True(m.MarkSpiralGroup2(doc, pts, new[] { idCircle }, 10, 0, 0, true))))));
+            Curve2dGroup[][] groups = { new[] { Curves(Curve(0, 0, 0, 1, 0)) } };
+            Assert.Equal(new[] { new Pt2d(2, 1), new Pt2d(3, 2), new Pt2d(4, 3) }, Ends(Logged(m, () => m.MarkSpiralGroup3(doc, pts, groups, 0, 0, 0, false))).Take(3));
+            Assert.True(m.MarkSpiralGroup3(doc, pts, groups, 0, 0, 0, true));
+            m.Dispose();
+            doc.Dispose();
         }
     }
 }

@@ -195,14 +195,14 @@ namespace JczEz3Base
             Pt2d pos = Pos;
             double t = 0;
             LorroviaMarkPen penJump = CaliPen;
-            Action<Pt2d, LorroviaMarkPen> jump = (pt, pen) =>
+            // Moves the beam to pt (moved by the part until the beam gets there) in the given time.
+            Action<Pt2d, Func<double, double>> moveTo = (pt, time) =>
             {
-                pt = pt + vFly * t;
-                double d = pos.Dist(pt);
-                if (d > 0)
-                    t += d / pen.dJumpSpeed + 1e-6 * (d > pen.dJumpLengthLimit ? pen.nMaxJumpDelayTCUs : pen.nMinJumpDelayTCUs);
-                pos = pt;
+                t += time(pos.Dist(pt + vFly * t));
+                pos = pt + vFly * t;
             };
+            Action<Pt2d, LorroviaMarkPen> jump = (pt, pen) => moveTo(pt, d => d <= 0 ? 0
+                : d / pen.dJumpSpeed + 1e-6 * (d > pen.dJumpLengthLimit ? pen.nMaxJumpDelayTCUs : pen.nMinJumpDelayTCUs));
             foreach (E3MarkCmd cmd in cmds)
             {
                 LorroviaMarkPen pen = cmd.Pen ?? penJump;
@@ -216,11 +216,7 @@ namespace JczEz3Base
                         jump(cmd.Pts[0], pen);
                         t += cmd.Red ? 0 : 1e-6 * (pen.nStartTC + pen.nLaserOffTC);
                         for (int i = 1; i < cmd.Pts.Length; i++)
-                        {
-                            Pt2d pt = cmd.Pts[i] + vFly * t;
-                            t += pos.Dist(pt) / dSpeed;
-                            pos = pt;
-                        }
+                            moveTo(cmd.Pts[i], d => d / dSpeed);
                         break;
                     case E3MarkCmd.CmdKind.Points:
                         foreach (Pt2d pt in cmd.Pts)
@@ -233,13 +229,12 @@ namespace JczEz3Base
                         t += 1e-6 * cmd.Value;
                         break;
                     case E3MarkCmd.CmdKind.Arc:
-                        Pt2d ptCen = cmd.Pts[0];
-                        Pt2d vec = pos - ptCen;
+                        Pt2d vec = pos - (cmd.Pts[0] + vFly * t);
                         double dAng = cmd.Value * Math.PI / 180;
                         t += (cmd.LaserOn ? 1e-6 * pen.nStartTC : 0) + (cmd.LaserOff ? 1e-6 * pen.nLaserOffTC : 0);
                         t += vec.Dist(new Pt2d()) * Math.Abs(dAng) / dSpeed;
                         vec.Rotate(dAng);
-                        pos = ptCen + vec + vFly * t;
+                        pos = cmd.Pts[0] + vFly * t + vec;
                         break;
                 }
                 if (bMove)
