@@ -100,12 +100,14 @@ namespace JczEz3Base
         static bool s_bOpen;
 
         public E3_ID Id;
+        /// <summary>The serial index among the controllers: this one is the only one, 0.</summary>
         public int SN;
         /// <summary>Cfg is what SetMarkerCfg stored; Applied is the config in effect.</summary>
         public MarkerCfg Cfg = new MarkerCfg(), Applied = new MarkerCfg();
         public Pt2d Pos;
         public double Z;
         public ushort Port;
+        /// <summary>The red (guide) light, on while switched on or while a box is traced.</summary>
         public bool RedLight;
         public int MarkCount, MakingTimeMs, CalcTimeMs;
         public bool HaveMsg;

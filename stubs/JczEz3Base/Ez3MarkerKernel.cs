@@ -142,7 +142,10 @@ namespace JczEz3Base
             return E3_ERR.E3_ERR_NOERROR;
         }
 
-        /// <summary>Adds a polyline of nCount points marked with pen nPen (nFlag: the red-light bit).</summary>
+        /// <summary>
+        /// Adds a polyline of nCount points marked with pen nPen (nFlag: the red-light bit); nType,
+        /// the curve's kind, changes nothing in how a polyline is marked.
+        /// </summary>
         public static E3_ERR E3_MarkerCurveToList(E3_ID idMarker, int nType, int nPen, int nCount, int nFlag, double[,] pts)
         {
             return AddPtsToList(idMarker, E3MarkCmd.CmdKind.Path, nType, nPen, nCount, nFlag, pts);
@@ -242,7 +245,7 @@ namespace JczEz3Base
         /// Marks the entity idEnt of the document (0: the current layer, a layer id: that layer),
         /// moved by the matrix values when given. Flags: select marks only the pick; red light
         /// traces the box once at jump speed; continue marks parts nStartPart..nMaxPart-1 one after
-        /// another, else the one part nStartPart; fly and two-encoder follow a part moving in X and
+        /// another (none is refused), else one part; fly and two-encoder follow a part moving in X and
         /// Y at FLY_SPEED; bit 24 only works out the time (E3_MarkerGetCalcMarkTime).
         /// </summary>
         public static E3_ERR E3_MarkerMarkEnt(E3_ID idMarker, E3_ID idEntMgr, E3_ID idEnt, int nFlag, double[] dMatrix, int nStartPart, int nMaxPart)
@@ -290,7 +293,7 @@ namespace JczEz3Base
                 return E3_ERR.E3_ERR_NOERROR;
             }
             int nParts = (nFlag & E3Marker.FLAG_CONTMODE) != 0 ? nMaxPart - nStartPart : 1;
-            if (nStartPart < 0 || nStartPart >= nMaxPart)
+            if (nParts < 1)
                 return E3_ERR.E3_ERR_PARAM;
             m.RunParts(cmds, vFly, nParts, true);
             return E3_ERR.E3_ERR_NOERROR;
