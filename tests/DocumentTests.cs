@@ -130,6 +130,9 @@ namespace LanveVio.Tests
             Assert.Equal((JEntType.BITMAP, 1), ((JEntType)adding.InfoAllEnt[7].type, adding.PickEntCount));
             Assert.False(adding.OpenFile(file + ".missing"));
             Assert.Equal(8, adding.AllEntCount);
+            adding.SaveFile(file, true, false, "", "", "");
+            Assert.True(other.OpenFile(file));
+            Assert.Equal((JEntType.BITMAP, 1), ((JEntType)other.InfoAllEnt[0].type, other.AllEntCount));
         }
 
         [Fact]
@@ -193,7 +196,7 @@ namespace LanveVio.Tests
             Assert.Null(mgr.GetPickPtNodeParamOnEnt(new Pt2d(25, 5), idSecond, 0.5));
             JczSnapPointParam snap = new JczSnapPointParam { m_ptPick = new Pt2d(25.1, 0.2), m_dTol = 0.5 };
             Assert.True(mgr.GetSnapPoint(ref snap));
-            Assert.Equal((25.0, 0.0, Ez3KernelPrime.SNAP_MIDPOINT), (snap.m_ptSnap.X, snap.m_ptSnap.Y, snap.m_nSnapType));
+            Assert.Equal((25.0, 0.0, 2), (snap.m_ptSnap.X, snap.m_ptSnap.Y, snap.m_nSnapType)); // 2: a midpoint
         }
 
         [Fact]

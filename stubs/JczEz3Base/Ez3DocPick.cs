@@ -12,7 +12,7 @@ namespace JczEz3Base
     public static partial class Ez3KernelPrime
     {
         /// <summary>The snap types, as DrawSnapPoint draws them.</summary>
-        public const int SNAP_NODE = 1, SNAP_MIDPOINT = 2, SNAP_CENTER = 8, SNAP_GUIDELINE = 4096, SNAP_GUIDECROSS = 8192;
+        internal const int SNAP_NODE = 1, SNAP_MIDPOINT = 2, SNAP_CENTER = 8, SNAP_GUIDELINE = 4096, SNAP_GUIDECROSS = 8192;
 
         /// <summary>
         /// The pick's count and box, the z, a and pen of its first entity and that entity's id.

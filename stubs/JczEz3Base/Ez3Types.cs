@@ -20,10 +20,10 @@ namespace JczEz3Base
     /// <summary>One installed font: its name and its one type.</summary>
     public class Ez3FontRecord
     {
-        public const int FONT_TTF = 0, FONT_JSF = 1, FONT_DMF = 2, FONT_BCF = 3, FONT_SHX = 4;
+        internal const int FONT_TTF = 0, FONT_JSF = 1, FONT_DMF = 2, FONT_BCF = 3, FONT_SHX = 4;
 
         public string FontName;
-        public int FontType;
+        internal int FontType;
 
         public bool IsTTF { get { return FontType == FONT_TTF; } }
         public bool IsJSF { get { return FontType == FONT_JSF; } }
@@ -32,13 +32,9 @@ namespace JczEz3Base
         public bool IsSHX { get { return FontType == FONT_SHX; } }
     }
 
-    /// <summary>One hatch fill: enabled, its pen, line spacing (mm) and angle (degrees).</summary>
+    /// <summary>One hatch fill. LanveVio only hands these to the kernel and back, reading no field.</summary>
     public class Ez3HatchParam
     {
-        public bool bEnable;
-        public int nPenNo;
-        public double dLineDist = 0.1;
-        public double dAngle;
     }
 
     /// <summary>A text's barcode values: 22 int and 28 double parameters, fonts and three fills.</summary>
