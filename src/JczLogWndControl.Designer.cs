@@ -27,6 +27,11 @@ namespace LanveVio
             this.Load += new System.EventHandler(this.CQLogWndControl_Load);
             this.SizeChanged += new System.EventHandler(this.CQLogWndControl_SizeChanged);
             this.Paint += new System.Windows.Forms.PaintEventHandler(this.CQLogWndControl_Paint);
+            this.MouseWheel += new System.Windows.Forms.MouseEventHandler(this.OnMouseWheel);
+            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnMouseDown);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.OnMouseMove);
+            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.OnMouseUp);
+            this.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseDoubleClick);
             this.ResumeLayout(false);
         }
     }

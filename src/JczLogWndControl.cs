@@ -685,6 +685,121 @@ namespace LanveVio
         }
 
         /// <summary>
+        /// Half the side, in pixels, of the box a click picks with; a press that moves no farther
+        /// than this before release is a click, not a drag.
+        /// </summary>
+        public const int PICKTOL_PIXEL = 4;
+
+        /// <summary>
+        /// The drag in progress: 0 none, 1 the rubber band of a left drag, 2 a middle-button pan;
+        /// a subclass uses other values (LorroviaWndControl: 4, a handle drag) for its own.
+        /// </summary>
+        public int CurMouseState { get; set; }
+
+        /// <summary>
+        /// When false a left click or drag picks nothing.
+        /// </summary>
+        public bool EnableMousePick { get; set; } = true;
+
+        private Point m_ptMouseDown;
+
+        /// <summary>
+        /// Picks what lies in the box of the two logical corners, or within fPickTol mm of a box
+        /// no bigger than that. The view holds no objects of its own; a subclass picks them.
+        /// </summary>
+        public virtual void PickByBox(Pt2d pt1, Pt2d pt2, double fPickTol, bool bCtrlDown, bool bShiftDown)
+        {
+        }
+
+        /// <summary>
+        /// Zooms by 1.25 per wheel step, keeping the logical point under the cursor in place. The
+        /// new scale obeys the ViewScale rules and the new origin SetLogWndOrigin's clamping.
+        /// </summary>
+        public virtual void OnMouseWheel(object sender, MouseEventArgs e)
+        {
+            Pt2d ptLog = DPtoLP(e.Location);
+            ViewScale = e.Delta > 0 ? ViewScale / 1.25 : ViewScale * 1.25;
+            SetLogWndOrigin(ptLog.X - e.X * ViewScale, ptLog.Y - (m_nDevWndHeight - e.Y) * ViewScale);
+            ForceDrawBackground();
+        }
+
+        /// <summary>
+        /// A left press starts the rubber band (when picking is enabled), a middle press a pan.
+        /// </summary>
+        public virtual void OnMouseDown(object sender, MouseEventArgs e)
+        {
+            if (CurMouseState != 0)
+                return;
+            if (e.Button == MouseButtons.Left && EnableMousePick)
+                CurMouseState = 1;
+            else if (e.Button == MouseButtons.Middle)
+                CurMouseState = 2;
+            else
+                return;
+            m_ptMouseDown = e.Location;
+            Capture = true;
+        }
+
+        /// <summary>
+        /// Shows the rubber band from the press point, or the buffer shifted by the pan so far.
+        /// </summary>
+        public virtual void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            if (CurMouseState == 1)
+            {
+                ShowDragRect(m_ptMouseDown, e.Location);
+            }
+            else if (CurMouseState == 2)
+            {
+                ShowBackgroundToWnd(e.X - m_ptMouseDown.X, e.Y - m_ptMouseDown.Y);
+            }
+        }
+
+        /// <summary>
+        /// Ends the drag: the rubber band picks by its two logical corners, a click by a box of
+        /// PICKTOL_PIXEL around the point (Ctrl and Shift passed on); a pan moves the origin by the
+        /// drag, logical y growing upward.
+        /// </summary>
+        public virtual void OnMouseUp(object sender, MouseEventArgs e)
+        {
+            if (CurMouseState == 1)
+            {
+                bool bCtrl = (ModifierKeys & Keys.Control) != 0;
+                bool bShift = (ModifierKeys & Keys.Shift) != 0;
+                double dTol = DevLenToLogLen(PICKTOL_PIXEL);
+                if (Math.Abs(e.X - m_ptMouseDown.X) > PICKTOL_PIXEL || Math.Abs(e.Y - m_ptMouseDown.Y) > PICKTOL_PIXEL)
+                {
+                    PickByBox(DPtoLP(m_ptMouseDown), DPtoLP(e.Location), dTol, bCtrl, bShift);
+                }
+                else
+                {
+                    PickByBox(DPtoLP(new Point(e.X - PICKTOL_PIXEL, e.Y + PICKTOL_PIXEL)),
+                        DPtoLP(new Point(e.X + PICKTOL_PIXEL, e.Y - PICKTOL_PIXEL)), dTol, bCtrl, bShift);
+                }
+            }
+            else if (CurMouseState == 2)
+            {
+                SetLogWndOrigin(m_dLogOriginX - (e.X - m_ptMouseDown.X) * m_dViewScale,
+                    m_dLogOriginY + (e.Y - m_ptMouseDown.Y) * m_dViewScale);
+                ForceDrawBackground();
+            }
+            else
+            {
+                return;
+            }
+            CurMouseState = 0;
+            Capture = false;
+            Invalidate();
+        }
+
+        /// <summary>
+        /// A hook for subclasses: the view itself does nothing on a double click.
+        /// </summary>
+        public virtual void OnMouseDoubleClick(object sender, MouseEventArgs e)
+        {
+        }
+
+        /// <summary>
         /// This flag is static, so it is shared by every instance of the control. A paint that
         /// starts while another is running is skipped.
         /// </summary>
