@@ -454,6 +454,7 @@ namespace LanveVio
             // otherwise the right edge is pinned to the maximum.
             if (wnd_miny >= m_dLogMinY && wnd_maxy <= m_dLogMaxY)
             {
+                m_dLogOriginY = y;
                 if (wnd_minx <= m_dLogMinX)
                 {
                     m_dLogOriginX = m_dLogMinX;
@@ -473,11 +474,17 @@ namespace LanveVio
                     m_dLogOriginX = m_dLogMinX;
                     m_dViewScale = (m_dLogMaxX - m_dLogMinX) / (double)m_nDevWndWidth;
                 }
+
+                UpdateLogClipBound();
+                if (OnViewRegionChanged != null)
+                    OnViewRegionChanged();
+                return;
             }
 
             // Here only y is out of range, and it is handled the same way as x above.
             if (wnd_minx >= m_dLogMinX && wnd_maxx <= m_dLogMaxX)
             {
+                m_dLogOriginX = x;
                 if (wnd_miny <= m_dLogMinY)
                 {
                     m_dLogOriginY = m_dLogMinY;
