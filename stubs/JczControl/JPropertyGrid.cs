@@ -83,13 +83,15 @@ namespace JczControl.JPropertyGrid
             get { return m_items; }
         }
 
-        /// <summary>True shows the Item rows; they are read again at each Refresh.</summary>
+        /// <summary>True shows the Item rows, read again at each Refresh; false takes them away.</summary>
         public bool ShowCustomProperties
         {
             get { return m_bShowCustomProperties; }
             set
             {
                 m_bShowCustomProperties = value;
+                if (!value && SelectedObject is RowSet)
+                    SelectedObject = null;
                 Refresh();
             }
         }
