@@ -16,7 +16,7 @@ namespace LanveVio
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.qPropertyGridCtrl1 = new LorroviaControl.JPropertyGrid.JPropertyGridCtrl();
+            this.qPropertyGridCtrl1 = new JczControl.JPropertyGrid.JPropertyGridCtrl();
             this.SuspendLayout();
             // 
             // qPropertyGridCtrl1
@@ -81,6 +81,6 @@ namespace LanveVio
 
         }
 
-        private LorroviaControl.JPropertyGrid.JPropertyGridCtrl qPropertyGridCtrl1;
+        private JczControl.JPropertyGrid.JPropertyGridCtrl qPropertyGridCtrl1;
     }
 }

@@ -1,16 +1,17 @@
 using System;
 using System.Windows.Forms;
-using LorroviaTool;
-using LorroviaControl.JPropertyGrid;
-using LorroviaMath;
-using LorroviaEz3Base;
+using JczTool;
+using JczControl.JPropertyGrid;
+using JPropertyGrid = JczControl.JPropertyGrid;
+using JczMath;
+using JczEz3Base;
 using System.Drawing;
 namespace LanveVio
 {
     public partial class LorroviaPenParamCtrl : UserControl
     {
-        private LorroviaEntMgr m_entMgr = null;
-        public LorroviaEntMgr EntMgr
+        private JczEntMgr m_entMgr = null;
+        public JczEntMgr EntMgr
         {
             get { return m_entMgr; }
             set
@@ -29,7 +30,7 @@ namespace LanveVio
         /// Raised only after an enable-mark or color edit has been saved.
         /// </summary>
         public event PenBaseInfoChangedEvent OnPenBaseInfoChanged = null;
-        private LorroviaLogWndControl m_wndLogCtrl = null;
+        private JczLogWndControl m_wndLogCtrl = null;
         /// <summary>
         /// Splitter position in pixels between the name and value columns, applied on every
         /// rebuild.
@@ -148,7 +149,7 @@ namespace LanveVio
             get { return m_bDisableChangeOnOff; }
             set { m_bDisableChangeOnOff = value; }
         }
-        public LorroviaLogWndControl LogWndControl
+        public JczLogWndControl LogWndControl
         {
             get { return m_wndLogCtrl; }
             set { m_wndLogCtrl = value; }
@@ -242,12 +243,12 @@ namespace LanveVio
             string strSpeedRampParam = "";
             string strFreqRampParam = "";
             string strMarkStep = "";
-            string strDegree = "(" + LorroviaTool.JLangFile.Str("DEGREE", "deg") + ")";
-            string strMs = "(" + LorroviaTool.JLangFile.Str("MS", "ms") + ")";
-            string strNS = "(" + LorroviaTool.JLangFile.Str("NS", "ns") + ")";
-            string strUs = "(" + LorroviaTool.JLangFile.Str("US", "us") + ")";
-            string strLen = "(" + LorroviaTool.JLangFile.Str("MM", "mm") + ")";
-            string strSpeed = "(" + LorroviaTool.JLangFile.Str("MM", "mm") + "/" + LorroviaTool.JLangFile.Str("S", "s") + ")";
+            string strDegree = "(" + JczTool.JLangFile.Str("DEGREE", "deg") + ")";
+            string strMs = "(" + JczTool.JLangFile.Str("MS", "ms") + ")";
+            string strNS = "(" + JczTool.JLangFile.Str("NS", "ns") + ")";
+            string strUs = "(" + JczTool.JLangFile.Str("US", "us") + ")";
+            string strLen = "(" + JczTool.JLangFile.Str("MM", "mm") + ")";
+            string strSpeed = "(" + JczTool.JLangFile.Str("MM", "mm") + "/" + JczTool.JLangFile.Str("S", "s") + ")";
             // nTempIndex picks the prefix character for each group label. Pen takes index 0, Mark
             // param 1 and Laser parameter always 2. After that, each optional group moves the
             // index on only when its flag is set. Example: with only the delay and jump groups
@@ -255,118 +256,118 @@ namespace LanveVio
             // 5.Jump parameter. The hidden point group is then labelled 5 as well, which does no
             // harm because a hidden group gets no rows.
             int nTempIndex = 0;
-            strPen = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("PEN", "Pen");
+            strPen = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("PEN", "Pen");
             nTempIndex += 1;
 
-            strMarkparam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("MARKPARAM", "Mark param");
+            strMarkparam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("MARKPARAM", "Mark param");
 
             if (m_entMgr != null)
             {
                 // Length and speed labels take their unit strings from JUnitStr, replacing the mm
                 // defaults above; every row labelled with strLen or strSpeed follows that unit.
-                strLen = "(" + LorroviaTool.JUnitStr.StrUnitLen + ")";
-                strSpeed = "(" + LorroviaTool.JUnitStr.StrUnitSpeed + ")";
+                strLen = "(" + JczTool.JUnitStr.StrUnitLen + ")";
+                strSpeed = "(" + JczTool.JUnitStr.StrUnitSpeed + ")";
             }
 
             nTempIndex += 1;
-            strLaserParameter = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("LASERPARAM", "Laser parameter");
+            strLaserParameter = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("LASERPARAM", "Laser parameter");
 
             // Every group label is built even when its group is hidden; only the index advance
             // depends on the flag.
             if (m_bShowDELAYParam)
                 nTempIndex += 1;
-            strDelayParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("DELAYPARAM", "Delay parameter");
+            strDelayParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("DELAYPARAM", "Delay parameter");
             if (m_bShowJUMPParam)
                 nTempIndex += 1;
-            strJumpParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("JUMPPARAM", "Jump parameter");
+            strJumpParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("JUMPPARAM", "Jump parameter");
             if (m_bShowPOINTParam)
                 nTempIndex += 1;
-            strPointParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("POINTPARAM", "Point parameter");
+            strPointParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("POINTPARAM", "Point parameter");
             if (m_bShowSCANCONTROLParam)
                 nTempIndex += 1;
-            strScanControlParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("SCANCONTROLPARAM", "Scan Control parameter");
+            strScanControlParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("SCANCONTROLPARAM", "Scan Control parameter");
             if (m_bShowFOCUSParam)
                 nTempIndex += 1;
-            strFocusParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("FOCUSPARAM", "Focus parameter");
+            strFocusParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("FOCUSPARAM", "Focus parameter");
             if (m_bShowWOBBLEParam)
                 nTempIndex += 1;
-            strWobbleParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("WOBBLEPARAM", "Wobble Param");
+            strWobbleParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("WOBBLEPARAM", "Wobble Param");
             if (m_bShowPROJECTParam)
                 nTempIndex += 1;
-            strProjectParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("PROJECTPARAM", "Project Param");
+            strProjectParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("PROJECTPARAM", "Project Param");
             if (m_bShowSKYParam)
                 nTempIndex += 1;
-            strSkyWriteParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("SKYPARAM", "Sky Param");
+            strSkyWriteParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("SKYPARAM", "Sky Param");
             if (m_bShowPSOParam)
                 nTempIndex += 1;
-            strPSOParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("PSOPARAM", "PSO Param");
+            strPSOParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("PSOPARAM", "PSO Param");
             if (m_bShowPOWERRAMPParam)
                 nTempIndex += 1;
-            strPowerRampParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("POWERRAMPING","Power Ramp Param");
+            strPowerRampParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("POWERRAMPING","Power Ramp Param");
             if (m_bShowSPEEDRAMPParam)
                 nTempIndex += 1;
-            strSpeedRampParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("SPEEDRAMPING","Speed Ramp Param");
+            strSpeedRampParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("SPEEDRAMPING","Speed Ramp Param");
             if (m_bShowFREQRAMPParam)
                 nTempIndex += 1;
-            strFreqRampParam = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("FREQRAMPING","Freq Ramp Param");
+            strFreqRampParam = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("FREQRAMPING","Freq Ramp Param");
             if (m_bShowMARKSTEPParam)
                 nTempIndex += 1;
-            strMarkStep = IndexLabel[nTempIndex] + "." + LorroviaTool.JLangFile.Str("STEPMODE","Mark Step Param");
+            strMarkStep = IndexLabel[nTempIndex] + "." + JczTool.JLangFile.Str("STEPMODE","Mark Step Param");
             // In DisableChangeOnOff mode the Pen group holds only the pen name. There are no
             // PenNo, enable, color, UseDefParam or MarkLoop rows, so those values cannot be
             // changed from this grid.
             if (m_bDisableChangeOnOff)
             {
                 this.qPropertyGridCtrl1.Item.Add("PenName", m_penParam.PenName, true
-                    ,strPen, LorroviaTool.JLangFile.Str("NAME", "Name"), LorroviaTool.JLangFile.Str("PENPARAMNAME", "Pen parameter name"), true);
+                    ,strPen, JczTool.JLangFile.Str("NAME", "Name"), JczTool.JLangFile.Str("PENPARAMNAME", "Pen parameter name"), true);
             }
             else
             {
                 this.qPropertyGridCtrl1.Item.Add("PenNo", m_penParam.PenNo, false
-                    , strPen, LorroviaTool.JLangFile.Str("PENNO", "Pen No."), LorroviaTool.JLangFile.Str("PENNO", "Pen No."), true);
+                    , strPen, JczTool.JLangFile.Str("PENNO", "Pen No."), JczTool.JLangFile.Str("PENNO", "Pen No."), true);
                 // PenNo is only displayed. It is the key of every SetMarkerPenParam call, so it is
                 // locked right after it is added.
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].IsReadOnly = true;
                 // The row is labelled Enable Mark, so it holds the inverse of DisableMark. The
                 // edit handler and UpdatePen apply the same inversion.
                 this.qPropertyGridCtrl1.Item.Add("DisableMark", !m_penParam.DisableMark, false
-                    , strPen, LorroviaTool.JLangFile.Str("ENMARK", "Enable Mark"), LorroviaTool.JLangFile.Str("ENABLEMARK", "Enable mark pen"), true);
+                    , strPen, JczTool.JLangFile.Str("ENMARK", "Enable Mark"), JczTool.JLangFile.Str("ENABLEMARK", "Enable mark pen"), true);
                 this.qPropertyGridCtrl1.Item.Add("PenColor", m_penParam.PenColor, false
-                    , strPen, LorroviaTool.JLangFile.Str("COLOR", "Color"), LorroviaTool.JLangFile.Str("PENCOLOR", "pen color"), true);
+                    , strPen, JczTool.JLangFile.Str("COLOR", "Color"), JczTool.JLangFile.Str("PENCOLOR", "pen color"), true);
                 this.qPropertyGridCtrl1.Item.Add("PenName", m_penParam.PenName, false
-                    , strPen, LorroviaTool.JLangFile.Str("NAME", "Name"), LorroviaTool.JLangFile.Str("PENPARAMNAME", "Pen parameter name"), true);
+                    , strPen, JczTool.JLangFile.Str("NAME", "Name"), JczTool.JLangFile.Str("PENPARAMNAME", "Pen parameter name"), true);
                 // PenName is locked right after it is added; the edit handler has no branch that
                 // writes it back.
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].IsReadOnly = true;
 
                 this.qPropertyGridCtrl1.Item.Add("UseDefParam", m_penParam.UseDefParam, false
-                    , strMarkparam, LorroviaTool.JLangFile.Str("USEDEFPENPARAM", "Use default pen parameter"), LorroviaTool.JLangFile.Str("USEDEFPENPARAM", "Use default pen parameter"), true);
+                    , strMarkparam, JczTool.JLangFile.Str("USEDEFPENPARAM", "Use default pen parameter"), JczTool.JLangFile.Str("USEDEFPENPARAM", "Use default pen parameter"), true);
 
                 // MarkLoop is an integer pass count; the range bar allows 1 to 10000, so 0 is
                 // outside it.
-                LorroviaControl.JPropertyGrid.JRangeValue rv = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv = new JczControl.JPropertyGrid.JRangeValue();
                 rv.m_bIntMode = true;
                 rv.m_dValue = m_penParam.MarkLoop;
                 rv.m_dMinValue = 1;
                 rv.m_dMaxValue = 10000;
                 this.qPropertyGridCtrl1.Item.Add("MarkLoop", m_penParam.MarkLoop, false
-                    , strMarkparam, LorroviaTool.JLangFile.Str("MARKLOOPCNT", "Marking loop count"), LorroviaTool.JLangFile.Str("MARKLOOPCNT", "Marking loop count"), true);
+                    , strMarkparam, JczTool.JLangFile.Str("MARKLOOPCNT", "Marking loop count"), JczTool.JLangFile.Str("MARKLOOPCNT", "Marking loop count"), true);
                 // ValueRange and UseValueBarEditor are set on Item[Count - 1], the row just added,
                 // so they must directly follow that row's Add.
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
-            LorroviaControl.JPropertyGrid.JRangeValue rv1 = new LorroviaControl.JPropertyGrid.JRangeValue();
+            JczControl.JPropertyGrid.JRangeValue rv1 = new JczControl.JPropertyGrid.JRangeValue();
             rv1.m_bIntMode = true;
             rv1.m_dValue = m_penParam.MarkSpeed;
             // Marking speed and jump speed share the static galvo limits on LorroviaMarkPen.
             rv1.m_dMinValue = LorroviaMarkPen.m_dMinGalvoSpeed;
             rv1.m_dMaxValue = LorroviaMarkPen.m_dMaxGalvoSpeed;
             this.qPropertyGridCtrl1.Item.Add("MarkSpeed", m_penParam.MarkSpeed, false
-                , strMarkparam, LorroviaTool.JLangFile.Str("MARKSPEED", "Marking speed") + strSpeed, LorroviaTool.JLangFile.Str("MARKSPEED", "Marking speed"), true);
+                , strMarkparam, JczTool.JLangFile.Str("MARKSPEED", "Marking speed") + strSpeed, JczTool.JLangFile.Str("MARKSPEED", "Marking speed"), true);
             this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv1;
             this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-            LorroviaControl.JPropertyGrid.JRangeValue rv9 = new LorroviaControl.JPropertyGrid.JRangeValue();
+            JczControl.JPropertyGrid.JRangeValue rv9 = new JczControl.JPropertyGrid.JRangeValue();
             rv9.m_nDotNum = 0;
             // The frequency row shows FreqKHz divided by m_ShowRatio_Freq, and the edit handler
             // multiplies back. For example, with a ratio of 0.001 a stored 20 shows as 20000, and
@@ -378,7 +379,7 @@ namespace LanveVio
             rv9.m_dMinValue = (LorroviaMarkPen.m_dMinFreq * 0.001);
             rv9.m_dMaxValue = (LorroviaMarkPen.m_dMaxFreq * 0.001);
             this.qPropertyGridCtrl1.Item.Add("FreqKHz", (m_penParam.FreqKHz / m_ShowRatio_Freq), false
-                , strLaserParameter, LorroviaTool.JLangFile.Str("FREQ", "Frequency") + "(kHz)", LorroviaTool.JLangFile.Str("LASERFREQ", "Laser frequency"), true);
+                , strLaserParameter, JczTool.JLangFile.Str("FREQ", "Frequency") + "(kHz)", JczTool.JLangFile.Str("LASERFREQ", "Laser frequency"), true);
             this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv9;
             this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             // Laser type and fiber type are static on LorroviaMarkPen, so they apply to every pen.
@@ -387,14 +388,14 @@ namespace LanveVio
             // current instead.
             if (LorroviaMarkPen.m_LaserType != LaserTypeEnum.MopfaRFConst)
             {
-                LorroviaControl.JPropertyGrid.JRangeValue rv2 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv2 = new JczControl.JPropertyGrid.JRangeValue();
                 // Power is a percentage from 0 to 100, shown with two decimals.
                 rv2.m_nDotNum = 2;
                 rv2.m_dValue = m_penParam.dPowerRatio;
                 rv2.m_dMinValue = 0;
                 rv2.m_dMaxValue = 100;
                 this.qPropertyGridCtrl1.Item.Add("PowerRatio", m_penParam.dPowerRatio, false
-                    , strLaserParameter, LorroviaTool.JLangFile.Str("POWER", "Power") + "(%)", LorroviaTool.JLangFile.Str("POWERRATIO2", "The ratio of laser power"), true);
+                    , strLaserParameter, JczTool.JLangFile.Str("POWER", "Power") + "(%)", JczTool.JLangFile.Str("POWERRATIO2", "The ratio of laser power"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv2;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
@@ -406,9 +407,9 @@ namespace LanveVio
             if (LorroviaMarkPen.m_LaserType == LaserTypeEnum.MopfaRFConst)
             {
                 this.qPropertyGridCtrl1.Item.Add("QPulseWidth", m_penParam.QPulseWidth, false
-                    , strLaserParameter, LorroviaTool.JLangFile.Str("QPULSEWIDTH", "Qswitch pulse width") + strUs, LorroviaTool.JLangFile.Str("QSPULSEWIDTH2", "The  Qswitch pulse width"), true);
+                    , strLaserParameter, JczTool.JLangFile.Str("QPULSEWIDTH", "Qswitch pulse width") + strUs, JczTool.JLangFile.Str("QSPULSEWIDTH2", "The  Qswitch pulse width"), true);
                 this.qPropertyGridCtrl1.Item.Add("Current", m_penParam.Current, false
-                    , strLaserParameter, LorroviaTool.JLangFile.Str("CURRENT", "Currnt") + "(A)", LorroviaTool.JLangFile.Str("LASERCURRENT", "The currnt of laser"), true);
+                    , strLaserParameter, JczTool.JLangFile.Str("CURRENT", "Currnt") + "(A)", JczTool.JLangFile.Str("LASERCURRENT", "The currnt of laser"), true);
 
             }
             else if (LorroviaMarkPen.m_LaserType == LaserTypeEnum.MopfaRFPulse)
@@ -417,7 +418,7 @@ namespace LanveVio
                  || LorroviaMarkPen.m_FiberType == FiberTypeEnum.IPG)
                 {
                     this.qPropertyGridCtrl1.Item.Add("QPulseWidth", m_penParam.QPulseWidth, false
-                        , strLaserParameter, LorroviaTool.JLangFile.Str("PULSEWIDTH", "Pulse width") + strNS, LorroviaTool.JLangFile.Str("PULSEWIDTH", "Pulse width"), true);
+                        , strLaserParameter, JczTool.JLangFile.Str("PULSEWIDTH", "Pulse width") + strNS, JczTool.JLangFile.Str("PULSEWIDTH", "Pulse width"), true);
                 }
             }
             // Delay rows are in microseconds. The laser-on and laser-off delays may be negative,
@@ -425,47 +426,47 @@ namespace LanveVio
             // goes up to 50000.
             if (m_bShowDELAYParam)
             {
-                LorroviaControl.JPropertyGrid.JRangeValue rv4 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv4 = new JczControl.JPropertyGrid.JRangeValue();
                 rv4.m_bIntMode = true;
                 rv4.m_dValue = m_penParam.StartTC;
                 rv4.m_dMinValue = -10000;
                 rv4.m_dMaxValue = 10000;
                 this.qPropertyGridCtrl1.Item.Add("StartTC", m_penParam.StartTC, false
-                    , strDelayParam, LorroviaTool.JLangFile.Str("LASERONTC", "Laser on TC") + strUs, LorroviaTool.JLangFile.Str("LASERONTC2", "The delay time when laser on"), true);
+                    , strDelayParam, JczTool.JLangFile.Str("LASERONTC", "Laser on TC") + strUs, JczTool.JLangFile.Str("LASERONTC2", "The delay time when laser on"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv4;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv5 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv5 = new JczControl.JPropertyGrid.JRangeValue();
                 rv5.m_bIntMode = true;
                 rv5.m_dValue = m_penParam.LaserOffTC;
                 rv5.m_dMinValue = -10000;
                 rv5.m_dMaxValue = 10000;
                 this.qPropertyGridCtrl1.Item.Add("LaserOffTC", m_penParam.LaserOffTC, false
-                    , strDelayParam, LorroviaTool.JLangFile.Str("LASEROFFTC", "Laser off TC") + strUs, LorroviaTool.JLangFile.Str("LASEROFFTC2", "The delay time when laser off "), true);
+                    , strDelayParam, JczTool.JLangFile.Str("LASEROFFTC", "Laser off TC") + strUs, JczTool.JLangFile.Str("LASEROFFTC2", "The delay time when laser off "), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv5;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv6 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv6 = new JczControl.JPropertyGrid.JRangeValue();
                 rv6.m_bIntMode = true;
                 rv6.m_dValue = m_penParam.EndTC;
                 rv6.m_dMinValue = 0;
                 rv6.m_dMaxValue = 10000;
                 this.qPropertyGridCtrl1.Item.Add("EndTC", m_penParam.EndTC, false
-                    , strDelayParam, LorroviaTool.JLangFile.Str("LASERENDTC", "End TC") + strUs, LorroviaTool.JLangFile.Str("LASERENDTC2", "The time when wait laser off"), true);
+                    , strDelayParam, JczTool.JLangFile.Str("LASERENDTC", "End TC") + strUs, JczTool.JLangFile.Str("LASERENDTC2", "The time when wait laser off"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv6;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv7 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv7 = new JczControl.JPropertyGrid.JRangeValue();
                 rv7.m_bIntMode = true;
                 rv7.m_dValue = m_penParam.PolyTC;
                 rv7.m_dMinValue = 0;
                 rv7.m_dMaxValue = 50000;
                 this.qPropertyGridCtrl1.Item.Add("PolyTC", m_penParam.PolyTC, false
-                    , strDelayParam, LorroviaTool.JLangFile.Str("LASERPOLYTC", "Polygon TC") + strUs, LorroviaTool.JLangFile.Str("LASERPOLYTC2", "The delay time when galvo move"), true);
+                    , strDelayParam, JczTool.JLangFile.Str("LASERPOLYTC", "Polygon TC") + strUs, JczTool.JLangFile.Str("LASERPOLYTC2", "The delay time when galvo move"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv7;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
 
             if (m_bShowJUMPParam)
             {
-                LorroviaControl.JPropertyGrid.JRangeValue rv10 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv10 = new JczControl.JPropertyGrid.JRangeValue();
                 // Jump speed uses a non-integer range shown with no decimals; the handler unboxes
                 // it as double.
                 rv10.m_bIntMode = false;
@@ -474,29 +475,29 @@ namespace LanveVio
                 rv10.m_dMinValue = LorroviaMarkPen.m_dMinGalvoSpeed;
                 rv10.m_dMaxValue = LorroviaMarkPen.m_dMaxGalvoSpeed;
                 this.qPropertyGridCtrl1.Item.Add("JumpSpeed", m_penParam.JumpSpeed, false
-                    , strJumpParam, LorroviaTool.JLangFile.Str("JUMPSPEED", "Jump speed") + strSpeed, LorroviaTool.JLangFile.Str("JUMPSPEED", "Jump speed"), true);
+                    , strJumpParam, JczTool.JLangFile.Str("JUMPSPEED", "Jump speed") + strSpeed, JczTool.JLangFile.Str("JUMPSPEED", "Jump speed"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv10;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv11 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv11 = new JczControl.JPropertyGrid.JRangeValue();
                 rv11.m_bIntMode = true;
                 rv11.m_dValue = m_penParam.MinJumpDelayTCUs;
                 // The minimum and maximum jump delays are each 0 to 5000 microseconds.
                 rv11.m_dMinValue = 0;
                 rv11.m_dMaxValue = 5000;
                 this.qPropertyGridCtrl1.Item.Add("MinJumpDelayTCUs", m_penParam.MinJumpDelayTCUs, false
-                    , strJumpParam, LorroviaTool.JLangFile.Str("MINJUMPDELAY", "Minium delay") + strUs, LorroviaTool.JLangFile.Str("MINJUMPDELAY2", "The minium delay  when jump finish "), true);
+                    , strJumpParam, JczTool.JLangFile.Str("MINJUMPDELAY", "Minium delay") + strUs, JczTool.JLangFile.Str("MINJUMPDELAY2", "The minium delay  when jump finish "), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv11;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv12 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv12 = new JczControl.JPropertyGrid.JRangeValue();
                 rv12.m_bIntMode = true;
                 rv12.m_dValue = m_penParam.MaxJumpDelayTCUs;
                 rv12.m_dMinValue = 0;
                 rv12.m_dMaxValue = 5000;
                 this.qPropertyGridCtrl1.Item.Add("MaxJumpDelayTCUs", m_penParam.MaxJumpDelayTCUs, false
-                    , strJumpParam, LorroviaTool.JLangFile.Str("MAXJUMPDELAY", "Maximum delay") + strUs, LorroviaTool.JLangFile.Str("MAXJUMPDELAY2", "The maximum delay  when jump finish"), true);
+                    , strJumpParam, JczTool.JLangFile.Str("MAXJUMPDELAY", "Maximum delay") + strUs, JczTool.JLangFile.Str("MAXJUMPDELAY2", "The maximum delay  when jump finish"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv12;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv13 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv13 = new JczControl.JPropertyGrid.JRangeValue();
                 rv13.m_bIntMode = false;
                 rv13.m_dValue = m_penParam.JumpLengthLimit;
                 rv13.m_dMinValue = 0;
@@ -504,13 +505,13 @@ namespace LanveVio
                 // The jump length limit is 0 to 100 in the length unit, shown with one decimal.
                 rv13.m_nDotNum = 1;
                 this.qPropertyGridCtrl1.Item.Add("JumpLengthLimit", m_penParam.JumpLengthLimit, false
-                    , strJumpParam, LorroviaTool.JLangFile.Str("JUMPLIMILTLEN", "Limit length") + strLen, LorroviaTool.JLangFile.Str("JUMPLIMILTLEN2", "The limit length of jump"), true);
+                    , strJumpParam, JczTool.JLangFile.Str("JUMPLIMILTLEN", "Limit length") + strLen, JczTool.JLangFile.Str("JUMPLIMILTLEN2", "The limit length of jump"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv13;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
             if (m_bShowPOINTParam)
             {
-                LorroviaControl.JPropertyGrid.JRangeValue rv3 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv3 = new JczControl.JPropertyGrid.JRangeValue();
                 rv3.m_bIntMode = false;
                 rv3.m_dValue = m_penParam.dPointTimeMs;
                 rv3.m_dMinValue = 0;
@@ -519,12 +520,12 @@ namespace LanveVio
                 // ms, or 1 microsecond, and the upper limit is 100000 ms.
                 rv3.m_nDotNum = 3;
                 this.qPropertyGridCtrl1.Item.Add("PointTime", m_penParam.dPointTimeMs, false
-                                    , strPointParam, LorroviaTool.JLangFile.Str("POINTTIME", "Point Time") + strMs, LorroviaTool.JLangFile.Str("POINTTIME2", "Point laser delay time"), true);
+                                    , strPointParam, JczTool.JLangFile.Str("POINTTIME", "Point Time") + strMs, JczTool.JLangFile.Str("POINTTIME2", "Point laser delay time"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv3;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                 this.qPropertyGridCtrl1.Item.Add("PulsePointMode", m_penParam.PulsePointMode, false
-                                    , strPointParam, LorroviaTool.JLangFile.Str("PUlSEPOINTMODE", "PulsePointMode"), LorroviaTool.JLangFile.Str("PUlSEPOINTMODE", "PulsePointMode"), true);
-                LorroviaControl.JPropertyGrid.JRangeValue rv4 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                                    , strPointParam, JczTool.JLangFile.Str("PUlSEPOINTMODE", "PulsePointMode"), JczTool.JLangFile.Str("PUlSEPOINTMODE", "PulsePointMode"), true);
+                JczControl.JPropertyGrid.JRangeValue rv4 = new JczControl.JPropertyGrid.JRangeValue();
                 // The pulse count is 0 to 50000 with no decimals, but not in integer mode. The
                 // handler unboxes PulseNum as int, so the value passed to Add must stay an int.
                 rv4.m_bIntMode = false;
@@ -533,16 +534,16 @@ namespace LanveVio
                 rv4.m_dMaxValue = 50000;
                 rv4.m_nDotNum = 0;
                 this.qPropertyGridCtrl1.Item.Add("PulseNum", m_penParam.nPulseNum, false
-                                    , strPointParam, LorroviaTool.JLangFile.Str("PULSENUM", "PulseNum"), LorroviaTool.JLangFile.Str("PULSENUM2", "Point laser Pulse Num"), true);
+                                    , strPointParam, JczTool.JLangFile.Str("PULSENUM", "PulseNum"), JczTool.JLangFile.Str("PULSENUM2", "Point laser Pulse Num"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv4;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
             if (m_bShowSCANCONTROLParam)
             {
                 this.qPropertyGridCtrl1.Item.Add("EnOptimizeMode", m_penParam.bEnableACCMode, false
-                    , strScanControlParam, LorroviaTool.JLangFile.Str("ENOPTIMIZEMODE", "Enable optimize mode"), LorroviaTool.JLangFile.Str("ENOPTIMIZEMODE2", "Enable optimize mode"), true);
+                    , strScanControlParam, JczTool.JLangFile.Str("ENOPTIMIZEMODE", "Enable optimize mode"), JczTool.JLangFile.Str("ENOPTIMIZEMODE2", "Enable optimize mode"), true);
 
-                LorroviaControl.JPropertyGrid.JRangeValue rv6 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv6 = new JczControl.JPropertyGrid.JRangeValue();
                 rv6.m_bIntMode = false;
                 rv6.m_dValue = m_penParam.dAccDist;
                 rv6.m_dMinValue = 0;
@@ -551,22 +552,22 @@ namespace LanveVio
                 // four decimals.
                 rv6.m_nDotNum = 4;
                 this.qPropertyGridCtrl1.Item.Add("AccDist", m_penParam.dAccDist, false
-                    , strScanControlParam, LorroviaTool.JLangFile.Str("ACCDIST", "Start length")+ strLen, LorroviaTool.JLangFile.Str("ACCDIST2", "The optimize length of Start"), true);
+                    , strScanControlParam, JczTool.JLangFile.Str("ACCDIST", "Start length")+ strLen, JczTool.JLangFile.Str("ACCDIST2", "The optimize length of Start"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv6;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
 
-                LorroviaControl.JPropertyGrid.JRangeValue rv7 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv7 = new JczControl.JPropertyGrid.JRangeValue();
                 rv7.m_bIntMode = false;
                 rv7.m_dValue = m_penParam.dEndComp;
                 rv7.m_dMinValue = 0;
                 rv7.m_dMaxValue = 100;
                 rv7.m_nDotNum = 4;
                 this.qPropertyGridCtrl1.Item.Add("EndComp", m_penParam.dEndComp, false
-                    , strScanControlParam, LorroviaTool.JLangFile.Str("ENDCOMP", "End length") + strLen, LorroviaTool.JLangFile.Str("ENDCOMP2", "The optimize length of End"), true);
+                    , strScanControlParam, JczTool.JLangFile.Str("ENDCOMP", "End length") + strLen, JczTool.JLangFile.Str("ENDCOMP2", "The optimize length of End"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv7;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
 
-                LorroviaControl.JPropertyGrid.JRangeValue rv8 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv8 = new JczControl.JPropertyGrid.JRangeValue();
                 rv8.m_bIntMode = false;
                 rv8.m_dValue = m_penParam.dBreakAngle;
                 // The break angle ranges from -180 to 180 degrees, shown with three decimals.
@@ -574,13 +575,13 @@ namespace LanveVio
                 rv8.m_dMaxValue = 180;
                 rv8.m_nDotNum = 3;
                 this.qPropertyGridCtrl1.Item.Add("BreakAngle", m_penParam.dBreakAngle, false
-                    , strScanControlParam, LorroviaTool.JLangFile.Str("BREAKANGLE", "Break Angle") + strDegree, LorroviaTool.JLangFile.Str("BREAKANGLE2", "The limit Angle of break"), true);
+                    , strScanControlParam, JczTool.JLangFile.Str("BREAKANGLE", "Break Angle") + strDegree, JczTool.JLangFile.Str("BREAKANGLE2", "The limit Angle of break"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv8;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
             if (m_bShowFOCUSParam)
             {
-                LorroviaControl.JPropertyGrid.JRangeValue rv14 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv14 = new JczControl.JPropertyGrid.JRangeValue();
                 rv14.m_bIntMode = false;
                 rv14.m_dValue = m_penParam.dFocusDelta;
                 // Focus delta and focus offset are each -10 to 10 in the length unit, and the
@@ -589,32 +590,32 @@ namespace LanveVio
                 rv14.m_dMaxValue = 10;
                 rv14.m_nDotNum = 3;
                 this.qPropertyGridCtrl1.Item.Add("FocusDelta", m_penParam.dFocusDelta, false
-                    , strFocusParam, LorroviaTool.JLangFile.Str("FOCUSDELTA", "Focus Delta")
-                    + strLen, LorroviaTool.JLangFile.Str("FOCUSDELTA2", "The Delta length of Focus"), true);
+                    , strFocusParam, JczTool.JLangFile.Str("FOCUSDELTA", "Focus Delta")
+                    + strLen, JczTool.JLangFile.Str("FOCUSDELTA2", "The Delta length of Focus"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv14;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
 
-                LorroviaControl.JPropertyGrid.JRangeValue rv15 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv15 = new JczControl.JPropertyGrid.JRangeValue();
                 rv15.m_bIntMode = true;
                 rv15.m_dValue = m_penParam.nFocusCount;
                 rv15.m_dMinValue = 0;
                 rv15.m_dMaxValue = 100;
                 rv15.m_nDotNum = 0;
                 this.qPropertyGridCtrl1.Item.Add("FocusCount", m_penParam.nFocusCount, false
-                    , strFocusParam, LorroviaTool.JLangFile.Str("FOCUSCOUNT", "Loop Count")
-                    , LorroviaTool.JLangFile.Str("FOCUSCOUNT2", "The Loop Count of Focus Move"), true);
+                    , strFocusParam, JczTool.JLangFile.Str("FOCUSCOUNT", "Loop Count")
+                    , JczTool.JLangFile.Str("FOCUSCOUNT2", "The Loop Count of Focus Move"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv15;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
 
-                LorroviaControl.JPropertyGrid.JRangeValue rv16 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv16 = new JczControl.JPropertyGrid.JRangeValue();
                 rv16.m_bIntMode = false;
                 rv16.m_dValue = m_penParam.dFocusOffSet;
                 rv16.m_dMinValue = -10;
                 rv16.m_dMaxValue = 10;
                 rv16.m_nDotNum = 3;
                 this.qPropertyGridCtrl1.Item.Add("FocusOffSet", m_penParam.dFocusOffSet, false
-                    , strFocusParam, LorroviaTool.JLangFile.Str("FOCUSOFFSET", "Focus OffSet") + strLen,
-                    LorroviaTool.JLangFile.Str("FOCUSOFFSET2", "The OffSet length of Focus"), true);
+                    , strFocusParam, JczTool.JLangFile.Str("FOCUSOFFSET", "Focus OffSet") + strLen,
+                    JczTool.JLangFile.Str("FOCUSOFFSET2", "The OffSet length of Focus"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv16;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
@@ -623,9 +624,9 @@ namespace LanveVio
                 // The EnWobbleMode row is filled from bWobbleMode here and from EnWobbleMode in
                 // UpdatePen; the handler writes EnWobbleMode.
                 this.qPropertyGridCtrl1.Item.Add("EnWobbleMode", m_penParam.bWobbleMode, false
-                    , strWobbleParam, LorroviaTool.JLangFile.Str("ENWOBBLEMODE", "Enable wobble mode"), LorroviaTool.JLangFile.Str("ENWOBBLEMODE2", "Enable wobble mode"), true);
+                    , strWobbleParam, JczTool.JLangFile.Str("ENWOBBLEMODE", "Enable wobble mode"), JczTool.JLangFile.Str("ENWOBBLEMODE2", "Enable wobble mode"), true);
 
-                LorroviaControl.JPropertyGrid.JRangeValue rv17 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv17 = new JczControl.JPropertyGrid.JRangeValue();
                 rv17.m_bIntMode = true;
                 rv17.m_dValue = m_penParam.nWobbleType;
                 rv17.m_dMinValue = 0;
@@ -633,10 +634,10 @@ namespace LanveVio
                 rv17.m_dMaxValue = 4;
                 rv17.m_nDotNum = 0;
                 this.qPropertyGridCtrl1.Item.Add("WobbleType", m_penParam.nWobbleType, false
-                    , strWobbleParam, LorroviaTool.JLangFile.Str("WOBBLETYPE", "Wobble Type"), LorroviaTool.JLangFile.Str("WOBBLETYPE2", "Wobble Type"), true);
+                    , strWobbleParam, JczTool.JLangFile.Str("WOBBLETYPE", "Wobble Type"), JczTool.JLangFile.Str("WOBBLETYPE2", "Wobble Type"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv17;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv18 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv18 = new JczControl.JPropertyGrid.JRangeValue();
                 rv18.m_bIntMode = false;
                 rv18.m_dValue = m_penParam.dWobbleDiameter;
                 // Wobble diameters and distance are 0 to 100 in the length unit, shown with four
@@ -645,34 +646,34 @@ namespace LanveVio
                 rv18.m_dMaxValue = 100;
                 rv18.m_nDotNum = 4;
                 this.qPropertyGridCtrl1.Item.Add("WobbleDiameter", m_penParam.dWobbleDiameter, false
-                    , strWobbleParam, LorroviaTool.JLangFile.Str("WOBBLEDIAMETER", "Wobble Diameter") + strLen, LorroviaTool.JLangFile.Str("WOBBLEDIAMETER2", "Wobble Diameter"), true);
+                    , strWobbleParam, JczTool.JLangFile.Str("WOBBLEDIAMETER", "Wobble Diameter") + strLen, JczTool.JLangFile.Str("WOBBLEDIAMETER2", "Wobble Diameter"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv18;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
 
-                LorroviaControl.JPropertyGrid.JRangeValue rv19 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv19 = new JczControl.JPropertyGrid.JRangeValue();
                 rv19.m_bIntMode = false;
                 rv19.m_dValue = m_penParam.WobbleDiameterB;
                 rv19.m_dMinValue = 0;
                 rv19.m_dMaxValue = 100;
                 rv19.m_nDotNum = 4;
                 this.qPropertyGridCtrl1.Item.Add("WobbleDiameterB", m_penParam.WobbleDiameterB, false
-                    , strWobbleParam, LorroviaTool.JLangFile.Str("WOBBLEDIAMETERB", "Wobble DiameterB") + strLen, LorroviaTool.JLangFile.Str("WOBBLEDIAMETERB2", "Wobble DiameterB"), true);
+                    , strWobbleParam, JczTool.JLangFile.Str("WOBBLEDIAMETERB", "Wobble DiameterB") + strLen, JczTool.JLangFile.Str("WOBBLEDIAMETERB2", "Wobble DiameterB"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv19;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                LorroviaControl.JPropertyGrid.JRangeValue rv20 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv20 = new JczControl.JPropertyGrid.JRangeValue();
                 rv20.m_bIntMode = false;
                 rv20.m_dValue = m_penParam.dWobbleDist;
                 rv20.m_dMinValue = 0;
                 rv20.m_dMaxValue = 100;
                 rv20.m_nDotNum = 4;
                 this.qPropertyGridCtrl1.Item.Add("WobbleDist", m_penParam.dWobbleDist, false
-                    , strWobbleParam, LorroviaTool.JLangFile.Str("WOBBLEDIST", "Wobble Distance") + strLen, LorroviaTool.JLangFile.Str("WOBBLEDIST2", "Wobble Distance"), true);
+                    , strWobbleParam, JczTool.JLangFile.Str("WOBBLEDIST", "Wobble Distance") + strLen, JczTool.JLangFile.Str("WOBBLEDIST2", "Wobble Distance"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv20;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
             if (m_bShowPROJECTParam)
             {
-                LorroviaControl.JPropertyGrid.JRangeValue rv21 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                JczControl.JPropertyGrid.JRangeValue rv21 = new JczControl.JPropertyGrid.JRangeValue();
                 rv21.m_bIntMode = true;
                 rv21.m_dValue = m_penParam.nProMode_CoolDelay;
                 rv21.m_dMinValue = 0;
@@ -680,7 +681,7 @@ namespace LanveVio
                 rv21.m_dMaxValue = 9999;
                 rv21.m_nDotNum = 0;
                 this.qPropertyGridCtrl1.Item.Add("CoolDelay", m_penParam.nProMode_CoolDelay, false
-                    , strProjectParam, LorroviaTool.JLangFile.Str("COOLDELAY", "Cool Delay") + strMs, LorroviaTool.JLangFile.Str("COOLDELAY2", "CoolDelay"), true);
+                    , strProjectParam, JczTool.JLangFile.Str("COOLDELAY", "Cool Delay") + strMs, JczTool.JLangFile.Str("COOLDELAY2", "CoolDelay"), true);
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv21;
                 this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
             }
@@ -689,8 +690,8 @@ namespace LanveVio
                 if (m_bShowSKYParam)
                 {
                     this.qPropertyGridCtrl1.Item.Add("EnSkyWrite", m_penParam.EnSkyWrite, false
-                        , strSkyWriteParam, LorroviaTool.JLangFile.Str("ENSKYWRITE", "Enable Sky Write"), LorroviaTool.JLangFile.Str("ENSKYWRITE2", "Enable Sky Write"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv22 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strSkyWriteParam, JczTool.JLangFile.Str("ENSKYWRITE", "Enable Sky Write"), JczTool.JLangFile.Str("ENSKYWRITE2", "Enable Sky Write"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv22 = new JczControl.JPropertyGrid.JRangeValue();
                     rv22.m_bIntMode = true;
                     rv22.m_dValue = m_penParam.SkyWriteNpost;
                     rv22.m_dMinValue = 0;
@@ -699,22 +700,22 @@ namespace LanveVio
                     // Npost and Nprev count 10-microsecond periods, so a value of 100 means 1000
                     // microseconds. The label appends "10" before the unit, which marks that step.
                     this.qPropertyGridCtrl1.Item.Add("SkyWriteNpost", m_penParam.SkyWriteNpost, false
-                        , strSkyWriteParam, LorroviaTool.JLangFile.Str("SKYWRITENPOST", "Export cycle") + "10" + strUs
-                        , LorroviaTool.JLangFile.Str("SKYWRITENPOST2", "The cycle time of the exit curve (unit: 10us) "), true);
+                        , strSkyWriteParam, JczTool.JLangFile.Str("SKYWRITENPOST", "Export cycle") + "10" + strUs
+                        , JczTool.JLangFile.Str("SKYWRITENPOST2", "The cycle time of the exit curve (unit: 10us) "), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv22;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv23 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv23 = new JczControl.JPropertyGrid.JRangeValue();
                     rv23.m_bIntMode = true;
                     rv23.m_dValue = m_penParam.SkyWriteNprev;
                     rv23.m_dMinValue = 0;
                     rv23.m_dMaxValue = 1000;
                     rv23.m_nDotNum = 4;
                     this.qPropertyGridCtrl1.Item.Add("SkyWriteNprev", m_penParam.SkyWriteNprev, false
-                        , strSkyWriteParam, LorroviaTool.JLangFile.Str("SKYWRITENPREV", "Lead -in cycle") + "10" + strUs
-                        , LorroviaTool.JLangFile.Str("SKYWRITENPREV2", "The period of time that leads into the curve  (unit: 10us)"), true);
+                        , strSkyWriteParam, JczTool.JLangFile.Str("SKYWRITENPREV", "Lead -in cycle") + "10" + strUs
+                        , JczTool.JLangFile.Str("SKYWRITENPREV2", "The period of time that leads into the curve  (unit: 10us)"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv23;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv24 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv24 = new JczControl.JPropertyGrid.JRangeValue();
                     rv24.m_bIntMode = false;
                     rv24.m_dValue = m_penParam.SkyWriteTimelag;
                     rv24.m_dMinValue = 0;
@@ -723,10 +724,10 @@ namespace LanveVio
                     rv24.m_dMaxValue = 1000;
                     rv24.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("SkyWriteTimelag", m_penParam.SkyWriteTimelag, false
-                        , strSkyWriteParam, LorroviaTool.JLangFile.Str("SKYWRITETIMELAG", "Lag time") + strUs, LorroviaTool.JLangFile.Str("SKYWRITETIMELAG2", "Lag time"), true);
+                        , strSkyWriteParam, JczTool.JLangFile.Str("SKYWRITETIMELAG", "Lag time") + strUs, JczTool.JLangFile.Str("SKYWRITETIMELAG2", "Lag time"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv24;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv25 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv25 = new JczControl.JPropertyGrid.JRangeValue();
                     rv25.m_bIntMode = false;
                     rv25.m_dValue = m_penParam.SkyWriteLimitAngle;
                     rv25.m_dMinValue = 0;
@@ -734,20 +735,20 @@ namespace LanveVio
                     rv25.m_dMaxValue = 180;
                     rv25.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("SkyWriteLimitAngle", m_penParam.SkyWriteLimitAngle, false
-                        , strSkyWriteParam, LorroviaTool.JLangFile.Str("SKYWRITELIMITANGLE", "Limit Angle") + strDegree,
-                        LorroviaTool.JLangFile.Str("SKYWRITELIMITANGLE2", "The curve less than the limit angle will automatically use polygon delay"), true);
+                        , strSkyWriteParam, JczTool.JLangFile.Str("SKYWRITELIMITANGLE", "Limit Angle") + strDegree,
+                        JczTool.JLangFile.Str("SKYWRITELIMITANGLE2", "The curve less than the limit angle will automatically use polygon delay"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv25;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                     this.qPropertyGridCtrl1.Item.Add("EnSelfCurveTol", m_penParam.EnSelfCurveTol, false
-                        , strSkyWriteParam, LorroviaTool.JLangFile.Str("ENSELFCURVETOL", "Enable Self CurveTol"), LorroviaTool.JLangFile.Str("ENSELFCURVETOL2", "Enable SelfCurveTol"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv26 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strSkyWriteParam, JczTool.JLangFile.Str("ENSELFCURVETOL", "Enable Self CurveTol"), JczTool.JLangFile.Str("ENSELFCURVETOL2", "Enable SelfCurveTol"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv26 = new JczControl.JPropertyGrid.JRangeValue();
                     rv26.m_bIntMode = false;
                     rv26.m_dValue = m_penParam.dSelfCurveTol;
                     rv26.m_dMinValue = 0;
                     rv26.m_dMaxValue = 100;
                     rv26.m_nDotNum = 4;
                     this.qPropertyGridCtrl1.Item.Add("SelfCurveTol", m_penParam.dSelfCurveTol, false
-                        , strSkyWriteParam, LorroviaTool.JLangFile.Str("SELFCURVETOL", "SelfCurveTol") + strLen, LorroviaTool.JLangFile.Str("SELFCURVETOL2", "SelfCurveTol"), true);
+                        , strSkyWriteParam, JczTool.JLangFile.Str("SELFCURVETOL", "SelfCurveTol") + strLen, JczTool.JLangFile.Str("SELFCURVETOL2", "SelfCurveTol"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv26;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                 }
@@ -760,155 +761,155 @@ namespace LanveVio
                     // STARTLENGTH, so only the group label tells them apart. Row names still
                     // differ per group, because the handler matches rows by name.
                     this.qPropertyGridCtrl1.Item.Add("EnPowerRampAcc", m_penParam.EnPowerRampAcc, false
-                        , strPowerRampParam, LorroviaTool.JLangFile.Str("ENABLESTARTRAMP", "Enable Power Ramp Acc"), LorroviaTool.JLangFile.Str("ENABLESTARTPOWERRAMPTIP", "Enable Power Ramp Acc"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv27 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strPowerRampParam, JczTool.JLangFile.Str("ENABLESTARTRAMP", "Enable Power Ramp Acc"), JczTool.JLangFile.Str("ENABLESTARTPOWERRAMPTIP", "Enable Power Ramp Acc"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv27 = new JczControl.JPropertyGrid.JRangeValue();
                     rv27.m_bIntMode = false;
                     rv27.m_dValue = m_penParam.PowerRampAccLen;
                     rv27.m_dMinValue = 0;
                     rv27.m_dMaxValue = 100;
                     rv27.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("PowerRampAccLen", m_penParam.PowerRampAccLen, false
-                        , strPowerRampParam, LorroviaTool.JLangFile.Str("STARTLENGTH", "PowerRampAccLen") + strLen, LorroviaTool.JLangFile.Str("STARTRAMPLENGTH", "PowerRampAccLen"), true);
+                        , strPowerRampParam, JczTool.JLangFile.Str("STARTLENGTH", "PowerRampAccLen") + strLen, JczTool.JLangFile.Str("STARTRAMPLENGTH", "PowerRampAccLen"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv27;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv28 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv28 = new JczControl.JPropertyGrid.JRangeValue();
                     rv28.m_bIntMode = false;
                     rv28.m_dValue = m_penParam.PowerRampAccStartRatio;
                     rv28.m_dMinValue = 0;
                     rv28.m_dMaxValue = 100;
                     rv28.m_nDotNum = 2;
                     this.qPropertyGridCtrl1.Item.Add("PowerRampAccStartRatio", m_penParam.PowerRampAccStartRatio, false
-                        , strPowerRampParam, LorroviaTool.JLangFile.Str("STARTRATIO", "PowerRampAccStartRatio") + "%", LorroviaTool.JLangFile.Str("STARTRAMPRATIO", "PowerRampAccStartRatio"), true);
+                        , strPowerRampParam, JczTool.JLangFile.Str("STARTRATIO", "PowerRampAccStartRatio") + "%", JczTool.JLangFile.Str("STARTRAMPRATIO", "PowerRampAccStartRatio"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv28;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                     /////////////渐变
                     this.qPropertyGridCtrl1.Item.Add("EnPowerRampDec", m_penParam.EnPowerRampDec, false
-                        , strPowerRampParam, LorroviaTool.JLangFile.Str("ENABLEENDRAMP", "Enable Power Ramp Dec"), LorroviaTool.JLangFile.Str("ENABLEENDPOWERRAMPTIP", "Enable Power Ramp Dec"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv29 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strPowerRampParam, JczTool.JLangFile.Str("ENABLEENDRAMP", "Enable Power Ramp Dec"), JczTool.JLangFile.Str("ENABLEENDPOWERRAMPTIP", "Enable Power Ramp Dec"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv29 = new JczControl.JPropertyGrid.JRangeValue();
                     rv29.m_bIntMode = false;
                     rv29.m_dValue = m_penParam.PowerRampDecLen;
                     rv29.m_dMinValue = 0;
                     rv29.m_dMaxValue = 100;
                     rv29.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("PowerRampDecLen", m_penParam.PowerRampDecLen, false
-                        , strPowerRampParam, LorroviaTool.JLangFile.Str("ENDLENGTH", "PowerRampDecLen") + strLen, LorroviaTool.JLangFile.Str("ENDRAMPLENGTH", "PowerRampDecLen"), true);
+                        , strPowerRampParam, JczTool.JLangFile.Str("ENDLENGTH", "PowerRampDecLen") + strLen, JczTool.JLangFile.Str("ENDRAMPLENGTH", "PowerRampDecLen"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv29;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv30 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv30 = new JczControl.JPropertyGrid.JRangeValue();
                     rv30.m_bIntMode = false;
                     rv30.m_dValue = m_penParam.PowerRampDecStartRatio;
                     rv30.m_dMinValue = 0;
                     rv30.m_dMaxValue = 100;
                     rv30.m_nDotNum = 2;
                     this.qPropertyGridCtrl1.Item.Add("PowerRampDecStartRatio", m_penParam.PowerRampDecStartRatio, false
-                        , strPowerRampParam, LorroviaTool.JLangFile.Str("ENDRATIO", "PowerRampDecStartRatio") + "%",
-                        LorroviaTool.JLangFile.Str("ENDRAMPRATIO", "PowerRampDecStartRatio"), true);
+                        , strPowerRampParam, JczTool.JLangFile.Str("ENDRATIO", "PowerRampDecStartRatio") + "%",
+                        JczTool.JLangFile.Str("ENDRAMPRATIO", "PowerRampDecStartRatio"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv30;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                 }
                 if (m_bShowSPEEDRAMPParam)
                 {
                     this.qPropertyGridCtrl1.Item.Add("EnSpeedRampAcc", m_penParam.EnSpeedRampAcc, false
-                        , strSpeedRampParam, LorroviaTool.JLangFile.Str("ENABLESTARTRAMP", "Enable Speed Ramp Acc"), LorroviaTool.JLangFile.Str("ENABLESTARTSPEEDRAMPTIP", "Enable Speed Ramp Acc"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv27 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strSpeedRampParam, JczTool.JLangFile.Str("ENABLESTARTRAMP", "Enable Speed Ramp Acc"), JczTool.JLangFile.Str("ENABLESTARTSPEEDRAMPTIP", "Enable Speed Ramp Acc"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv27 = new JczControl.JPropertyGrid.JRangeValue();
                     rv27.m_bIntMode = false;
                     rv27.m_dValue = m_penParam.SpeedRampAccLen;
                     rv27.m_dMinValue = 0;
                     rv27.m_dMaxValue = 100;
                     rv27.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("SpeedRampAccLen", m_penParam.SpeedRampAccLen, false
-                        , strSpeedRampParam, LorroviaTool.JLangFile.Str("STARTLENGTH", "SpeedRampAccLen") + strLen, LorroviaTool.JLangFile.Str("STARTRAMPLENGTH", "SpeedRampAccLen"), true);
+                        , strSpeedRampParam, JczTool.JLangFile.Str("STARTLENGTH", "SpeedRampAccLen") + strLen, JczTool.JLangFile.Str("STARTRAMPLENGTH", "SpeedRampAccLen"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv27;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv28 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv28 = new JczControl.JPropertyGrid.JRangeValue();
                     rv28.m_bIntMode = false;
                     rv28.m_dValue = m_penParam.SpeedRampAccStartRatio;
                     rv28.m_dMinValue = 0;
                     rv28.m_dMaxValue = 100;
                     rv28.m_nDotNum = 2;
                     this.qPropertyGridCtrl1.Item.Add("SpeedRampAccStartRatio", m_penParam.SpeedRampAccStartRatio, false
-                        , strSpeedRampParam, LorroviaTool.JLangFile.Str("STARTRATIO", "SpeedRampAccStartRatio") + "%", LorroviaTool.JLangFile.Str("STARTRAMPRATIO", "SpeedRampAccStartRatio"), true);
+                        , strSpeedRampParam, JczTool.JLangFile.Str("STARTRATIO", "SpeedRampAccStartRatio") + "%", JczTool.JLangFile.Str("STARTRAMPRATIO", "SpeedRampAccStartRatio"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv28;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                     /////////////渐变
                     this.qPropertyGridCtrl1.Item.Add("EnSpeedRampDec", m_penParam.EnSpeedRampDec, false
-                        , strSpeedRampParam, LorroviaTool.JLangFile.Str("ENABLEENDRAMP", "Enable Speed Ramp Dec"), LorroviaTool.JLangFile.Str("ENABLEENDSPEEDRAMPTIP", "Enable Speed Ramp Dec"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv29 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strSpeedRampParam, JczTool.JLangFile.Str("ENABLEENDRAMP", "Enable Speed Ramp Dec"), JczTool.JLangFile.Str("ENABLEENDSPEEDRAMPTIP", "Enable Speed Ramp Dec"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv29 = new JczControl.JPropertyGrid.JRangeValue();
                     rv29.m_bIntMode = false;
                     rv29.m_dValue = m_penParam.SpeedRampDecLen;
                     rv29.m_dMinValue = 0;
                     rv29.m_dMaxValue = 100;
                     rv29.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("SpeedRampDecLen", m_penParam.SpeedRampDecLen, false
-                        , strSpeedRampParam, LorroviaTool.JLangFile.Str("ENDLENGTH", "SpeedRampDecLen") + strLen, LorroviaTool.JLangFile.Str("ENDRAMPLENGTH", "SpeedRampDecLen"), true);
+                        , strSpeedRampParam, JczTool.JLangFile.Str("ENDLENGTH", "SpeedRampDecLen") + strLen, JczTool.JLangFile.Str("ENDRAMPLENGTH", "SpeedRampDecLen"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv29;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv30 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv30 = new JczControl.JPropertyGrid.JRangeValue();
                     rv30.m_bIntMode = false;
                     rv30.m_dValue = m_penParam.SpeedRampDecStartRatio;
                     rv30.m_dMinValue = 0;
                     rv30.m_dMaxValue = 100;
                     rv30.m_nDotNum = 2;
                     this.qPropertyGridCtrl1.Item.Add("SpeedRampDecStartRatio", m_penParam.SpeedRampDecStartRatio, false
-                        , strSpeedRampParam, LorroviaTool.JLangFile.Str("ENDRATIO", "SpeedRampDecStartRatio") + "%",
-                        LorroviaTool.JLangFile.Str("ENDRAMPRATIO", "SpeedRampDecStartRatio"), true);
+                        , strSpeedRampParam, JczTool.JLangFile.Str("ENDRATIO", "SpeedRampDecStartRatio") + "%",
+                        JczTool.JLangFile.Str("ENDRAMPRATIO", "SpeedRampDecStartRatio"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv30;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                 }
                 if (m_bShowFREQRAMPParam)
                 {
                     this.qPropertyGridCtrl1.Item.Add("EnFreqRampAcc", m_penParam.EnFreqRampAcc, false
-                        , strFreqRampParam, LorroviaTool.JLangFile.Str("ENABLESTARTRAMP", "Enable Freq Ramp Acc"), LorroviaTool.JLangFile.Str("ENABLESTARTFREQRAMPTIP", "Enable Freq Ramp Acc"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv27 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strFreqRampParam, JczTool.JLangFile.Str("ENABLESTARTRAMP", "Enable Freq Ramp Acc"), JczTool.JLangFile.Str("ENABLESTARTFREQRAMPTIP", "Enable Freq Ramp Acc"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv27 = new JczControl.JPropertyGrid.JRangeValue();
                     rv27.m_bIntMode = false;
                     rv27.m_dValue = m_penParam.FreqRampAccLen;
                     rv27.m_dMinValue = 0;
                     rv27.m_dMaxValue = 100;
                     rv27.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("FreqRampAccLen", m_penParam.FreqRampAccLen, false
-                        , strFreqRampParam, LorroviaTool.JLangFile.Str("STARTLENGTH", "FreqRampAccLen")+ strLen, LorroviaTool.JLangFile.Str("STARTRAMPLENGTH", "FreqRampAccLen"), true);
+                        , strFreqRampParam, JczTool.JLangFile.Str("STARTLENGTH", "FreqRampAccLen")+ strLen, JczTool.JLangFile.Str("STARTRAMPLENGTH", "FreqRampAccLen"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv27;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv28 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv28 = new JczControl.JPropertyGrid.JRangeValue();
                     rv28.m_bIntMode = false;
                     rv28.m_dValue = m_penParam.FreqRampAccStartRatio;
                     rv28.m_dMinValue = 0;
                     rv28.m_dMaxValue = 100;
                     rv28.m_nDotNum = 2;
                     this.qPropertyGridCtrl1.Item.Add("FreqRampAccStartRatio", m_penParam.FreqRampAccStartRatio, false
-                        , strFreqRampParam, LorroviaTool.JLangFile.Str("STARTRATIO", "FreqRampAccStartRatio") + "%", LorroviaTool.JLangFile.Str("STARTRAMPRATIO", "FreqRampAccStartRatio"), true);
+                        , strFreqRampParam, JczTool.JLangFile.Str("STARTRATIO", "FreqRampAccStartRatio") + "%", JczTool.JLangFile.Str("STARTRAMPRATIO", "FreqRampAccStartRatio"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv28;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                     /////////////渐变
                     this.qPropertyGridCtrl1.Item.Add("EnFreqRampDec", m_penParam.EnFreqRampDec, false
-                        , strFreqRampParam, LorroviaTool.JLangFile.Str("ENABLEENDRAMP", "Enable Freq Ramp Dec"), LorroviaTool.JLangFile.Str("ENABLEENDFREQRAMPTIP", "Enable Freq Ramp Dec"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv29 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strFreqRampParam, JczTool.JLangFile.Str("ENABLEENDRAMP", "Enable Freq Ramp Dec"), JczTool.JLangFile.Str("ENABLEENDFREQRAMPTIP", "Enable Freq Ramp Dec"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv29 = new JczControl.JPropertyGrid.JRangeValue();
                     rv29.m_bIntMode = false;
                     rv29.m_dValue = m_penParam.FreqRampDecLen;
                     rv29.m_dMinValue = 0;
                     rv29.m_dMaxValue = 100;
                     rv29.m_nDotNum = 3;
                     this.qPropertyGridCtrl1.Item.Add("FreqRampDecLen", m_penParam.FreqRampDecLen, false
-                        , strFreqRampParam, LorroviaTool.JLangFile.Str("ENDLENGTH", "FreqRampDecLen") + strLen, LorroviaTool.JLangFile.Str("ENDRAMPLENGTH", "FreqRampDecLen"), true);
+                        , strFreqRampParam, JczTool.JLangFile.Str("ENDLENGTH", "FreqRampDecLen") + strLen, JczTool.JLangFile.Str("ENDRAMPLENGTH", "FreqRampDecLen"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv29;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
-                    LorroviaControl.JPropertyGrid.JRangeValue rv30 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                    JczControl.JPropertyGrid.JRangeValue rv30 = new JczControl.JPropertyGrid.JRangeValue();
                     rv30.m_bIntMode = false;
                     rv30.m_dValue = m_penParam.FreqRampDecStartRatio;
                     rv30.m_dMinValue = 0;
                     rv30.m_dMaxValue = 100;
                     rv30.m_nDotNum = 2;
                     this.qPropertyGridCtrl1.Item.Add("FreqRampDecStartRatio", m_penParam.FreqRampDecStartRatio, false
-                        , strFreqRampParam, LorroviaTool.JLangFile.Str("ENDRATIO", "FreqRampDecStartRatio") + "%",
-                        LorroviaTool.JLangFile.Str("ENDRAMPRATIO", "FreqRampDecStartRatio"), true);
+                        , strFreqRampParam, JczTool.JLangFile.Str("ENDRATIO", "FreqRampDecStartRatio") + "%",
+                        JczTool.JLangFile.Str("ENDRAMPRATIO", "FreqRampDecStartRatio"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv30;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                 }
                 if (m_bShowMARKSTEPParam)
                 {
                     this.qPropertyGridCtrl1.Item.Add("EnMarkStepMode", m_penParam.EnMarkStepMode, false
-                        , strMarkStep, LorroviaTool.JLangFile.Str("STEPMODE", "Step Mode"), LorroviaTool.JLangFile.Str("STEPMODE", "Step Mode"), true);
-                    LorroviaControl.JPropertyGrid.JRangeValue rv27 = new LorroviaControl.JPropertyGrid.JRangeValue();
+                        , strMarkStep, JczTool.JLangFile.Str("STEPMODE", "Step Mode"), JczTool.JLangFile.Str("STEPMODE", "Step Mode"), true);
+                    JczControl.JPropertyGrid.JRangeValue rv27 = new JczControl.JPropertyGrid.JRangeValue();
                     rv27.m_bIntMode = false;
                     rv27.m_dValue = m_penParam.MarkStepDis;
                     rv27.m_dMinValue = 0;
@@ -916,7 +917,7 @@ namespace LanveVio
                     rv27.m_dMaxValue = 5;
                     rv27.m_nDotNum = 4;
                     this.qPropertyGridCtrl1.Item.Add("MarkStepDis", m_penParam.MarkStepDis, false
-                        , strMarkStep, LorroviaTool.JLangFile.Str("STEPDIST", "Distance") + strLen, LorroviaTool.JLangFile.Str("STEPDIST", "Distance"), true);
+                        , strMarkStep, JczTool.JLangFile.Str("STEPDIST", "Distance") + strLen, JczTool.JLangFile.Str("STEPDIST", "Distance"), true);
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].ValueRange = rv27;
                     this.qPropertyGridCtrl1.Item[this.qPropertyGridCtrl1.Item.Count - 1].UseValueBarEditor = true;
                 }

@@ -3,9 +3,9 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using LorroviaEz3Base;// C++库支持
-using LorroviaMath;// 数学库支持
-using LorroviaTool;// 辅助工具支持
+using JczEz3Base;// C++库支持
+using JczMath;// 数学库支持
+using JczTool;// 辅助工具支持
 using LanveVio.Properties;// 图像获取
 
 namespace LanveVio
@@ -18,13 +18,13 @@ namespace LanveVio
     /// <summary>
     /// 拾取窗口
     /// </summary>
-    public partial class LorroviaWndControl : LorroviaLogWnd
+    public partial class LorroviaWndControl : JczLogWndControl
     {
         /// <summary>
         /// Half-width, in pixels, of the square around each handle that counts as a hit: a point
         /// hits when both axis distances are below 4, so the square is 7×7.
         /// </summary>
-        public const int PICKTOL_PIXEL = 4;//图像窗口直接拾取的距离
+        public new const int PICKTOL_PIXEL = 4;//图像窗口直接拾取的距离
         /// <summary>
         /// Pixels each edge and corner handle is pushed outward from the selection box, so handles
         /// stay apart on very small selections.
@@ -36,7 +36,7 @@ namespace LanveVio
         public Point m_ptCurFocus;//当前的焦点
         public Point m_ptBaseFocus;//基础焦点
 
-        private LorroviaEntMgr m_entMgr;//LorroviaEntMgr的Ent管理者
+        private JczEntMgr m_entMgr;//LorroviaEntMgr的Ent管理者
         private ContextMenuStrip m_menuRight; //右键菜单
 
         //流程窗口菜单
@@ -107,7 +107,7 @@ namespace LanveVio
         /// <summary>
         /// The change handlers are attached on every non-null assignment.
         /// </summary>
-        public LorroviaEntMgr EntMgr
+        public JczEntMgr EntMgr
         {
             get { return m_entMgr; }
             set

@@ -316,5 +316,18 @@ namespace JczEz3Base
             lock (s_objects)
                 s_objects.Remove((ulong)id);
         }
+
+        /// <summary>Every live object of type T.</summary>
+        public static List<T> All<T>() where T : class
+        {
+            lock (s_objects)
+            {
+                List<T> list = new List<T>();
+                foreach (object obj in s_objects.Values)
+                    if (obj is T t)
+                        list.Add(t);
+                return list;
+            }
+        }
     }
 }

@@ -1,0 +1,4 @@
+namespace LanveVio
+{
+    public delegate void PenBaseInfoChangedEvent();
+}

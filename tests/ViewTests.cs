@@ -1,0 +1,135 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using JczControl.JPropertyGrid;
+using JczEz3Base;
+using JczMath;
+using LanveVio;
+using Xunit;
+
+namespace LanveVio.Tests
+{
+    /// <summary>The document view and the pen panel on a form (needs a display: xvfb-run).</summary>
+    [Collection("Forms")]
+    public class ViewTests : IDisposable
+    {
+        readonly Form m_form = new Form { ClientSize = new Size(640, 420), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+        readonly LorroviaWndControl m_view = new LorroviaWndControl { Bounds = new Rectangle(0, 0, 400, 300), ShowWorkspace = false };
+        readonly JczEntMgr m_mgr = new JczEntMgr(0);
+
+        /// <summary>
+        /// A 400 x 300 pixel view at 0.5 mm per pixel, origin (-100, -75): (x, y) mm is device
+        /// (200 + 2x, 150 - 2y). Layer 1 (current): a red rectangle (0, 0)-(20, 10) in pen 1 and a
+        /// green circle about (60, 0) of radius 5 in pen 3; layer 2: a blue rectangle
+        /// (-60, -30)-(-40, -20) in pen 2.
+        /// </summary>
+        public ViewTests()
+        {
+            m_mgr.SetMarkerPenBaseParam(1, "one", Color.Red, false, false, 1);
+            m_mgr.SetMarkerPenBaseParam(2, "two", Color.Blue, false, false, 1);
+            m_mgr.SetMarkerPenBaseParam(3, "three", Color.Lime, false, false, 1);
+            m_mgr.CreateRect(1, P(0, 0), P(20, 10), false, false, "");
+            m_mgr.CreateCircle(3, P(60, 0), P(65, 0), false, false, "");
+            m_mgr.AddLayer(false);
+            m_mgr.CreateRect(2, P(-60, -30), P(-40, -20), false, false, "");
+            m_mgr.SetCurLayer(0);
+            m_form.Controls.Add(m_view);
+            m_form.Show();
+            Application.DoEvents();
+            m_view.SetLogWndCenAndSize(0, 0, 200, 100);
+        }
+
+        public void Dispose()
+        {
+            m_form.Dispose();
+            m_mgr.Dispose();
+        }
+
+        static Pt2d P(double x, double y) { return new Pt2d(x, y); }
+
+        /// <summary>Calls one of the view's mouse handlers as the window's mouse event does.</summary>
+        void Mouse(MouseEventHandler handler, MouseButtons button, int x, int y, int delta = 0)
+        {
+            handler(m_view, new MouseEventArgs(button, 1, x, y, delta));
+            Application.DoEvents();
+        }
+
+        static bool Is(Color c, Color want)
+        {
+            return new[] { c.R - want.R, c.G - want.G, c.B - want.B }.All(d => Math.Abs(d) < 40);
+        }
+
+        /// <summary>How many pixels of the row y, from x1 to x2, are of the colour.</summary>
+        static int Count(Bitmap bm, int y, int x1, int x2, Color want)
+        {
+            int n = 0;
+            for (int x = x1; x <= x2; x++)
+                n += Is(bm.GetPixel(x, y), want) ? 1 : 0;
+            return n;
+        }
+
+        /// <summary>A white 400 x 300 bitmap drawn on by the action.</summary>
+        static Bitmap Draw(Action<Graphics> draw)
+        {
+            Bitmap bm = new Bitmap(400, 300);
+            using (Graphics g = Graphics.FromImage(bm))
+            {
+                g.Clear(Color.White);
+                draw(g);
+            }
+            return bm;
+        }
+
+        static readonly Color Dim = Color.FromArgb(255, 128, 128);
+
+        [Fact]
+        public void DocumentView_ShowsLayersPickGuideLinesProcessBoxesAndNodes()
+        {
+            m_view.EntMgr = m_mgr;
+            m_view.ForceDrawBackground();
+            Bitmap bm = m_view.ImageDrawBack;
+            Assert.True(Is(bm.GetPixel(220, 150), Color.Red));     // the rectangle's bottom edge
+            Assert.True(Is(bm.GetPixel(320, 140), Color.Lime));    // the circle's top
+            Assert.True(Is(bm.GetPixel(100, 210), Color.White));   // layer 2 is not shown
+            m_mgr.ShowAllLayer = true;
+            m_view.ForceDrawBackground();
+            Assert.True(Is(bm.GetPixel(100, 210), Color.FromArgb(128, 128, 255)));  // shown dimmed
+            Assert.True(Is(bm.GetPixel(220, 150), Color.Red));
+
+            Box2d box = m_view.GetMaxBox();
+            // The whole document, every layer: (-60, -30)-(65, 10) with a tenth of the larger side around it.
+            Assert.Equal(new[] { -72.5, -42.5, 77.5, 22.5 }, new[] { box.A.X, box.A.Y, box.B.X, box.B.Y });
+
+            // The pick's nine handles, 8 px out from its box, as black squares and a centre mark.
+            m_mgr.PickEntByIndex(new[] { 1, 0 });
+            m_mgr.CreateGuildLine(true, 30);
+            m_mgr.CreateGuildLine(false, -80);
+            m_mgr.RefreshCurLayerGuideLine();
+            m_view.ShowProcessBox = true;
+            m_view.ProcessList = new[] { new Box2d(-90, -70, -70, -50), new Box2d(60, 20, 90, 60) };
+            m_view.Box2dStateTypeList[1] = 1;
+            Bitmap fg = Draw(g =>
+            {
+                m_view.DrawForeground(g);
+                m_view.DrawAllGuideLine(g);
+                m_view.DrawAllNode(g, 0, null);
+            });
+            Assert.True(Is(fg.GetPixel(192, 158), Color.Black));
+            Assert.True(Is(fg.GetPixel(248, 122), Color.Black));
+            Assert.True(Is(fg.GetPixel(215, 140), Color.Black));
+            Assert.True(Is(fg.GetPixel(230, 140), Color.White));
+            // Pending: a dashed green frame 2 px inside (20, 250)-(60, 290); running: a cross at (350, 70).
+            Assert.InRange(Count(fg, 252, 22, 58, Color.Green), 8, 30);
+            Assert.True(Is(fg.GetPixel(365, 70), Color.SlateBlue));
+            // Guide lines at y 30 mm (device row 90) and x -80 mm (device column 40).
+            Assert.InRange(Count(fg, 90, 100, 399, Color.FromArgb(190, 120, 60)), 150, 299);
+            Assert.True(Is(fg.GetPixel(40, 30), Color.FromArgb(190, 120, 60)) || Is(fg.GetPixel(40, 31), Color.FromArgb(190, 120, 60)));
+            // Nodes: squares of 5 px in the pen's colour at the picked rectangle's corners only.
+            Assert.True(Is(fg.GetPixel(198, 150), Color.Red));
+            Assert.True(Is(fg.GetPixel(242, 130), Color.Red));
+            Assert.True(Is(fg.GetPixel(308, 150), Color.White));   // none at the circle (310, 150)
+        }
+    }
+}
