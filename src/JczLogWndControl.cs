@@ -764,8 +764,9 @@ namespace LanveVio
 
         /// <summary>
         /// Ends the drag: the rubber band picks by its two logical corners, a click by a box of
-        /// PICKTOL_PIXEL around the point (Ctrl and Shift passed on); a pan moves the origin by the
-        /// drag, logical y growing upward.
+        /// PICKTOL_PIXEL around the point with the box's side as the tolerance, so that it picks
+        /// as a point (Ctrl and Shift passed on); a pan moves the origin by the drag, logical y
+        /// growing upward.
         /// </summary>
         public virtual void OnMouseUp(object sender, MouseEventArgs e)
         {
@@ -781,7 +782,7 @@ namespace LanveVio
                 else
                 {
                     PickByBox(DPtoLP(new Point(e.X - PICKTOL_PIXEL, e.Y + PICKTOL_PIXEL)),
-                        DPtoLP(new Point(e.X + PICKTOL_PIXEL, e.Y - PICKTOL_PIXEL)), dTol, bCtrl, bShift);
+                        DPtoLP(new Point(e.X + PICKTOL_PIXEL, e.Y - PICKTOL_PIXEL)), 2 * dTol, bCtrl, bShift);
                 }
             }
             else if (CurMouseState == 2)

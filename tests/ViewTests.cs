@@ -131,5 +131,165 @@ namespace LanveVio.Tests
             Assert.True(Is(fg.GetPixel(242, 130), Color.Red));
             Assert.True(Is(fg.GetPixel(308, 150), Color.White));   // none at the circle (310, 150)
         }
+
+        [Fact]
+        public void DocumentView_MousePicksDragsAHandleZoomsAndPans()
+        {
+            m_view.EntMgr = m_mgr;
+            m_view.ForceDrawBackground();
+            // A click on the rectangle's edge picks it, a rubber band round both shapes both,
+            // a click on empty ground none.
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 220, 150);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 220, 150);
+            Assert.Equal(1, m_mgr.PickEntCount);
+            Assert.Equal(1, m_mgr.PickEntPenNo);
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 190, 100);
+            Mouse(m_view.OnMouseMove, MouseButtons.Left, 360, 170);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 360, 170);
+            Assert.Equal(2, m_mgr.PickEntCount);
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 300, 250);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 300, 250);
+            Assert.Equal(0, m_mgr.PickEntCount);
+
+            // The wheel zooms about the cursor, (10, 0) mm staying under (220, 150): the
+            // rectangle's right edge (x 20) moves to column 245; a middle drag pans.
+            Mouse(m_view.OnMouseWheel, MouseButtons.None, 220, 150, 120);
+            Assert.Equal(0.4, m_view.ViewScale, 9);
+            Assert.True(Is(m_view.ImageDrawBack.GetPixel(245, 140), Color.Red));
+            Mouse(m_view.OnMouseDown, MouseButtons.Middle, 200, 150);
+            Mouse(m_view.OnMouseMove, MouseButtons.Middle, 220, 140);
+            Mouse(m_view.OnMouseUp, MouseButtons.Middle, 220, 140);
+            Assert.Equal(-86, m_view.GetLogWndOriginX(), 9);
+            Assert.Equal(-64, m_view.GetLogWndOriginY(), 9);
+            m_view.SetLogWndCenAndSize(0, 0, 200, 100);
+
+            // The handles of the picked rectangle: the cursor tells each one.
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 220, 150);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 220, 150);
+            Assert.Equal(4, m_view.GetCurPickFocusIndex(new Point(251, 119)));
+            Assert.Equal(-1, m_view.GetCurPickFocusIndex(new Point(252, 122)));
+            int[,] handles = { { 248, 122 }, { 220, 158 }, { 192, 122 }, { 248, 140 }, { 220, 140 }, { 300, 250 } };
+            Cursor[] cursors = { Cursors.SizeNESW, Cursors.SizeNS, Cursors.SizeNWSE, Cursors.SizeWE, Cursors.SizeAll, Cursors.Arrow };
+            for (int i = 0; i < cursors.Length; i++)
+            {
+                Mouse(m_view.OnMouseMove, MouseButtons.None, handles[i, 0], handles[i, 1]);
+                Assert.Equal(cursors[i], m_view.Cursor);
+            }
+
+            // Dragging the top-right handle from (24, 14) to (48, 28) mm doubles the pick about
+            // its bottom-left corner: the preview shows the top edge at y 20 mm (row 110), dimmed.
+            int nPickEvents = 0;
+            m_mgr.OnSelectEntChanged += () => nPickEvents++;
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 248, 122);
+            Assert.Equal(4, m_view.CurMouseState);
+            Mouse(m_view.OnMouseMove, MouseButtons.Left, 296, 94);
+            int nMode = 0;
+            Assert.Equal(new double[] { 2, 0, 0, 2, 0, 0 }, m_view.GetPickTretchTranformMatrix(ref nMode, 0).Values);
+            Bitmap fg = Draw(g => m_view.DrawForeground(g));
+            Assert.True(Is(fg.GetPixel(260, 110), Dim));
+            Assert.True(Is(fg.GetPixel(220, 130), Color.White));
+            // The release hands the matrix to TransormAllPickEnt, which refreshes the pick.
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 296, 94);
+            Assert.Equal(0, m_view.CurMouseState);
+            Assert.Equal(1, nPickEvents);
+        }
+
+        /// <summary>The pen panel beside the view, joined to it and to the document.</summary>
+        LorroviaPenParamCtrl Panel(Action<LorroviaPenParamCtrl> setup = null)
+        {
+            LorroviaPenParamCtrl panel = new LorroviaPenParamCtrl { Bounds = new Rectangle(410, 0, 220, 410) };
+            setup?.Invoke(panel);
+            m_form.Controls.Add(panel);
+            Application.DoEvents();
+            panel.EntMgr = m_mgr;
+            m_view.EntMgr = m_mgr;
+            m_view.PenParamCtrl = panel;
+            return panel;
+        }
+
+        static JPropertyGridCtrl Grid(LorroviaPenParamCtrl panel)
+        {
+            return (JPropertyGridCtrl)panel.Controls[0];
+        }
+
+        static JPropertyDescriptor Row(LorroviaPenParamCtrl panel, string name)
+        {
+            return Grid(panel).Item.First(row => row.Name == name);
+        }
+
+        /// <summary>The row's grid item, found as the grid shows it, under its category.</summary>
+        static GridItem FindItem(GridItem item, string name)
+        {
+            if (item.PropertyDescriptor != null && item.PropertyDescriptor.Name == name)
+                return item;
+            foreach (GridItem child in item.GridItems)
+            {
+                GridItem found = FindItem(child, name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>Enters the text in the row as the grid's editor does: converted, stored and reported changed.</summary>
+        static void Edit(LorroviaPenParamCtrl panel, string name, string text)
+        {
+            GridItem root = Grid(panel).SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            GridItem item = FindItem(root, name);
+            MethodInfo set = item.GetType().GetMethod("SetValue", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                null, new[] { typeof(object), typeof(string).MakeByRefType() }, null);
+            set.Invoke(item, new object[] { text, null });
+        }
+
+        LorroviaMarkPen Pen(int n)
+        {
+            LorroviaMarkPen pen = new LorroviaMarkPen();
+            m_mgr.GetMarkerPenParam(n, true, ref pen);
+            return pen;
+        }
+
+        [Fact]
+        public void PenPanel_BuildsRowsFollowsThePickAndSavesEdits()
+        {
+            LorroviaPenParamCtrl panel = Panel(p => { p.ShowDELAYParam = true; p.ShowJUMPParam = true; });
+            Assert.Same(m_view, panel.LogWndControl);
+            Assert.Equal(new[] { "PenNo", "DisableMark", "PenColor", "PenName", "UseDefParam", "MarkLoop", "MarkSpeed", "FreqKHz", "PowerRatio",
+                "StartTC", "LaserOffTC", "EndTC", "PolyTC", "JumpSpeed", "MinJumpDelayTCUs", "MaxJumpDelayTCUs", "JumpLengthLimit" },
+                Grid(panel).Item.Select(row => row.Name));
+            Assert.Equal("4.Delay parameter", Row(panel, "StartTC").Category);
+            Assert.Equal("5.Jump parameter", Row(panel, "JumpSpeed").Category);
+
+            // Picking the rectangle in the view shows pen 1.
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 220, 150);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 220, 150);
+            Assert.Equal(1, panel.PenParam.PenNo);
+            Assert.Equal("one", Row(panel, "PenName").Value);
+            Assert.Equal(Color.Red.ToArgb(), ((Color)Row(panel, "PenColor").Value).ToArgb());
+
+            int nBaseInfo = 0;
+            panel.OnPenBaseInfoChanged += () => nBaseInfo++;
+            Edit(panel, "MarkSpeed", "1234");
+            Edit(panel, "MarkLoop", "3");
+            Assert.Equal(0, nBaseInfo);
+            Edit(panel, "PenColor", "Blue");
+            Assert.Equal(1, nBaseInfo);
+            LorroviaMarkPen pen = Pen(1);
+            Assert.Equal(1234, pen.MarkSpeed);
+            Assert.Equal(3, pen.MarkLoop);
+            Assert.Equal(Color.Blue.ToArgb(), pen.PenColor.ToArgb());
+
+            // The frequency row shows FreqKHz over ShowRatio_Freq and saves it back multiplied.
+            panel.ShowRatio_Freq = 0.5;
+            panel.ChangeLaserType();
+            Assert.Equal(40.0, Row(panel, "FreqKHz").Value);
+            Edit(panel, "FreqKHz", "60");
+            Assert.Equal(30, Pen(1).FreqKHz, 9);
+
+            panel.OnCurrentPenChanged(m_view, 2);
+            Assert.Equal(2, Row(panel, "PenNo").Value);
+            Assert.Equal("two", panel.PenParam.PenName);
+        }
     }
 }
