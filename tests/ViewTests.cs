@@ -291,5 +291,145 @@ namespace LanveVio.Tests
             Assert.Equal(2, Row(panel, "PenNo").Value);
             Assert.Equal("two", panel.PenParam.PenName);
         }
+
+        static bool[] ReadOnly(LorroviaPenParamCtrl panel)
+        {
+            return Grid(panel).Item.Select(row => row.IsReadOnly).ToArray();
+        }
+
+        [Fact]
+        public void PenPanel_LocksRowsByOnlyReadDisableMarkAndUseDefParam()
+        {
+            LorroviaPenParamCtrl panel = Panel();
+            panel.OnCurrentPenChanged(m_view, 1);
+            // PenNo and PenName stay locked; the rest is open while the pen marks on its own values.
+            Assert.Equal(new[] { true, false, false, true, false, false, false, false, false }, ReadOnly(panel));
+
+            // The default parameters: the pen takes the default pen's values and locks them.
+            Edit(panel, "MarkSpeed", "777");
+            Edit(panel, "UseDefParam", "True");
+            Assert.True(Pen(1).UseDefParam);
+            Assert.Equal(Pen(-1).MarkSpeed, Pen(1).MarkSpeed);
+            Assert.Equal(new[] { true, false, false, true, false, true, true, true, true }, ReadOnly(panel));
+
+            // A disabled pen locks everything below its colour, and reports the change.
+            int nBaseInfo = 0;
+            panel.OnPenBaseInfoChanged += () => nBaseInfo++;
+            Edit(panel, "DisableMark", "False");
+            Assert.True(Pen(1).DisableMark);
+            Assert.Equal(1, nBaseInfo);
+            Assert.Equal(new[] { true, false, false, true, true, true, true, true, true }, ReadOnly(panel));
+
+            panel.OnlyRead = true;
+            panel.ChangeLaserType();
+            Assert.All(ReadOnly(panel), Assert.True);
+        }
+
+        [Fact]
+        public void PenPanel_RowsFollowTheLaserAndFiberTypesAndDisableChangeOnOff()
+        {
+            LorroviaPenParamCtrl panel = Panel(p => p.DisableChangeOnOff = true);
+            try
+            {
+                string[][] rows = new string[3][];
+                LaserTypeEnum[] lasers = { LaserTypeEnum.MopfaRFConst, LaserTypeEnum.MopfaRFPulse, LaserTypeEnum.MopfaRFPulse };
+                FiberTypeEnum[] fibers = { FiberTypeEnum.FTE_Default, FiberTypeEnum.YLR, FiberTypeEnum.FTE_Default };
+                for (int i = 0; i < 3; i++)
+                {
+                    LorroviaMarkPen.m_LaserType = lasers[i];
+                    LorroviaMarkPen.m_FiberType = fibers[i];
+                    panel.ChangeLaserType();
+                    rows[i] = Grid(panel).Item.Select(row => row.Name).ToArray();
+                }
+                Assert.Equal(new[] { "PenName", "MarkSpeed", "FreqKHz", "QPulseWidth", "Current" }, rows[0]);
+                Assert.Equal(new[] { "PenName", "MarkSpeed", "FreqKHz", "PowerRatio", "QPulseWidth" }, rows[1]);
+                Assert.Equal(new[] { "PenName", "MarkSpeed", "FreqKHz", "PowerRatio" }, rows[2]);
+                Assert.True(Row(panel, "PenName").IsReadOnly);
+            }
+            finally
+            {
+                LorroviaMarkPen.m_LaserType = LaserTypeEnum.LTE_LPC;
+                LorroviaMarkPen.m_FiberType = FiberTypeEnum.FTE_Default;
+            }
+        }
+
+        /// <summary>
+        /// The pick is the rectangle (0, 0)-(20, 10) ("rect"), or a line (0, 30)-(20, 30)
+        /// ("flat") or (0, 0)-(0, 20) ("thin"); the handle is dragged from the base point to the
+        /// mouse. Flags: 1 TRANFLAG_SNAP, 2 TRANFLAG_ZOOMCEN, 4 TRANFLAG_ORTHMODE. Every matrix
+        /// is a scale and move: (sx, 0, 0, sy, dx, dy); mode 2 a scale, 1 a move, 0 left as given.
+        /// </summary>
+        [Theory]
+        [InlineData(0, 0, "rect", 0, 0, -10, -5, 1.5, 1.5, -10, -5, 2)]   // corners: the smaller ratio, about the opposite corner
+        [InlineData(0, 2, "rect", 0, 0, -10, -5, 2, 2, -10, -5, 2)]      // ZOOMCEN: 2s - 1 about the centre
+        [InlineData(0, 0, "rect", 0, 0, 30, 0, -0.5, 0.5, 30, 5, 2)]     // past the fixed corner: mirrored
+        [InlineData(2, 0, "rect", 20, 0, 30, -5, 1.5, 1.5, 0, -5, 2)]
+        [InlineData(2, 0, "rect", 20, 0, 30, 20, 1, -1, 0, 20, 2)]
+        [InlineData(4, 0, "rect", 20, 10, 40, 15, 1.5, 1.5, 0, 0, 2)]
+        [InlineData(4, 2, "rect", 20, 10, 40, 15, 2, 2, -10, -5, 2)]
+        [InlineData(6, 0, "rect", 0, 10, -10, 15, 1.5, 1.5, -10, 0, 2)]
+        [InlineData(1, 0, "rect", 10, 2, 10, -6, 1, 2, 0, -10, 2)]       // edges: the ratio of the drags
+        [InlineData(1, 1, "rect", 10, 2, 10, -6, 1, 1.6, 0, -6, 2)]      // SNAP: the mouse's distance over the height
+        [InlineData(1, 3, "rect", 10, 2, 10, -6, 1, 2.2, 0, -6, 2)]
+        [InlineData(3, 0, "rect", 22, 5, 33, 5, 1.5, 1, 0, 0, 2)]
+        [InlineData(3, 1, "rect", 22, 5, 33, 5, 1.65, 1, 0, 0, 2)]
+        [InlineData(5, 0, "rect", 10, 12, 10, 24, 1, 2, 0, 0, 2)]
+        [InlineData(5, 1, "rect", 10, 12, 10, 24, 1, 2.4, 0, 0, 2)]
+        [InlineData(7, 0, "rect", -2, 5, -10, 5, 30 / 22.0, 1, -20 * (30 / 22.0 - 1), 0, 2)]
+        [InlineData(7, 1, "rect", -2, 5, -10, 5, 1.5, 1, -10, 0, 2)]
+        [InlineData(8, 0, "rect", 10, 5, 13, 9, 1, 1, 3, 4, 1)]          // the centre moves
+        [InlineData(8, 4, "rect", 10, 5, 13, 9, 1, 1, 0, 4, 1)]          // ORTHMODE: the larger axis only
+        [InlineData(8, 4, "rect", 10, 5, 13, 8, 1, 1, 3, 0, 1)]          // a tie keeps x
+        [InlineData(1, 0, "flat", 10, 30, 10, 35, 1, 1, 0, 5, 0)]        // no height: a move instead
+        [InlineData(5, 1, "flat", 10, 30, 10, 27, 1, 1, 0, -3, 0)]
+        [InlineData(3, 0, "flat", 20, 30, 30, 30, 1.5, 1, 0, 0, 2)]
+        [InlineData(7, 0, "thin", 0, 10, -4, 13, 1, 1, -4, 0, 0)]        // no width: a move instead
+        public void HandleMatrix_ScalesAboutTheFixedSideOrMoves(int nHandle, int nFlag, string pick, double bx, double by, double mx, double my,
+            double sx, double sy, double dx, double dy, int nModeWant)
+        {
+            m_view.EntMgr = m_mgr;
+            if (pick == "rect")
+                m_mgr.PickEntByIndex(new[] { 1 });
+            else
+                m_mgr.CreateLines(1, pick == "flat" ? new[] { P(0, 30), P(20, 30) } : new[] { P(0, 0), P(0, 20) }, true, false, "");
+            m_view.CurFocusIndex = nHandle;
+            int nMode = 0;
+            double[] mtx = m_view.GetPickTretchTranformMatrix(P(mx, my), P(bx, by), ref nMode, nFlag).Values;
+            double[] want = { sx, 0, 0, sy, dx, dy };
+            for (int i = 0; i < 6; i++)
+                Assert.Equal(want[i], mtx[i], 9);
+            Assert.Equal(nModeWant, nMode);
+        }
+
+        [Fact]
+        public void HarmlessMistakes_NoEntMgrYetAndNothingPicked()
+        {
+            // No document yet: nothing is drawn, a click picks nothing, the panel has no rows.
+            m_view.ForceDrawBackground();
+            Bitmap fg = Draw(g => { m_view.DrawAllLogObject(g); m_view.DrawForeground(g); });
+            Assert.Equal(400, Count(fg, 150, 0, 399, Color.White));
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 220, 150);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 220, 150);
+            Assert.Equal(0, m_view.CurMouseState);
+            LorroviaPenParamCtrl panel = new LorroviaPenParamCtrl();
+            panel.ChangeLaserType();
+            panel.OnSelectEntChanged();
+            Assert.Empty(Grid(panel).Item);
+
+            // Nothing picked: no handles, no nodes, no matrix; a press where a handle would be
+            // starts the rubber band.
+            m_view.EntMgr = m_mgr;
+            m_view.ForceDrawBackground();
+            fg = Draw(g => { m_view.DrawForeground(g); m_view.DrawAllNode(g, 0, null); m_view.DrawNormalPickFrame(g); });
+            Assert.Equal(400 * 300, Enumerable.Range(0, 300).Sum(y => Count(fg, y, 0, 399, Color.White)));
+            Assert.Equal(-1, m_view.GetCurPickFocusIndex(new Point(248, 122)));
+            m_view.CurFocusIndex = 8;
+            int nMode = 0;
+            Assert.Null(m_view.GetPickTretchTranformMatrix(P(1, 1), P(0, 0), ref nMode, 0));
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, 248, 122);
+            Assert.Equal(1, m_view.CurMouseState);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, 248, 122);
+            Assert.Equal(0, m_mgr.PickEntCount);
+        }
     }
 }
