@@ -130,6 +130,10 @@ namespace LanveVio.Tests
             Assert.True(Is(fg.GetPixel(198, 150), Color.Red));
             Assert.True(Is(fg.GetPixel(242, 130), Color.Red));
             Assert.True(Is(fg.GetPixel(308, 150), Color.White));   // none at the circle (310, 150)
+            // The pick alone, as the kernel draws it over the document: dimmed, the circle left out.
+            fg = Draw(g => m_view.DrawAllPickObject(g));
+            Assert.True(Is(fg.GetPixel(220, 150), Dim));
+            Assert.True(Is(fg.GetPixel(320, 140), Color.White));
         }
 
         [Fact]
