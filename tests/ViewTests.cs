@@ -11,6 +11,15 @@ using Xunit;
 
 namespace LanveVio.Tests
 {
+    /// <summary>
+    /// The tests that show forms run after the others, alone: a form shown on another test's
+    /// thread meanwhile (the marker's config dialog) upsets Mono's property grid now and then.
+    /// </summary>
+    [CollectionDefinition("Forms", DisableParallelization = true)]
+    public class FormsCollection
+    {
+    }
+
     /// <summary>The document view and the pen panel on a form (needs a display: xvfb-run).</summary>
     [Collection("Forms")]
     public class ViewTests : IDisposable
