@@ -139,6 +139,11 @@ namespace LanveVio.Tests
             Assert.True(Is(fg.GetPixel(198, 150), Color.Red));
             Assert.True(Is(fg.GetPixel(242, 130), Color.Red));
             Assert.True(Is(fg.GetPixel(308, 150), Color.White));   // none at the circle (310, 150)
+            // The window paints the document with the pick's handles over it.
+            fg = new Bitmap(400, 300);
+            m_view.DrawToBitmap(fg, new Rectangle(0, 0, 400, 300));
+            Assert.True(Is(fg.GetPixel(220, 150), Color.Red));
+            Assert.True(Is(fg.GetPixel(248, 122), Color.Black));
             // The pick alone, as the kernel draws it over the document: dimmed, the circle left out.
             fg = Draw(g => m_view.DrawAllPickObject(g));
             Assert.True(Is(fg.GetPixel(220, 150), Dim));
