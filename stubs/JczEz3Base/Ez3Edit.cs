@@ -61,8 +61,7 @@ namespace JczEz3Base
 
         public static E3_ERR E3_SetEntFlyMoveDistInfo(E3_ID idEM, E3_ID idEnt, double dFlyMoveDist, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return Ez3KernelPrime.SetValues(idEM, idEnt, JEntType.FLYMOVEDIST, out ent, "FlyMoveDist", dFlyMoveDist);
+            return Ez3KernelPrime.SetValues(idEM, idEnt, JEntType.FLYMOVEDIST, "FlyMoveDist", dFlyMoveDist);
         }
 
         /// <summary>
@@ -371,17 +370,29 @@ namespace JczEz3Base
             return ent == null ? E3_ERR.E3_ERR_INVALID_ID : E3_ERR.noerr;
         }
 
-        /// <summary>Stores the values (name, value, name, value …) on the document's entity of that type.</summary>
-        internal static E3_ERR SetValues(E3_ID idEM, E3_ID idEnt, JEntType type, out E3Ent ent, params object[] values)
+        /// <summary>The entity of the document with that id, which must be of that type.</summary>
+        static E3_ERR EntOf(E3_ID idEM, E3_ID idEnt, JEntType type, out E3Ent ent)
         {
             E3_ERR err = EntOf(idEM, idEnt, out ent);
-            if (err != E3_ERR.noerr)
-                return err;
-            if (ent.Type != type)
-                return E3_ERR.E3_ERR_ENTTYPE;
+            return err == E3_ERR.noerr && ent.Type != type ? E3_ERR.E3_ERR_ENTTYPE : err;
+        }
+
+        /// <summary>Stores the values (name, value, name, value …) on the entity.</summary>
+        static void Store(E3Ent ent, params object[] values)
+        {
             for (int i = 0; i < values.Length; i += 2)
                 ent.Values[(string)values[i]] = values[i + 1];
-            return E3_ERR.noerr;
+        }
+
+        /// <summary>Stores the values on the document's entity of that type.</summary>
+        internal static E3_ERR SetValues(E3_ID idEM, E3_ID idEnt, JEntType type, params object[] values)
+        {
+            E3Ent ent;
+            E3_ERR err = EntOf(idEM, idEnt, type, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
+            Store(ent, values);
+            return err;
         }
 
         static T Val<T>(E3Ent ent, string key, T def)
@@ -409,9 +420,10 @@ namespace JczEz3Base
             if (Array.Exists(pct, n => n < 0 || n > 100))
                 return E3_ERR.E3_ERR_PARAM;
             E3Ent ent;
-            E3_ERR err = SetValues(idEM, idEnt, JEntType.RECT2D, out ent, "CornerLT", nCornerLT, "CornerRT", nCornerRT, "CornerLB", nCornerLB, "CornerRB", nCornerRB);
+            E3_ERR err = EntOf(idEM, idEnt, JEntType.RECT2D, out ent);
             if (err != E3_ERR.noerr)
                 return err;
+            Store(ent, "CornerLT", nCornerLT, "CornerRT", nCornerRT, "CornerLB", nCornerLB, "CornerRB", nCornerRB);
             double[] b = (double[])ent.Values["Box"];
             double rMax = Math.Min(b[2] - b[0], b[3] - b[1]) / 2;
             double[] xs = { b[0], b[2], b[2], b[0] }, ys = { b[1], b[1], b[3], b[3] };
@@ -434,10 +446,12 @@ namespace JczEz3Base
             if (dRadius <= 0)
                 return E3_ERR.E3_ERR_PARAM;
             E3Ent ent;
-            E3_ERR err = SetValues(idEM, idEnt, JEntType.CIRCLE2D, out ent, "Radius", dRadius, "StartAng", dStartAng, "DirCW", bDirCW);
-            if (err == E3_ERR.noerr)
-                SetOutline(ent, E3Geom.Arc(Center(ent), dRadius, dRadius, dStartAng, bDirCW ? -2 * Math.PI : 2 * Math.PI));
-            return err;
+            E3_ERR err = EntOf(idEM, idEnt, JEntType.CIRCLE2D, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
+            Store(ent, "Radius", dRadius, "StartAng", dStartAng, "DirCW", bDirCW);
+            SetOutline(ent, E3Geom.Arc(Center(ent), dRadius, dRadius, dStartAng, bDirCW ? -2 * Math.PI : 2 * Math.PI));
+            return E3_ERR.noerr;
         }
 
         /// <summary>
@@ -448,13 +462,13 @@ namespace JczEz3Base
             double dSpiralPitchDistMin, double dSpiralPitchDistMax, double dSpiralPitchDistInc, double dMinRadius, double dTolError, bool bUndo, string strUndo)
         {
             E3Ent ent;
-            E3_ERR err = EntOf(idEM, idEnt, out ent);
-            if (err != E3_ERR.noerr || ent.Type != JEntType.SPIRAL2D)
-                return err != E3_ERR.noerr ? err : E3_ERR.E3_ERR_ENTTYPE;
+            E3_ERR err = EntOf(idEM, idEnt, JEntType.SPIRAL2D, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
             double r = (double)ent.Values["Radius"];
             if (dSpiralPitchDistMin <= 0 || dMinRadius < 0 || dMinRadius >= r)
                 return E3_ERR.E3_ERR_PARAM;
-            SetValues(idEM, idEnt, JEntType.SPIRAL2D, out ent, "SpiralMode", nSpiralMode, "InsideToOutside", bInsideToOutside, "OutsideLoop", nOutsideLoop,
+            Store(ent, "SpiralMode", nSpiralMode, "InsideToOutside", bInsideToOutside, "OutsideLoop", nOutsideLoop,
                 "InsideLoop", nInsideLoop, "Pitch", dSpiralPitchDistMin, "PitchMax", dSpiralPitchDistMax, "PitchInc", dSpiralPitchDistInc,
                 "MinRadius", dMinRadius, "TolError", dTolError);
             Pt2d[] pts = E3Geom.Spiral(Center(ent), dMinRadius, r, dSpiralPitchDistMin);
@@ -469,19 +483,22 @@ namespace JczEz3Base
             if (nEdge < 3)
                 return E3_ERR.E3_ERR_PARAM;
             E3Ent ent;
-            E3_ERR err = SetValues(idEM, idEnt, JEntType.POLYGON2D, out ent, "Edges", nEdge, "Star", bStar);
-            if (err == E3_ERR.noerr)
-                SetOutline(ent, E3Geom.Polygon(Center(ent), (double)ent.Values["RadiusX"], (double)ent.Values["RadiusY"], nEdge, bStar));
-            return err;
+            E3_ERR err = EntOf(idEM, idEnt, JEntType.POLYGON2D, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
+            Store(ent, "Edges", nEdge, "Star", bStar);
+            SetOutline(ent, E3Geom.Polygon(Center(ent), (double)ent.Values["RadiusX"], (double)ent.Values["RadiusY"], nEdge, bStar));
+            return E3_ERR.noerr;
         }
 
         /// <summary>The ellipse's arc from dStartAng to dEndAng (radians; equal angles: the whole ellipse), counter-clockwise unless bDirCW.</summary>
         public static E3_ERR E3_SetEntEllipseInfo(E3_ID idEM, E3_ID idEnt, double dStartAng, double dEndAng, bool bDirCW, bool bUndo, string strUndo)
         {
             E3Ent ent;
-            E3_ERR err = SetValues(idEM, idEnt, JEntType.ELLIPSE2D, out ent, "StartAng", dStartAng, "EndAng", dEndAng, "DirCW", bDirCW);
+            E3_ERR err = EntOf(idEM, idEnt, JEntType.ELLIPSE2D, out ent);
             if (err != E3_ERR.noerr)
                 return err;
+            Store(ent, "StartAng", dStartAng, "EndAng", dEndAng, "DirCW", bDirCW);
             double sweep = ((dEndAng - dStartAng) % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI);
             if (sweep == 0)
                 sweep = 2 * Math.PI;
@@ -493,57 +510,49 @@ namespace JczEz3Base
 
         public static E3_ERR E3_SetEntTimerInfo(E3_ID idEM, E3_ID idEnt, double dTimeDelay, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.TIMERDELAY, out ent, "TimeDelay", dTimeDelay);
+            return SetValues(idEM, idEnt, JEntType.TIMERDELAY, "TimeDelay", dTimeDelay);
         }
 
         public static E3_ERR E3_SetEntAxisInfo(E3_ID idEM, E3_ID idEnt, int nUnit, int nAxisId, int nMoveFlag, bool bRelative, double dPulsePerUnit, double dDist,
             double dMinSpeed, double dMaxSpeed, double dAxisAccTime, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.EXTAXIS, out ent, "Unit", nUnit, "AxisId", nAxisId, "MoveFlag", nMoveFlag, "Relative", bRelative,
+            return SetValues(idEM, idEnt, JEntType.EXTAXIS, "Unit", nUnit, "AxisId", nAxisId, "MoveFlag", nMoveFlag, "Relative", bRelative,
                 "PulsePerUnit", dPulsePerUnit, "Dist", dDist, "MinSpeed", dMinSpeed, "MaxSpeed", dMaxSpeed, "AccTime", dAxisAccTime);
         }
 
         public static E3_ERR E3_SetEntCCDInfo(E3_ID idEM, E3_ID idEnt, bool bReset, bool bMoveToStartPos, bool bEnableCalibrate, bool bEnableChangeModel,
             int nModelIndex, int nFailMode, bool bRepeatTry, int nRepeatCount, int nFailJumpIndex, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.CCD, out ent, "Reset", bReset, "MoveToStartPos", bMoveToStartPos, "EnableCalibrate", bEnableCalibrate,
+            return SetValues(idEM, idEnt, JEntType.CCD, "Reset", bReset, "MoveToStartPos", bMoveToStartPos, "EnableCalibrate", bEnableCalibrate,
                 "EnableChangeModel", bEnableChangeModel, "ModelIndex", nModelIndex, "FailMode", nFailMode, "RepeatTry", bRepeatTry,
                 "RepeatCount", nRepeatCount, "FailJumpIndex", nFailJumpIndex);
         }
 
         public static E3_ERR E3_SetEntJumpIndexInfo(E3_ID idEM, E3_ID idEnt, int nJumpIndex, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.JUMPINDEX, out ent, "JumpIndex", nJumpIndex);
+            return SetValues(idEM, idEnt, JEntType.JUMPINDEX, "JumpIndex", nJumpIndex);
         }
 
         public static E3_ERR E3_SetEntIoInputJumpInfo(E3_ID idEM, E3_ID idEnt, int nJumpIndex, int wIoHigh, int wIoLow, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.IOINPUTJUMP, out ent, "JumpIndex", nJumpIndex, "IoHigh", wIoHigh, "IoLow", wIoLow);
+            return SetValues(idEM, idEnt, JEntType.IOINPUTJUMP, "JumpIndex", nJumpIndex, "IoHigh", wIoHigh, "IoLow", wIoLow);
         }
 
         public static E3_ERR E3_SetEntIoInputInfo(E3_ID idEM, E3_ID idEnt, bool bEnablePrompt, string strPrompt, int wIoHigh, int wIoLow, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.IOINPUT, out ent, "EnablePrompt", bEnablePrompt, "Prompt", strPrompt ?? "", "IoHigh", wIoHigh, "IoLow", wIoLow);
+            return SetValues(idEM, idEnt, JEntType.IOINPUT, "EnablePrompt", bEnablePrompt, "Prompt", strPrompt ?? "", "IoHigh", wIoHigh, "IoLow", wIoLow);
         }
 
         public static E3_ERR E3_SetEntIoOutputInfo(E3_ID idEM, E3_ID idEnt, bool bAllOutMode, int wOutValue, int nOutPutBit, bool bHigh, bool bPulse, double dPulseTimeMs, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.IOOUTPUT, out ent, "AllOutMode", bAllOutMode, "OutValue", wOutValue, "OutPutBit", nOutPutBit,
+            return SetValues(idEM, idEnt, JEntType.IOOUTPUT, "AllOutMode", bAllOutMode, "OutValue", wOutValue, "OutPutBit", nOutPutBit,
                 "High", bHigh, "Pulse", bPulse, "PulseTimeMs", dPulseTimeMs);
         }
 
         public static E3_ERR E3_SetEntVectorFileInfo(E3_ID idEM, E3_ID idEnt, string strFileName, bool bOptimize, bool bAutoConnect, bool bDynFile, bool bFixedX, bool bFixedY,
             double dSizeX, double dSizeY, bool bFixedCoor, double dFixedCoorX, double dFixedCoorY, int nFixedPos, bool bUndo, string strUndo)
         {
-            E3Ent ent;
-            return SetValues(idEM, idEnt, JEntType.VECTORFILE, out ent, "File", strFileName ?? "", "Optimize", bOptimize, "AutoConnect", bAutoConnect,
+            return SetValues(idEM, idEnt, JEntType.VECTORFILE, "File", strFileName ?? "", "Optimize", bOptimize, "AutoConnect", bAutoConnect,
                 "DynFile", bDynFile, "FixedX", bFixedX, "FixedY", bFixedY, "SizeX", dSizeX, "SizeY", dSizeY, "FixedCoor", bFixedCoor,
                 "FixedCoorX", dFixedCoorX, "FixedCoorY", dFixedCoorY, "FixedPos", nFixedPos);
         }
@@ -563,9 +572,9 @@ namespace JczEz3Base
             int nGrayCurvePt, Point[] ptGrayCurveBuf, byte[] bGrayScaleBuf, bool bUndo, string strUndo)
         {
             E3Ent ent;
-            E3_ERR err = EntOf(idEM, idEnt, out ent);
-            if (err != E3_ERR.noerr || ent.Type != JEntType.BITMAP)
-                return err != E3_ERR.noerr ? err : E3_ERR.E3_ERR_ENTTYPE;
+            E3_ERR err = EntOf(idEM, idEnt, JEntType.BITMAP, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
             double w, h;
             if (!ImageSizeMm(strFileName, out w, out h))
                 return E3_ERR.E3_ERR_FILE;
@@ -579,7 +588,7 @@ namespace JczEz3Base
                 curve[2 * i] = ptGrayCurveBuf[i].X;
                 curve[2 * i + 1] = ptGrayCurveBuf[i].Y;
             }
-            SetValues(idEM, idEnt, JEntType.BITMAP, out ent, "File", strFileName, "Bidir", bBidir, "BiDirOffset", dBiDirOffset, "Drillmode", bDrillmode,
+            Store(ent, "File", strFileName, "Bidir", bBidir, "BiDirOffset", dBiDirOffset, "Drillmode", bDrillmode,
                 "DrillTime", dDrillTime, "ScanY", bScanY, "PixelPower", bPixelPower, "FixedDPI", bFixedDPI, "DpiX", nDpiX, "DpiY", nDpiY,
                 "DynFile", bDynFile, "FixedX", bFixedX, "FixedY", bFixedY, "SizeX", dSizeX, "SizeY", dSizeY, "FixedPosition", nFixedPosition,
                 "Gray", bGray, "Invert", bInvert, "Dither", bDither, "Optimize", bOptimize, "LineOffset", bLineOffset,

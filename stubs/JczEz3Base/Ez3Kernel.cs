@@ -24,7 +24,7 @@ namespace JczEz3Base
             E3_ERR_ENTTYPE = 5,
             /// <summary>A file is missing, unreadable or not in the expected format.</summary>
             E3_ERR_FILE = 6,
-            /// <summary>A name (entity, parameter-library entry …) is not found.</summary>
+            /// <summary>A name (entity, parameter-library entry …) is not found, or there is nothing to work on (no pick, an empty clipboard).</summary>
             E3_ERR_NOTFOUND = 7,
         }
     }
