@@ -206,10 +206,12 @@ namespace LanveVio.Tests
             Bitmap fg = Draw(g => m_view.DrawForeground(g));
             Assert.True(Is(fg.GetPixel(260, 110), Dim));
             Assert.True(Is(fg.GetPixel(220, 130), Color.White));
-            // The release hands the matrix to TransormAllPickEnt, which refreshes the pick.
+            // The release transforms the pick by that matrix (TransormAllPickEnt).
             Mouse(m_view.OnMouseUp, MouseButtons.Left, 296, 94);
             Assert.Equal(0, m_view.CurMouseState);
             Assert.Equal(1, nPickEvents);
+            Box2d box = m_mgr.PickEntBox;
+            Assert.Equal(new[] { 0.0, 0, 40, 20 }, new[] { box.A.X, box.A.Y, box.B.X, box.B.Y });
         }
 
         /// <summary>The pen panel beside the view, joined to it and to the document.</summary>
