@@ -1507,8 +1507,9 @@ namespace LanveVio
             {
                 SetDevWndSize(this.Width, this.Height);
 				// The buffer is recreated at the new client size, and the paint handlers copy it
-				// at (0, 0) as it is.
-				m_imageDrawBack = new Bitmap(this.Width, this.Height, PixelFormat.Format24bppRgb); 
+				// at (0, 0) as it is. 32 bits a pixel: Mono's double-buffered paint draws no
+				// 24-bit bitmap, so the window stayed blank there.
+				m_imageDrawBack = new Bitmap(this.Width, this.Height, PixelFormat.Format32bppRgb); 
                 ForceDrawBackground();
                 if (OnViewRegionChanged != null)
                     OnViewRegionChanged();

@@ -139,9 +139,11 @@ namespace LanveVio.Tests
             Assert.True(Is(fg.GetPixel(198, 150), Color.Red));
             Assert.True(Is(fg.GetPixel(242, 130), Color.Red));
             Assert.True(Is(fg.GetPixel(308, 150), Color.White));   // none at the circle (310, 150)
-            // The window paints the document with the pick's handles over it.
+            // The window paints the document with the pick's handles over it, on the screen.
+            m_view.Refresh();
             fg = new Bitmap(400, 300);
-            m_view.DrawToBitmap(fg, new Rectangle(0, 0, 400, 300));
+            using (Graphics g = Graphics.FromImage(fg))
+                g.CopyFromScreen(m_view.PointToScreen(Point.Empty), Point.Empty, fg.Size);
             Assert.True(Is(fg.GetPixel(220, 150), Color.Red));
             Assert.True(Is(fg.GetPixel(248, 122), Color.Black));
             // The pick alone, as the kernel draws it over the document: dimmed, the circle left out.
