@@ -99,6 +99,20 @@ namespace LanveVio.Tests
         }
 
         [Fact]
+        public void SplitByBox_TakesACurveJustPastTheEdgeWholeWithinTheTolerance()
+        {
+            Box2d[] fields = { new Box2d(0, 0, 10, 10) };
+            Curve2dGroup[] loose = { new Curve2dGroup() };
+            Curve2d c = Line(1, 1, 10.005, 1);
+            Group(c).SplitByBox(fields, loose, 0, 0.01);
+            Assert.Same(c, loose[0].Curve(0));
+
+            Curve2dGroup[] tight = { new Curve2dGroup() };
+            Group(Line(1, 1, 10.005, 1)).SplitByBox(fields, tight, 0, 0.001);
+            Assert.Equal(10, tight[0].Curve(0).Points[1].X, 6);
+        }
+
+        [Fact]
         public void CurveOutsideEveryFieldIsDropped()
         {
             Box2d[] fields = { new Box2d(0, 0, 10, 10) };
