@@ -191,7 +191,8 @@ namespace LanveVio.Tests
             string[] strFiles = { strDir + @"\Param\DefLmc.cor", strDir + @"\Param\DefLmcMulti.cor" };
             Assert.True(m.Set3x3PointCor_All(100, 80, 0, pt9));
             Assert.True(m.SetMultiPointCor_All(100, 5, 5, Grid(5, 5, -50, 25, 1)));
-            Assert.All(strFiles, f => Assert.Contains("LanveVio stand-in correction file", File.ReadAllText(f)));
+            Assert.Equal(new[] { "-40 -40 -40 -40", "-50 -50 -50 -50" }, strFiles.Select(f => File.ReadAllLines(f)[2]));
+            Assert.Equal(new[] { 11, 27 }, strFiles.Select(f => File.ReadAllLines(f).Length));
             foreach (string f in strFiles)
                 File.Delete(f);
             m.MarkType = 1;
@@ -249,7 +250,7 @@ namespace LanveVio.Tests
             Assert.True(m.CheckInputLockOK(1 << 3, 1 << 4));
             Assert.False(m.CheckInputLockOK(1 << 4, 0));
 
-            m.SetOutPort(7, true, 20);
+            Assert.Equal(new[] { "out 0088", "out 0008" }, Logged(m, () => m.SetOutPort(7, true, 20)));
             Assert.False(m.GetOutHighList()[7]);
             m.SetRedLightPortOut(true, 8);
             Assert.True(m.GetOutHighList()[8]);
@@ -435,7 +436,10 @@ namespace LanveVio.Tests
             List<string> arcs = Logged(m, () => Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, xy)), 0, 0, 0)));
             Assert.Equal(new[] { "Jump", "Arc" }, arcs.Take(2).Select(l => l.Split(' ')[0]));
             Assert.True(Pos(m).Dist(new Pt2d(0, 2)) < 1e-6);
-            Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, xy)), 0, 0, 0, 0, 1, true));
+            double[] xyClosed = xy.Concat(new double[] { 2, 0 }).ToArray();
+            List<string> runs = Logged(m, () => Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, xyClosed)), 0, 0, 0, 0, 2, true)));
+            Assert.Equal(new[] { "Jump", "Arc", "Path", "Arc", "Path", "Finish:" }, runs.Select(l => l.Split(' ')[0]));
+            AssertPos(m, 2, 0);
             m.MarkDataSoftCircleMode = false;
 
             Curve2dGroup two = Curves(Curve(0, 0, 0, 10, 0), Curve(1, 0, 5, 10, 5));
@@ -476,7 +480,7 @@ namespace LanveVio.Tests
             Assert.InRange(Time(m), 30, 32);
             Assert.Equal(2, Logged(m, () => m.MarkPointGroup(doc, pts, 1, 0, 0, -1, 2, true)).Count(l => l.StartsWith("Points 3 pt")));
             AssertPos(m, 4, 3);
-            Assert.True(m.MarkPointGroup(doc, pts, 0, 0, 0, 0, 2, false));
+            Assert.Equal(2, Logged(m, () => Assert.True(m.MarkPointGroup(doc, pts, 0, 0, 0, 0, 2, false))).Count(l => l.StartsWith("Points 3 pt")));
 
             Assert.True(doc.CreateCircle(0, new Pt2d(0, 0), new Pt2d(1, 0), false, false, ""));
             E3_ID idCircle = 0;
@@ -488,7 +492,7 @@ namespace LanveVio.Tests
             Assert.Equal(sorted(ends), sorted(Ends(Logged(m, () => Assert.True(m.MarkSpiralGroup2(doc, pts, new[] { idCircle }, 10, 0, 0, true))))));
             Curve2dGroup[][] groups = { new[] { Curves(Curve(0, 0, 0, 1, 0)) } };
             Assert.Equal(new[] { new Pt2d(2, 1), new Pt2d(3, 2), new Pt2d(4, 3) }, Ends(Logged(m, () => m.MarkSpiralGroup3(doc, pts, groups, 0, 0, 0, false))).Take(3));
-            Assert.True(m.MarkSpiralGroup3(doc, pts, groups, 0, 0, 0, true));
+            Assert.Equal("2.000,1.000;3.000,2.000;4.000,3.000", sorted(Ends(Logged(m, () => Assert.True(m.MarkSpiralGroup3(doc, pts, groups, 0, 0, 0, true))))));
             m.Dispose();
             doc.Dispose();
         }
