@@ -222,7 +222,10 @@ namespace JczEz3Base
             return E3_ERR.E3_ERR_NOERROR;
         }
 
-        /// <summary>Runs the list made since E3_MarkerListReady; a red-light list is not counted.</summary>
+        /// <summary>
+        /// Runs the list made since E3_MarkerListReady (or the last run); a red-light list is not
+        /// counted. A list still open takes further commands for the next run.
+        /// </summary>
         public static E3_ERR E3_MarkerWaitForFinish(E3_ID idMarker)
         {
             E3Marker m = E3Marker.Find(idMarker);
@@ -231,7 +234,7 @@ namespace JczEz3Base
             if (m.List == null)
                 return E3_ERR.E3_ERR_MARKER_LISTNOTREADY;
             List<E3MarkCmd> cmds = m.List;
-            m.List = null;
+            m.List = m.ListOpen ? new List<E3MarkCmd>() : null;
             m.RunParts(cmds, new Pt2d(), 1, (m.ListFlag & E3Marker.FLAG_REDLIGHT) == 0);
             return E3_ERR.E3_ERR_NOERROR;
         }
