@@ -176,13 +176,14 @@ namespace LanveVio.Tests
             string file = TempFile(".txt");
             mgr.SaveFile(file, false, false, "", "", "");
             string text = File.ReadAllText(file);
-            Assert.Contains("VAL\tTimeDelay\td\t2.5\n", text);
-            Assert.Contains("VAL\tPrompt\ts\twait\n", text);
-            Assert.Contains("VAL\tFailJumpIndex\ti\t4\n", text);
+            Assert.All(new[] { "TimeDelay\td\t2.5", "FlyMoveDist\td\t12", "PulsePerUnit\td\t1000", "FailJumpIndex\ti\t4", "JumpIndex\ti\t6",
+                "Prompt\ts\twait", "IoLow\ti\t8", "PulseTimeMs\td\t20" }, val => Assert.Contains("VAL\t" + val + "\n", text));
             File.WriteAllText(file, text.Replace("BEGIN\t" + (int)JEntType.JUMPINDEX + "\t", "BEGIN\t" + (int)JEntType.VECTORFILE + "\t"));
             Assert.True(mgr.OpenFile(file));
             Assert.True(mgr.SetEntVectorFileInfo(Id(mgr, 9), "a.plt", true, false, false, true, false, 30, 0, false, 0, 0, 0, false, ""));
             Assert.False(mgr.SetEntVectorFileInfo(Id(mgr, 5), "a.plt", true, false, false, true, false, 30, 0, false, 0, 0, 0, false, ""));
+            mgr.SaveFile(file, false, false, "", "", "");
+            Assert.Contains("VAL\tFile\ts\ta.plt\n", File.ReadAllText(file));
         }
 
         [Fact]
@@ -218,6 +219,16 @@ namespace LanveVio.Tests
             Assert.True(mgr.GetBmpEntData(ref id, ref w, ref h, ref scan, ref bits, ref data));
             Assert.Equal((1, 1, 4, 24), (w, h, scan, bits));
             Assert.Equal(new byte[] { 1, 2, 3, 0 }, data);
+
+            // A new file is given back, and its image replaces the pixels set before.
+            string bmpFile = Path.ChangeExtension(file, ".bmp");
+            File.Copy(file, bmpFile);
+            Assert.True(mgr.SetEntBmpFileInfo(id, bmpFile, true, 0.1, false, 1, false, false, true, 300, 300, false, true, false, 40, 0, 0,
+                true, false, false, false, false, false, 0, 0, false, 0, 0, 2, curve, new byte[256], false, ""));
+            Assert.True(mgr.GetBmpFileType(ref id, ref strType));
+            Assert.Equal("bmp", strType);
+            Assert.True(mgr.GetBmpEntData(ref id, ref w, ref h, ref scan, ref bits, ref data));
+            Assert.Equal((4, 2, 32), (w, h, bits));
         }
 
         [Fact]
