@@ -1123,9 +1123,7 @@ namespace LanveVio
 			List<E3_ID> IDList = new List<E3_ID>();
 			for (int i = 0; i < m_infoAllEnt.Length; i++)
 			{
-				// Entities are collected only when bOnlyPick is true and the entity is picked.
-				// With bOnlyPick false, nothing is collected.
-				if (!(bOnlyPick && m_infoAllEnt[i].IsPick()))
+				if (bOnlyPick && (!m_infoAllEnt[i].IsPick()))
 					continue;
 				if (m_infoAllEnt[i].type == (uint)JEntType.SUPERTEXT)
 				{

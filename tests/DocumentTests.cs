@@ -191,6 +191,8 @@ namespace LanveVio.Tests
             E3_ID idSecond = mgr.InfoAllEnt[1].GetEntId();
             Assert.Equal(idSecond, mgr.GetEntityByPickPoint(false, new Pt2d(20.2, 5), 0.5));
             Assert.Equal((E3_ID)0, mgr.GetEntityByPickPoint(true, new Pt2d(40.2, 5), 0.5));
+            mgr.PickLock();
+            Assert.Equal((E3_ID)0, mgr.GetEntityByPickPoint(false, new Pt2d(20.2, 5), 0.5));
             LorroviaNodePosParam node = mgr.GetPickPtNodeParamOnEnt(new Pt2d(30.1, 10.1), idSecond, 0.5);
             Assert.Equal((idSecond, 2), (node.m_pEntity, node.m_nNodeIndex));
             Assert.Null(mgr.GetPickPtNodeParamOnEnt(new Pt2d(25, 5), idSecond, 0.5));
@@ -313,9 +315,9 @@ namespace LanveVio.Tests
             Assert.True(mgr.InfoAllEnt[1].IsHide() && mgr.InfoAllEnt[2].IsHide());
 
             mgr.CreateText(1, new Pt2d(0, 0), "ab", 0, 2, 1, 0, 0, 0, 0, 0, 0, false, false, false, true, true, false, "");
-            mgr.CreateText(1, new Pt2d(0, 0), "x", 0, 2, 1, 0, 0, 0, 0, 0, 0, false, false, false, false, false, false, "");
-            Name(mgr, "first", "p_0", "p_1", "var", "fixed");
-            Assert.True(mgr.SetTextEntDataByName("fixed", "xyz"));
+            mgr.CreateText(1, new Pt2d(0, 0), "x", 0, 2, 1, 0, 0, 0, 0, 0, 0, false, false, false, true, false, false, "");
+            Name(mgr, "first", "p_0", "p_1", "var", "other");
+            Assert.True(mgr.SetTextEntDataByName("other", "xyz"));
             Assert.Equal(6, mgr.InfoAllEnt[4].dMaxx, 6);
             Assert.False(mgr.SetTextEntDataByName("first", "no"));
             string strErr = "";
@@ -324,6 +326,8 @@ namespace LanveVio.Tests
             E3_ID[] texts = null;
             Assert.True(mgr.GetSelectTextEntList(true, ref texts));
             Assert.Equal(new[] { mgr.InfoAllEnt[3].GetEntId() }, texts);
+            Assert.True(mgr.GetSelectTextEntList(false, ref texts));
+            Assert.Equal(new[] { mgr.InfoAllEnt[3].GetEntId(), mgr.InfoAllEnt[4].GetEntId() }, texts);
         }
 
         [Fact]

@@ -119,7 +119,7 @@ namespace JczEz3Base
             return E3_ERR.noerr;
         }
 
-        /// <summary>The visible entity of the current layer (only picked ones if asked) nearest to the point within dTol; 0 if none.</summary>
+        /// <summary>The pickable entity of the current layer (only picked ones if asked) nearest to the point within dTol; 0 if none.</summary>
         public static E3_ID E3_GetEntityByPickPoint(E3_ID idEM, bool bOnlyCheckPick, Pt2d ptPick, double dTol)
         {
             E3Doc doc = E3Doc.Find(idEM);
@@ -129,7 +129,7 @@ namespace JczEz3Base
             double dBest = dTol;
             foreach (E3Ent ent in doc.Ents)
             {
-                if (ent.IsHide || (bOnlyCheckPick && !ent.IsPick))
+                if (!ent.CanPick || (bOnlyCheckPick && !ent.IsPick))
                     continue;
                 double d = E3Geom.DistToLines(ent.AllLines(), ptPick);
                 if (d <= dBest)
