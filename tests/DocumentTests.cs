@@ -104,6 +104,7 @@ namespace LanveVio.Tests
             Name(mgr, "a", "b", "t");
             mgr.AddLayer(false);
             mgr.CreateGuildLine(true, 7);
+            mgr.SetMarkerPenBaseParam(2, "saved", Color.Red, true, false, 3);
             string file = TempFile(".lvd");
             mgr.SaveFile(file, false, false, "me", "now", "notes");
 
@@ -112,6 +113,7 @@ namespace LanveVio.Tests
             Assert.Equal(1, other.CurLayerIndex);
             Assert.Equal(0, other.AllEntCount);
             Assert.Equal(7, other.GuildLines[0].dPos);
+            Assert.Equal(("saved", 3), (other.GetMarkerPen(2, false).PenName, other.GetMarkerPen(2, false).nMarkLoop));
             other.SetCurLayer(0);
             Assert.Equal(new[] { "a", "b", "t" }, Array.ConvertAll(other.InfoAllEnt, i => i.Name()));
             Assert.Equal(30, other.AllEntBox.B.X, 6);
@@ -342,6 +344,7 @@ namespace LanveVio.Tests
             Assert.Equal(3, mgr.GuildLines.Length);
             mgr.SetGuideLineParam(2, false, 2);
             mgr.DeleteGuideLine(9);
+            mgr.DeleteGuideLine(-1);
             Assert.Equal(2, mgr.GuildLines[2].dPos);
             Assert.Equal(3, mgr.GuildLines.Length);
 

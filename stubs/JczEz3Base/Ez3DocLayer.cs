@@ -258,7 +258,7 @@ namespace JczEz3Base
         public static E3_ERR E3_GetLayerGuildLineCount(E3_ID idEM, E3_ID idLayer, ref int nCount)
         {
             List<GuideLine> lines;
-            E3_ERR err = GuideLines(idEM, idLayer, -1, out lines);
+            E3_ERR err = GuideLines(idEM, idLayer, NO_INDEX, out lines);
             if (err == E3_ERR.noerr)
                 nCount = lines.Count;
             return err;
@@ -293,7 +293,9 @@ namespace JczEz3Base
             return err;
         }
 
-        /// <summary>The guide lines of a layer of the document; nIndex must be one of them (-1: no index).</summary>
+        const int NO_INDEX = int.MinValue;
+
+        /// <summary>The guide lines of a layer of the document; nIndex must be one of them (NO_INDEX: no index).</summary>
         static E3_ERR GuideLines(E3_ID idEM, E3_ID idLayer, int nIndex, out List<GuideLine> lines)
         {
             lines = null;
@@ -302,7 +304,7 @@ namespace JczEz3Base
             if (doc == null || layer == null || !doc.Layers.Contains(layer))
                 return E3_ERR.E3_ERR_INVALID_ID;
             lines = layer.LayerParam.GuideLines;
-            return nIndex < -1 || nIndex >= lines.Count ? E3_ERR.E3_ERR_PARAM : E3_ERR.noerr;
+            return nIndex != NO_INDEX && (nIndex < 0 || nIndex >= lines.Count) ? E3_ERR.E3_ERR_PARAM : E3_ERR.noerr;
         }
     }
 }
