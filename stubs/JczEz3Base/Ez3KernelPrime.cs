@@ -491,7 +491,7 @@ namespace JczEz3Base
             E3_ERR err = E3_GetPointEntInfo1(idEnt, ref nHave);
             if (err != E3_ERR.noerr)
                 return err;
-            if (nPtCount > nHave || ptBuf.GetLength(0) < nPtCount)
+            if (nPtCount < 0 || nPtCount > nHave || ptBuf.GetLength(0) < nPtCount)
                 return E3_ERR.E3_ERR_PARAM;
             int i = 0;
             foreach (Pt2d[] line in E3Ent.Find(idEnt).Lines)
