@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Text;
 using System.IO;
 using System.Reflection;
 using JczEz3Base;
@@ -372,6 +373,8 @@ namespace LanveVio.Tests
             LorroviaFontMgr fonts = new JczEntMgr(0).FontMgr;
             fonts.Initial();
             int nTtf = fonts.TTFCount;
+            using (InstalledFontCollection installed = new InstalledFontCollection())
+                Assert.Equal(installed.Families.Length, nTtf);
             Assert.Equal((nTtf + 5, 1, 1, 1, 2), (fonts.FontCount, fonts.JSFCount, fonts.DMFCount, fonts.BCFCount, fonts.SHXCount));
             Assert.Equal(nTtf, fonts.GetFirstFontId(2) - 1);
             Assert.Equal("roman", fonts.GetFont(fonts.GetFirstFontId(4)).FontName);
