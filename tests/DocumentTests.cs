@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Text;
 using System.IO;
 using System.Reflection;
 using JczEz3Base;
@@ -104,6 +105,7 @@ namespace LanveVio.Tests
             Name(mgr, "a", "b", "t");
             mgr.AddLayer(false);
             mgr.CreateGuildLine(true, 7);
+            mgr.SetMarkerPenBaseParam(2, "saved", Color.Red, true, false, 3);
             string file = TempFile(".lvd");
             mgr.SaveFile(file, false, false, "me", "now", "notes");
 
@@ -112,6 +114,7 @@ namespace LanveVio.Tests
             Assert.Equal(1, other.CurLayerIndex);
             Assert.Equal(0, other.AllEntCount);
             Assert.Equal(7, other.GuildLines[0].dPos);
+            Assert.Equal(("saved", 3), (other.GetMarkerPen(2, false).PenName, other.GetMarkerPen(2, false).nMarkLoop));
             other.SetCurLayer(0);
             Assert.Equal(new[] { "a", "b", "t" }, Array.ConvertAll(other.InfoAllEnt, i => i.Name()));
             Assert.Equal(30, other.AllEntBox.B.X, 6);
@@ -191,6 +194,8 @@ namespace LanveVio.Tests
             E3_ID idSecond = mgr.InfoAllEnt[1].GetEntId();
             Assert.Equal(idSecond, mgr.GetEntityByPickPoint(false, new Pt2d(20.2, 5), 0.5));
             Assert.Equal((E3_ID)0, mgr.GetEntityByPickPoint(true, new Pt2d(40.2, 5), 0.5));
+            mgr.PickLock();
+            Assert.Equal((E3_ID)0, mgr.GetEntityByPickPoint(false, new Pt2d(20.2, 5), 0.5));
             LorroviaNodePosParam node = mgr.GetPickPtNodeParamOnEnt(new Pt2d(30.1, 10.1), idSecond, 0.5);
             Assert.Equal((idSecond, 2), (node.m_pEntity, node.m_nNodeIndex));
             Assert.Null(mgr.GetPickPtNodeParamOnEnt(new Pt2d(25, 5), idSecond, 0.5));
@@ -313,9 +318,9 @@ namespace LanveVio.Tests
             Assert.True(mgr.InfoAllEnt[1].IsHide() && mgr.InfoAllEnt[2].IsHide());
 
             mgr.CreateText(1, new Pt2d(0, 0), "ab", 0, 2, 1, 0, 0, 0, 0, 0, 0, false, false, false, true, true, false, "");
-            mgr.CreateText(1, new Pt2d(0, 0), "x", 0, 2, 1, 0, 0, 0, 0, 0, 0, false, false, false, false, false, false, "");
-            Name(mgr, "first", "p_0", "p_1", "var", "fixed");
-            Assert.True(mgr.SetTextEntDataByName("fixed", "xyz"));
+            mgr.CreateText(1, new Pt2d(0, 0), "x", 0, 2, 1, 0, 0, 0, 0, 0, 0, false, false, false, true, false, false, "");
+            Name(mgr, "first", "p_0", "p_1", "var", "other");
+            Assert.True(mgr.SetTextEntDataByName("other", "xyz"));
             Assert.Equal(6, mgr.InfoAllEnt[4].dMaxx, 6);
             Assert.False(mgr.SetTextEntDataByName("first", "no"));
             string strErr = "";
@@ -324,6 +329,8 @@ namespace LanveVio.Tests
             E3_ID[] texts = null;
             Assert.True(mgr.GetSelectTextEntList(true, ref texts));
             Assert.Equal(new[] { mgr.InfoAllEnt[3].GetEntId() }, texts);
+            Assert.True(mgr.GetSelectTextEntList(false, ref texts));
+            Assert.Equal(new[] { mgr.InfoAllEnt[3].GetEntId(), mgr.InfoAllEnt[4].GetEntId() }, texts);
         }
 
         [Fact]
@@ -338,6 +345,7 @@ namespace LanveVio.Tests
             Assert.Equal(3, mgr.GuildLines.Length);
             mgr.SetGuideLineParam(2, false, 2);
             mgr.DeleteGuideLine(9);
+            mgr.DeleteGuideLine(-1);
             Assert.Equal(2, mgr.GuildLines[2].dPos);
             Assert.Equal(3, mgr.GuildLines.Length);
 
@@ -365,6 +373,8 @@ namespace LanveVio.Tests
             LorroviaFontMgr fonts = new JczEntMgr(0).FontMgr;
             fonts.Initial();
             int nTtf = fonts.TTFCount;
+            using (InstalledFontCollection installed = new InstalledFontCollection())
+                Assert.Equal(installed.Families.Length, nTtf);
             Assert.Equal((nTtf + 5, 1, 1, 1, 2), (fonts.FontCount, fonts.JSFCount, fonts.DMFCount, fonts.BCFCount, fonts.SHXCount));
             Assert.Equal(nTtf, fonts.GetFirstFontId(2) - 1);
             Assert.Equal("roman", fonts.GetFont(fonts.GetFirstFontId(4)).FontName);
