@@ -282,6 +282,14 @@ namespace LanveVio.Tests
                 Grid(panel).Item.Select(row => row.Name));
             Assert.Equal("4.Delay parameter", Row(panel, "StartTC").Category);
             Assert.Equal("5.Jump parameter", Row(panel, "JumpSpeed").Category);
+            // On the screen the first category row lies on the grid's LineColor, not a dark bar.
+            panel.Refresh();
+            using (Bitmap bm = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(bm))
+                    g.CopyFromScreen(panel.PointToScreen(new Point(180, 8)), Point.Empty, bm.Size);
+                Assert.True(Is(bm.GetPixel(0, 0), Grid(panel).LineColor));
+            }
 
             // Picking the rectangle in the view shows pen 1.
             Mouse(m_view.OnMouseDown, MouseButtons.Left, 220, 150);

@@ -77,6 +77,9 @@ namespace JczControl.JPropertyGrid
         bool m_bShowCustomProperties;
         bool m_bAutoSizeProperties = true;
         Color m_colorCategorySplitter = SystemColors.Control;
+        Color m_colorCategoryFore = SystemColors.ControlText;
+        /// <summary>Mono's grid fills the category rows with its CategoryForeColor, not LineColor.</summary>
+        static readonly bool s_bMonoGrid = Type.GetType("Mono.Runtime") != null;
 
         public JPropertyCollection Item
         {
@@ -113,6 +116,33 @@ namespace JczControl.JPropertyGrid
                 PropertyInfo prop = typeof(PropertyGrid).GetProperty("CategorySplitterColor");
                 if (prop != null)
                     prop.SetValue(this, value, null);
+            }
+        }
+
+        /// <summary>
+        /// The text colour of the category rows, drawn on LineColor. Mono's grid fills those rows
+        /// with its CategoryForeColor (and writes their text in ControlText), so there it is
+        /// given LineColor instead: a dark text colour made the rows solid bars.
+        /// </summary>
+        public new Color CategoryForeColor
+        {
+            get { return m_colorCategoryFore; }
+            set
+            {
+                m_colorCategoryFore = value;
+                base.CategoryForeColor = s_bMonoGrid ? base.LineColor : value;
+            }
+        }
+
+        /// <summary>The background of the category rows and the left margin.</summary>
+        public new Color LineColor
+        {
+            get { return base.LineColor; }
+            set
+            {
+                base.LineColor = value;
+                if (s_bMonoGrid)
+                    base.CategoryForeColor = value;
             }
         }
 
