@@ -291,12 +291,10 @@ namespace JczEz3Base
 
         public static E3_ERR E3_SetEntityIO(E3_ID idEM, E3_ID idEnt, ushort wIoHigh, ushort wIoLow, bool bUndo, string strUndo)
         {
-            E3Doc doc = E3Doc.Find(idEM);
-            if (doc == null)
-                return E3_ERR.E3_ERR_INVALID_ID;
-            E3Ent ent = doc.FindEnt(idEnt);
-            if (ent == null)
-                return E3_ERR.E3_ERR_INVALID_ID;
+            E3Ent ent;
+            E3_ERR err = Ez3KernelPrime.EntOf(idEM, idEnt, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
             ent.IoHigh = wIoHigh;
             ent.IoLow = wIoLow;
             return E3_ERR.noerr;
@@ -508,12 +506,10 @@ namespace JczEz3Base
         /// <summary>Re-reads a text entity's text and rebuilds its box from it.</summary>
         public static E3_ERR E3_VariableEntRefresh(E3_ID idEM, E3_ID idEnt)
         {
-            E3Doc doc = E3Doc.Find(idEM);
-            if (doc == null)
-                return E3_ERR.E3_ERR_INVALID_ID;
-            E3Ent ent = doc.FindEnt(idEnt);
-            if (ent == null)
-                return E3_ERR.E3_ERR_INVALID_ID;
+            E3Ent ent;
+            E3_ERR err = Ez3KernelPrime.EntOf(idEM, idEnt, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
             if (!ent.IsText)
                 return E3_ERR.E3_ERR_ENTTYPE;
             Ez3Kernel.TextOutline(ent);
