@@ -377,9 +377,9 @@ namespace LanveVio
                         else if (i == arayPts.Count)
                         {
                             Curve2dTagPt pt0 = (Curve2dTagPt)arayPts[i - 1];
-                            // The end segment Points.Length-1 is clamped inside GetPoint to the
-                            // last real segment. With t 1 the piece ends at the last point.
-                            curve = GetSubSegCopy(pt0.SegIndex, pt0.T, Points.Length - 1, 1);
+                            // The last segment is Points.Length-2. With t 1 the piece ends at
+                            // the last point.
+                            curve = GetSubSegCopy(pt0.SegIndex, pt0.T, Points.Length - 2, 1);
                         }
                         else
                         {

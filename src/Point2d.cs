@@ -136,7 +136,7 @@ namespace LanveVio
             UpdateBox();
         }
         /// <summary>
-        /// Box is not copied. It stays null until UpdateBox is called.
+        /// The copy takes the source's box, as Curve2d(Curve2d) does.
         /// </summary>
         public Point2d(Point2d pointList)
         {
@@ -144,6 +144,7 @@ namespace LanveVio
             pen = pointList.Pen;
             z = pointList.Z;
             a = pointList.A;
+            box = pointList.box;
             if (pointList.Points != null)
             {
                 points = new Pt2d[pointList.Points.Length];

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using JczMath;
 using JczTool.Calibrater;
 using LanveVio;
@@ -134,6 +135,66 @@ namespace LanveVio.Tests
 
             Assert.Equal(2, groups[0].Point2d(0).Points.Length);
             Assert.Equal(12, groups[1].Point2d(0).Points[0].X);
+        }
+
+        static readonly Box2d[] Grid = { new Box2d(0, 0, 10, 10), new Box2d(10, 0, 20, 10), new Box2d(0, 10, 10, 20), new Box2d(10, 10, 20, 20) };
+
+        static string P(Pt2d p) => $"({p.X:0.###},{p.Y:0.###})";
+
+        static string Pieces(Curve2dGroup g)
+        {
+            return string.Join(" ", Enumerable.Range(0, g.CurveCount).Select(i => string.Concat(g.Curve(i).Points.Select(P))));
+        }
+
+        [Fact]
+        public void SplitToBoxList_PiecesEndAtTheCurvesOwnEndWithNoRepeat()
+        {
+            Curve2dGroup[] result = null;
+            string err = null;
+            Curve2dGroup.SplitToBoxList(new[] { Group(Line(4, 6, 16, 6, 16, 16, 4, 16)) }, Grid, 0.001, 0, ref result, ref err);
+            Assert.Equal(new[] { "(4,6)(10,6)", "(10,6)(16,6)(16,10)", "(10,16)(4,16)", "(16,10)(16,16)(10,16)" }, result.Select(Pieces));
+
+            // The last crossing is the curve's end (5,10): no zero-length piece is left there.
+            Curve2dGroup.SplitToBoxList(new[] { Group(Line(5, 5, 15, 5, 15, 15, 5, 15, 5, 5)) }, Grid, 0.001, 0, ref result, ref err);
+            Assert.Equal(new[] { "(5,5)(10,5) (5,10)(5,5)", "(10,5)(15,5)(15,10)", "(10,15)(5,15)(5,10)", "(15,10)(15,15)(10,15)" }, result.Select(Pieces));
+        }
+
+        static Point2dGroup PointSets()
+        {
+            Point2dGroup all = new Point2dGroup();
+            all.AddPoint2d(new Point2d(0, 0, 0, 0, new[] { new Pt2d(1, 1), new Pt2d(9, 5) }));
+            all.AddPoint2d(new Point2d(0, 0, 0, 0, new[] { new Pt2d(15, 5), new Pt2d(5, 15) }));
+            return all;
+        }
+
+        static string[] SplitBoxes(Point2dGroup all)
+        {
+            Point2dGroup[] groups = Grid.Select(b => new Point2dGroup()).ToArray();
+            all.SplitByBox(Grid, groups, 0, 0.001);
+            return groups.Select(BoxOf).ToArray();
+        }
+
+        static string BoxOf(Point2dGroup g)
+        {
+            g.UpdateBox(true);
+            return g.PointCount == 0 ? "none" : P(g.Box.A) + "-" + P(g.Box.B) + " " + P(g.CenOfSplitBox);
+        }
+
+        [Fact]
+        public void PointSplit_EveryFieldGroupHasTheBoxAndCentreOfItsPoints()
+        {
+            // The second set overlaps field 0 with none of its points there.
+            Assert.Equal(new[] { "(1,1)-(9,5) (5,3)", "(15,5)-(15,5) (15,5)", "(5,15)-(5,15) (5,15)", "none" },
+                SplitBoxes(PointSets()));
+        }
+
+        [Fact]
+        public void PointGroupCopy_HasTheOriginalsBoxAndSplitsAlike()
+        {
+            Point2dGroup all = PointSets();
+            Point2dGroup copy = all.GetCopy();
+            Assert.Equal(BoxOf(all), BoxOf(copy));
+            Assert.Equal(SplitBoxes(all), SplitBoxes(copy));
         }
 
         [Fact]

@@ -91,8 +91,11 @@ namespace JczMath
             B = new Pt2d(Math.Max(B.X, pt.X), Math.Max(B.Y, pt.Y));
         }
 
+        /// <summary>Grows the box to hold the other; an empty box (A past B) changes nothing.</summary>
         public void Union(Box2d box)
         {
+            if (box.A.X > box.B.X || box.A.Y > box.B.Y)
+                return;
             AddPoint(box.A);
             AddPoint(box.B);
         }
