@@ -322,10 +322,10 @@ namespace LanveVio
                     RefreshCfgParam();
 
                     string strPath = System.Windows.Forms.Application.StartupPath + @"\Param\DefLmcMulti.cor";
-                    // The grid starts at the lower-left corner -dFieldSize/2, and the step is
-                    // dFieldSize/(row-1). Example: field 100 with 5 rows gives origin -50 and step
-                    // 25. row must be at least 2.
-                    bool bRet = Ez3KernelPrime.E3_SetMultiPointCor2(m_cfgMarker.CorrectFile, strPath, ptCoor, row, col, -dFieldSize / 2, -dFieldSize / 2, dFieldSize / (row - 1), dFieldSize / (row - 1));
+                    // The grid starts at the lower-left corner -dFieldSize/2; the column step is
+                    // dFieldSize/(col-1) and the row step dFieldSize/(row-1). Example: field 100
+                    // with 5 columns gives origin -50 and step 25. row and col must be at least 2.
+                    bool bRet = Ez3KernelPrime.E3_SetMultiPointCor2(m_cfgMarker.CorrectFile, strPath, ptCoor, row, col, -dFieldSize / 2, -dFieldSize / 2, dFieldSize / (col - 1), dFieldSize / (row - 1));
 
                     return bRet;
                 }
@@ -462,16 +462,16 @@ namespace LanveVio
                 return false;
             }
             // The circle count is truncated. Example: dR 1.0 and dLineDis 0.3 give 3 circles, with
-            // radii 0.6, 0.3 and 0.
+            // radii 0.9, 0.6 and 0.3.
             int nCircle = (int)(dR / dLineDis);
 
             for (int pc = 0; pc < ptCen.Length; pc++)
             {
                 for (int cc = 0; cc < nCircle; cc++)
                 {
-                    // Radii run from the outermost circle inwards. The innermost radius is 0 and
-                    // is dropped by the 0.05 check below.
-                    double R = dLineDis * (nCircle - cc - 1);
+                    // Radii run from the outermost circle inwards, down to dLineDis. A radius
+                    // under 0.05 is dropped by the check below.
+                    double R = dLineDis * (nCircle - cc);
                     if (R < 0.05)
                     {
                         continue;
@@ -2265,12 +2265,13 @@ namespace LanveVio
                                 strErr = "SoftCircleModeLineAndCircleGroup->Fail,BuildCirle->Fail";
                                 return false;
                             }
-                            double A1 = ptArrayTemp[0].GetAngle(CirCen);
-                            double A2 = ptArrayTemp[ptArrayTemp.Length - 1].GetAngle(CirCen);
-                            // The sweep is the end angle minus the start angle, in degrees. It is
-                            // not wrapped into any range, so its sign gives the direction.
-                            // Example: start angle 0 and end angle pi/2 give 90.
-                            double dir = (A2 - A1) / Math.PI * 180;
+                            // The sweep, in degrees, is the sum of the angle steps between
+                            // consecutive points, each wrapped into -180..180, so its sign gives
+                            // the direction and a whole circle gives 360. Example: start angle 0
+                            // and end angle pi/2 give 90.
+                            double dir = 0;
+                            for (int k = 1; k < ptArrayTemp.Length; k++)
+                                dir += Math.IEEERemainder(ptArrayTemp[k].GetAngle(CirCen) - ptArrayTemp[k - 1].GetAngle(CirCen), Math.PI * 2) / Math.PI * 180;
 
                             // Arc runs are rewritten to [centre, start, (sweep, radius)], which is
                             // the layout read in MarkCurveGroup.

@@ -181,8 +181,12 @@ namespace LanveVio.Tests
             Assert.True(m.MarkCrossLines(new[] { new Pt2d(5, 5) }, 2, false, true));
             AssertPos(m, 6, 5);
             JczEntMgr doc = new JczEntMgr(0);
-            Assert.Equal(2, Logged(m, () => Assert.True(m.MarkCircleLines(doc, new[] { new Pt2d(5, 5) }, 1.0, 0.3))).Count(l => l.StartsWith("Path")));
-            Assert.Equal(0.3, Pos(m).Dist(new Pt2d(5, 5)), 6);
+            SetPen(doc, 0, p => { p.nStartTC = p.nLaserOffTC = p.nMinJumpDelayTCUs = p.nMaxJumpDelayTCUs = 0; p.dJumpSpeed = 1e9; });
+            Pt2d[] cens = { new Pt2d(5, 5), new Pt2d(-5, 0) };
+            Pt2d[] starts = Ends(Logged(m, () => Assert.True(m.MarkCircleLines(doc, cens, 1.0, 0.25))));
+            Assert.Equal(new[] { 1, 0.75, 0.5, 0.25, 1, 0.75, 0.5, 0.25 }, starts.Select((p, i) => Math.Round(p.Dist(cens[i / 4]), 4)));
+            // Their lengths, 2 x 2.5 x 2pi mm at 1000 mm/s, make the time.
+            Assert.Equal(31, Time(m));
             Assert.Equal(nCount + 6, m.GetCurListIndex());
 
             Pt2d[] pt9 = Grid(3, 3, -40, 40, 1);
@@ -190,9 +194,11 @@ namespace LanveVio.Tests
             string strDir = Application.StartupPath;
             string[] strFiles = { strDir + @"\Param\DefLmc.cor", strDir + @"\Param\DefLmcMulti.cor" };
             Assert.True(m.Set3x3PointCor_All(100, 80, 0, pt9));
-            Assert.True(m.SetMultiPointCor_All(100, 5, 5, Grid(5, 5, -50, 25, 1)));
+            Assert.True(m.SetMultiPointCor_All(100, 3, 5, Grid(3, 5, -50, 25, 1)));
             Assert.Equal(new[] { "-40 -40 -40 -40", "-50 -50 -50 -50" }, strFiles.Select(f => File.ReadAllLines(f)[2]));
-            Assert.Equal(new[] { 11, 27 }, strFiles.Select(f => File.ReadAllLines(f).Length));
+            Assert.Equal(new[] { 11, 17 }, strFiles.Select(f => File.ReadAllLines(f).Length));
+            Assert.Equal(from y in new[] { -50, 0, 50 } from x in new[] { -50, -25, 0, 25, 50 } select x + " " + y,
+                File.ReadAllLines(strFiles[1]).Skip(2).Select(l => string.Join(" ", l.Split(' ').Take(2))));
             foreach (string f in strFiles)
                 File.Delete(f);
             m.MarkType = 1;
@@ -448,6 +454,28 @@ namespace LanveVio.Tests
             AssertPos(m, 10, 5);
             Assert.True(m.MarkCurveGroupAddOffset(doc, two, 0, 0, 0, 0, 1, false, 1));
             AssertPos(m, 11, 5);
+            m.Dispose();
+            doc.Dispose();
+        }
+
+        [Fact]
+        public void SoftCircleMode_MarksWholeCirclesAndArcsAcross180InFull()
+        {
+            EzdMarker m = Open();
+            JczEntMgr doc = new JczEntMgr(0);
+            m.MarkDataSoftCircleMode = true;
+            // Radius 2 in 10 degree steps: a whole circle, and counter-clockwise from 45 to 315 degrees.
+            foreach (int[] arc in new[] { new[] { 0, 360 }, new[] { 45, 315 } })
+            {
+                double[] xy = Enumerable.Range(0, (arc[1] - arc[0]) / 10 + 1).Select(i => (arc[0] + 10 * i) * Math.PI / 180)
+                    .SelectMany(a => new[] { 2 * Math.Cos(a), 2 * Math.Sin(a) }).ToArray();
+                List<string> log = Logged(m, () => Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, xy)), 0, 0, 0)));
+                Assert.Equal(new[] { "Jump", "Arc" }, log.Take(2).Select(l => l.Split(' ')[0]));
+                Assert.True(Pos(m).Dist(new Pt2d(xy[xy.Length - 2], xy[xy.Length - 1])) < 1e-6);
+                double[] ms = log.Take(2).Select(l => double.Parse(l.Substring(l.LastIndexOf(" at ") + 4).Split(' ')[0], CultureInfo.InvariantCulture)).ToArray();
+                // The arc's length at the pen's 1000 mm/s, after its 300 + 100 us laser delays.
+                Assert.Equal(2 * (arc[1] - arc[0]) * Math.PI / 180 + 0.4, ms[1] - ms[0], 2);
+            }
             m.Dispose();
             doc.Dispose();
         }
