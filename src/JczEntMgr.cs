@@ -2213,7 +2213,12 @@ namespace LanveVio
 
 		public bool GetCurWorkPenParamData(ref string WorkPenData)
 		{
-			return false;
+			int nPickCount = 0, nPenNo = 0;
+			GetPickParam(ref nPickCount, ref nPenNo);
+			if (nPickCount <= 0)
+				return false;
+			WorkPenData = GetMarkerPen(nPenNo, true).GetDataString();
+			return true;
 		}
 		//不支持撤销操作
 		public bool SetSplitPen(int nPenNo, bool IsSplitPen,ref string strErr)

@@ -528,5 +528,20 @@ namespace LanveVio.Tests
             Assert.False(mgr.SetSplitPen(400, true, ref strErr));
             Assert.StartsWith("SetSplitPen->GetMarkerPenParam->Fail", strErr);
         }
+
+        [Fact]
+        public void CurWorkPenParamData_IsThePickedPensDataString()
+        {
+            JczEntMgr mgr = Rects(3);
+            LorroviaMarkPen pen = mgr.GetMarkerPen(3, true);
+            pen.dMarkSpeed = 2500;
+            mgr.SetMarkerPenParam(3, true, pen);
+            string s = "none";
+            Assert.False(mgr.GetCurWorkPenParamData(ref s));
+            Assert.Equal("none", s);
+            mgr.PickEntByIndex(new[] { 1 });
+            Assert.True(mgr.GetCurWorkPenParamData(ref s));
+            Assert.Equal(mgr.GetMarkerPen(3, true).GetDataString(), s);
+        }
     }
 }
