@@ -172,18 +172,27 @@ namespace LanveVio.Tests
             Assert.True(mgr.SetEntIoOutputInfo(Id(mgr, 12), false, 5, 2, true, true, 20, false, ""));
             Assert.False(mgr.SetEntTimerInfo(Id(mgr, 6), 1, false, ""));
 
-            // The stand-in has no vector file import, so a saved control entity is turned into one.
             string file = TempFile(".txt");
             mgr.SaveFile(file, false, false, "", "", "");
             string text = File.ReadAllText(file);
             Assert.All(new[] { "TimeDelay\td\t2.5", "FlyMoveDist\td\t12", "PulsePerUnit\td\t1000", "FailJumpIndex\ti\t4", "JumpIndex\ti\t6",
                 "Prompt\ts\twait", "IoLow\ti\t8", "PulseTimeMs\td\t20" }, val => Assert.Contains("VAL\t" + val + "\n", text));
-            File.WriteAllText(file, text.Replace("BEGIN\t" + (int)JEntType.JUMPINDEX + "\t", "BEGIN\t" + (int)JEntType.VECTORFILE + "\t"));
-            Assert.True(mgr.OpenFile(file));
-            Assert.True(mgr.SetEntVectorFileInfo(Id(mgr, 9), "a.plt", true, false, false, true, false, 30, 0, false, 0, 0, 0, false, ""));
-            Assert.False(mgr.SetEntVectorFileInfo(Id(mgr, 5), "a.plt", true, false, false, true, false, 30, 0, false, 0, 0, 0, false, ""));
-            mgr.SaveFile(file, false, false, "", "", "");
-            Assert.Contains("VAL\tFile\ts\ta.plt\n", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void VectorFile_ImportAndFileInfoReadThePlotFilesStrokes()
+        {
+            string square = TempFile(".plt"), other = TempFile(".plt");
+            File.WriteAllText(square, "IN;SP1;PU0,0;PD400,0,400,400,0,400,0,0;PU;");
+            File.WriteAllText(other, "IN;PU40,80;PD;PA120,80;PU;PA0,0;PD0,40;");
+            JczEntMgr mgr = new JczEntMgr(0);
+            Assert.True(mgr.ImportFile(square));
+            LorroviaEntListInfo info = mgr.InfoAllEnt[0];
+            Assert.Equal((JEntType.VECTORFILE, 1, 0.0, 0.0, 10.0, 10.0), ((JEntType)info.type, mgr.PickEntCount, info.dMinx, info.dMiny, info.dMaxx, info.dMaxy));
+            Assert.True(mgr.SetEntVectorFileInfo(Id(mgr, 0), other, true, false, false, false, false, 0, 0, false, 0, 0, 0, false, ""));
+            info = mgr.InfoAllEnt[0];
+            Assert.Equal((0.0, 0.0, 3.0, 2.0), (info.dMinx, info.dMiny, info.dMaxx, info.dMaxy));
+            Assert.False(mgr.SetEntVectorFileInfo(Id(mgr, 0), other + ".missing", true, false, false, false, false, 0, 0, false, 0, 0, 0, false, ""));
         }
 
         [Fact]

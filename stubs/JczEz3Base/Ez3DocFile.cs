@@ -82,8 +82,9 @@ namespace JczEz3Base
         }
 
         /// <summary>
-        /// Adds a saved document's entities, or an image file as a bitmap entity at the origin
-        /// with pen 0, to the current layer; what it adds becomes the pick.
+        /// Adds a saved document's entities, a plot file (.plt) as a vector-file entity named by
+        /// the file, or an image file as a bitmap entity at the origin, both with pen 0, to the
+        /// current layer; what it adds becomes the pick.
         /// </summary>
         public static E3_ERR E3_ImportFileToEntMgr(string strFile, E3_ID idEM, bool bUndo, string strUndo)
         {
@@ -91,6 +92,15 @@ namespace JczEz3Base
             if (doc == null)
                 return E3_ERR.E3_ERR_INVALID_ID;
             E3Doc read = ReadDoc(strFile);
+            if (read == null && string.Equals(Path.GetExtension(strFile), ".plt", StringComparison.OrdinalIgnoreCase))
+            {
+                Pt2d[][] lines = ReadPlt(strFile);
+                return lines == null ? E3_ERR.E3_ERR_FILE : AddShape(idEM, 0, JEntType.VECTORFILE, true, e =>
+                {
+                    e.Name = Path.GetFileName(strFile);
+                    e.Values["File"] = strFile;
+                }, lines);
+            }
             if (read == null)
                 return ImportImage(strFile, doc);
             MoveEnts(read, doc, true);
@@ -104,6 +114,50 @@ namespace JczEz3Base
             if (!ImageSizeMm(strFile, out w, out h))
                 return E3_ERR.E3_ERR_FILE;
             return E3_CreateBitmap(doc.Id, 0, strFile, 0, 0, new PT_2D(0, 0), true, false, "");
+        }
+
+        /// <summary>
+        /// A plot file's pen-down strokes as polylines in mm: HPGL commands IN, SP, PU, PD and PA
+        /// separated by ';', absolute x,y pairs, 40 plotter units a mm. Null when the file is
+        /// missing, unreadable or holds another command.
+        /// </summary>
+        internal static Pt2d[][] ReadPlt(string strFile)
+        {
+            List<Pt2d[]> lines = new List<Pt2d[]>();
+            List<Pt2d> stroke = new List<Pt2d> { new Pt2d(0, 0) };
+            bool bDown = false;
+            try
+            {
+                foreach (string cmd in (File.ReadAllText(strFile) + ";PU").Split(';'))
+                {
+                    string op = cmd.Trim().ToUpperInvariant();
+                    if (op == "" || op == "IN" || op.StartsWith("SP"))
+                        continue;
+                    if (op.StartsWith("PU") || op.StartsWith("PD"))
+                        bDown = op[1] == 'D';
+                    else if (!op.StartsWith("PA"))
+                        return null;
+                    if (!bDown && stroke.Count > 1)
+                    {
+                        lines.Add(stroke.ToArray());
+                        stroke.RemoveRange(0, stroke.Count - 1);
+                    }
+                    string[] xy = op.Length > 2 ? op.Substring(2).Split(',') : new string[0];
+                    if (xy.Length % 2 != 0)
+                        return null;
+                    for (int i = 0; i < xy.Length; i += 2)
+                    {
+                        if (!bDown)
+                            stroke.Clear();
+                        stroke.Add(new Pt2d(P(xy[i]) / 40, P(xy[i + 1]) / 40));
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            return lines.ToArray();
         }
 
         /// <summary>Moves the entities of every layer of one document to the current layer of another.</summary>

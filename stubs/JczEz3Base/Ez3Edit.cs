@@ -549,12 +549,23 @@ namespace JczEz3Base
                 "High", bHigh, "Pulse", bPulse, "PulseTimeMs", dPulseTimeMs);
         }
 
+        /// <summary>Reads the plot file into the entity's outline and stores the values; a file ReadPlt cannot read is refused.</summary>
         public static E3_ERR E3_SetEntVectorFileInfo(E3_ID idEM, E3_ID idEnt, string strFileName, bool bOptimize, bool bAutoConnect, bool bDynFile, bool bFixedX, bool bFixedY,
             double dSizeX, double dSizeY, bool bFixedCoor, double dFixedCoorX, double dFixedCoorY, int nFixedPos, bool bUndo, string strUndo)
         {
-            return SetValues(idEM, idEnt, JEntType.VECTORFILE, "File", strFileName ?? "", "Optimize", bOptimize, "AutoConnect", bAutoConnect,
+            E3Ent ent;
+            E3_ERR err = EntOf(idEM, idEnt, JEntType.VECTORFILE, out ent);
+            if (err != E3_ERR.noerr)
+                return err;
+            Pt2d[][] lines = ReadPlt(strFileName);
+            if (lines == null)
+                return E3_ERR.E3_ERR_FILE;
+            ent.Lines.Clear();
+            ent.Lines.AddRange(lines);
+            Store(ent, "File", strFileName, "Optimize", bOptimize, "AutoConnect", bAutoConnect,
                 "DynFile", bDynFile, "FixedX", bFixedX, "FixedY", bFixedY, "SizeX", dSizeX, "SizeY", dSizeY, "FixedCoor", bFixedCoor,
                 "FixedCoorX", dFixedCoorX, "FixedCoorY", dFixedCoorY, "FixedPos", nFixedPos);
+            return err;
         }
 
         // ---- bitmaps
