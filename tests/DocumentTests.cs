@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Text;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using JczEz3Base;
 using JczMath;
@@ -374,7 +375,7 @@ namespace LanveVio.Tests
             fonts.Initial();
             int nTtf = fonts.TTFCount;
             using (InstalledFontCollection installed = new InstalledFontCollection())
-                Assert.Equal(installed.Families.Length, nTtf);
+                Assert.Equal(installed.Families.Select(f => f.Name).Distinct(), Enumerable.Range(0, nTtf).Select(i => fonts.GetFont(i).FontName));
             Assert.Equal((nTtf + 5, 1, 1, 1, 2), (fonts.FontCount, fonts.JSFCount, fonts.DMFCount, fonts.BCFCount, fonts.SHXCount));
             Assert.Equal(nTtf, fonts.GetFirstFontId(2) - 1);
             Assert.Equal("roman", fonts.GetFont(fonts.GetFirstFontId(4)).FontName);

@@ -332,15 +332,17 @@ namespace JczEz3Base
 
         // ---- fonts
         /// <summary>
-        /// The installed TrueType families as TTF records, then the .jsf, .dmf, .bcf and .shx
-        /// files of the Fonts folder beside the program, by file name, as those types.
+        /// The installed TrueType families as TTF records, each once (Mono gives a family once per
+        /// font file), then the .jsf, .dmf, .bcf and .shx files of the Fonts folder beside the
+        /// program, by file name, as those types.
         /// </summary>
         public static Ez3FontRecord[] E3_GetAllFontRecord()
         {
             List<Ez3FontRecord> fonts = new List<Ez3FontRecord>();
             using (InstalledFontCollection installed = new InstalledFontCollection())
                 foreach (FontFamily family in installed.Families)
-                    fonts.Add(new Ez3FontRecord { FontName = family.Name, FontType = Ez3FontRecord.FONT_TTF });
+                    if (!fonts.Exists(f => f.FontName == family.Name))
+                        fonts.Add(new Ez3FontRecord { FontName = family.Name, FontType = Ez3FontRecord.FONT_TTF });
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fonts");
             string[] exts = { ".jsf", ".dmf", ".bcf", ".shx" };
             if (Directory.Exists(dir))
