@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Text;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using JczEz3Base;
 using JczMath;
@@ -374,7 +375,7 @@ namespace LanveVio.Tests
             fonts.Initial();
             int nTtf = fonts.TTFCount;
             using (InstalledFontCollection installed = new InstalledFontCollection())
-                Assert.Equal(installed.Families.Length, nTtf);
+                Assert.Equal(installed.Families.Select(f => f.Name).Distinct(), Enumerable.Range(0, nTtf).Select(i => fonts.GetFont(i).FontName));
             Assert.Equal((nTtf + 5, 1, 1, 1, 2), (fonts.FontCount, fonts.JSFCount, fonts.DMFCount, fonts.BCFCount, fonts.SHXCount));
             Assert.Equal(nTtf, fonts.GetFirstFontId(2) - 1);
             Assert.Equal("roman", fonts.GetFont(fonts.GetFirstFontId(4)).FontName);
@@ -527,6 +528,21 @@ namespace LanveVio.Tests
             Assert.True(mgr.GetMarkerPen(1, false).DisableMark);
             Assert.False(mgr.SetSplitPen(400, true, ref strErr));
             Assert.StartsWith("SetSplitPen->GetMarkerPenParam->Fail", strErr);
+        }
+
+        [Fact]
+        public void CurWorkPenParamData_IsThePickedPensDataString()
+        {
+            JczEntMgr mgr = Rects(3);
+            LorroviaMarkPen pen = mgr.GetMarkerPen(3, true);
+            pen.dMarkSpeed = 2500;
+            mgr.SetMarkerPenParam(3, true, pen);
+            string s = "none";
+            Assert.False(mgr.GetCurWorkPenParamData(ref s));
+            Assert.Equal("none", s);
+            mgr.PickEntByIndex(new[] { 1 });
+            Assert.True(mgr.GetCurWorkPenParamData(ref s));
+            Assert.Equal(mgr.GetMarkerPen(3, true).GetDataString(), s);
         }
     }
 }
