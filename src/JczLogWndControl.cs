@@ -692,7 +692,7 @@ namespace LanveVio
         }
 
         /// <summary>
-        /// Half the side, in pixels, of the box a click picks with; a press that moves no farther
+        /// The pick tolerance, in pixels, of a click and of a drag; a press that moves no farther
         /// than this before release is a click, not a drag.
         /// </summary>
         public const int PICKTOL_PIXEL = 4;
@@ -763,9 +763,9 @@ namespace LanveVio
         }
 
         /// <summary>
-        /// Ends the drag: the rubber band picks by its two logical corners, a click by a box of
-        /// PICKTOL_PIXEL around the point with the box's side as the tolerance, so that it picks
-        /// as a point (Ctrl and Shift passed on); a pan moves the origin by the drag, logical y
+        /// Ends the drag: the rubber band picks by its two logical corners, a click by its point
+        /// alone (a box of no size) with a tolerance of PICKTOL_PIXEL, so that it always picks as
+        /// a point (Ctrl and Shift passed on); a pan moves the origin by the drag, logical y
         /// growing upward.
         /// </summary>
         public virtual void OnMouseUp(object sender, MouseEventArgs e)
@@ -781,8 +781,7 @@ namespace LanveVio
                 }
                 else
                 {
-                    PickByBox(DPtoLP(new Point(e.X - PICKTOL_PIXEL, e.Y + PICKTOL_PIXEL)),
-                        DPtoLP(new Point(e.X + PICKTOL_PIXEL, e.Y - PICKTOL_PIXEL)), 2 * dTol, bCtrl, bShift);
+                    PickByBox(DPtoLP(e.Location), DPtoLP(e.Location), dTol, bCtrl, bShift);
                 }
             }
             else if (CurMouseState == 2)

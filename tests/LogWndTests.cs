@@ -214,10 +214,11 @@ namespace LanveVio.Tests
             Assert.Equal(new[] { -50.0, 25, 0, -5 }, new[] { m_view.Picks[0][0].X, m_view.Picks[0][0].Y, m_view.Picks[0][1].X, m_view.Picks[0][1].Y });
             Assert.Equal(2, m_view.Tols[0]);
 
-            // A click picks by a box of PICKTOL_PIXEL around the point: 4 px = 2 mm each way.
+            // A click picks at its point alone, within PICKTOL_PIXEL: 4 px = 2 mm.
             m_view.Mouse("down", MouseButtons.Left, 200, 150);
             m_view.Mouse("up", MouseButtons.Left, 202, 151);
-            Assert.Equal(new[] { -1.0, -2.5, 3, 1.5 }, new[] { m_view.Picks[1][0].X, m_view.Picks[1][0].Y, m_view.Picks[1][1].X, m_view.Picks[1][1].Y });
+            Assert.Equal(new[] { 1.0, -0.5, 1, -0.5 }, new[] { m_view.Picks[1][0].X, m_view.Picks[1][0].Y, m_view.Picks[1][1].X, m_view.Picks[1][1].Y });
+            Assert.Equal(2, m_view.Tols[1]);
 
             m_view.EnableMousePick = false;
             m_view.Mouse("down", MouseButtons.Left, 200, 150);

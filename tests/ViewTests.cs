@@ -216,6 +216,27 @@ namespace LanveVio.Tests
             Assert.Equal(new[] { 0.0, 0, 40, 20 }, new[] { box.A.X, box.A.Y, box.B.X, box.B.Y });
         }
 
+        [Fact]
+        public void DocumentView_AClickOnAnOutlinePicksItAtEveryPixel()
+        {
+            m_view.EntMgr = m_mgr;
+            m_view.SetLogWndCenAndSize(10, 5, 41.9, 30);   // 0.10475 mm a pixel: no round binary steps
+            // Clicks on the rectangle's left and top edges, each at the pixel LPtoDP gives.
+            for (int i = 0; i <= 20; i++)
+                foreach (Pt2d p in new[] { P(0, i * 0.5), P(i, 10) })
+                {
+                    Point pt = m_view.LPtoDP(p);
+                    Mouse(m_view.OnMouseDown, MouseButtons.Left, pt.X, pt.Y);
+                    Mouse(m_view.OnMouseUp, MouseButtons.Left, pt.X, pt.Y);
+                    Assert.True(m_mgr.PickEntCount == 1 && m_mgr.PickEntPenNo == 1, $"({p.X}, {p.Y}) at {pt}");
+                }
+            // A click 5 mm below the rectangle picks nothing.
+            Point empty = m_view.LPtoDP(P(10, -5));
+            Mouse(m_view.OnMouseDown, MouseButtons.Left, empty.X, empty.Y);
+            Mouse(m_view.OnMouseUp, MouseButtons.Left, empty.X, empty.Y);
+            Assert.Equal(0, m_mgr.PickEntCount);
+        }
+
         /// <summary>The pen panel beside the view, joined to it and to the document.</summary>
         LorroviaPenParamCtrl Panel(Action<LorroviaPenParamCtrl> setup = null)
         {
