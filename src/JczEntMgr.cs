@@ -1796,6 +1796,7 @@ namespace LanveVio
 		public bool CreateGuildLine(bool bHori, double dPos)
 		{
 			E3_ERR ret = Ez3KernelPrime.E3_CreateGuildLine(m_idEM, bHori, dPos);
+			RefreshCurLayerGuideLine();
 			m_bIsModify = true;
 			if (ret != E3_ERR.noerr)
 				return false;

@@ -405,6 +405,7 @@ namespace LanveVio
                     }
                 }
                 DrawWorkState(g);
+                DrawAllGuideLine(g);
             }
         }
         //--------------------------------框选拾取

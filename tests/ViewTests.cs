@@ -91,6 +91,16 @@ namespace LanveVio.Tests
             return bm;
         }
 
+        /// <summary>The view as painted on the screen.</summary>
+        Bitmap Screen()
+        {
+            m_view.Refresh();
+            Bitmap bm = new Bitmap(400, 300);
+            using (Graphics g = Graphics.FromImage(bm))
+                g.CopyFromScreen(m_view.PointToScreen(Point.Empty), Point.Empty, bm.Size);
+            return bm;
+        }
+
         static readonly Color Dim = Color.FromArgb(255, 128, 128);
 
         [Fact]
@@ -115,14 +125,12 @@ namespace LanveVio.Tests
             m_mgr.PickEntByIndex(new[] { 1, 0 });
             m_mgr.CreateGuildLine(true, 30);
             m_mgr.CreateGuildLine(false, -80);
-            m_mgr.RefreshCurLayerGuideLine();
             m_view.ShowProcessBox = true;
             m_view.ProcessList = new[] { new Box2d(-90, -70, -70, -50), new Box2d(60, 20, 90, 60) };
             m_view.Box2dStateTypeList[1] = 1;
             Bitmap fg = Draw(g =>
             {
                 m_view.DrawForeground(g);
-                m_view.DrawAllGuideLine(g);
                 m_view.DrawAllNode(g, 0, null);
             });
             Assert.True(Is(fg.GetPixel(192, 158), Color.Black));
@@ -140,10 +148,7 @@ namespace LanveVio.Tests
             Assert.True(Is(fg.GetPixel(242, 130), Color.Red));
             Assert.True(Is(fg.GetPixel(308, 150), Color.White));   // none at the circle (310, 150)
             // The window paints the document with the pick's handles over it, on the screen.
-            m_view.Refresh();
-            fg = new Bitmap(400, 300);
-            using (Graphics g = Graphics.FromImage(fg))
-                g.CopyFromScreen(m_view.PointToScreen(Point.Empty), Point.Empty, fg.Size);
+            fg = Screen();
             Assert.True(Is(fg.GetPixel(220, 150), Color.Red));
             Assert.True(Is(fg.GetPixel(248, 122), Color.Black));
             // The pick alone, as the kernel draws it over the document: dimmed, the circle left out.
@@ -235,6 +240,27 @@ namespace LanveVio.Tests
             Mouse(m_view.OnMouseDown, MouseButtons.Left, empty.X, empty.Y);
             Mouse(m_view.OnMouseUp, MouseButtons.Left, empty.X, empty.Y);
             Assert.Equal(0, m_mgr.PickEntCount);
+        }
+
+        [Fact]
+        public void DocumentView_PaintsTheGuideLinesCreatedThroughTheDocument()
+        {
+            m_view.EntMgr = m_mgr;
+            m_view.ForceDrawBackground();
+            Assert.True(m_mgr.CreateGuildLine(false, 10));
+            Assert.True(m_mgr.CreateGuildLine(true, -5));
+            Assert.Equal(new[] { "False 10", "True -5" }, m_mgr.GuildLines.Select(l => l.bHori + " " + l.dPos));
+            int col = m_view.LPtoDP(P(10, 0)).X, row = m_view.LPtoDP(P(0, -5)).Y;
+            Color guide = Color.FromArgb(190, 120, 60);
+            Bitmap bm = Screen();
+            // Dash-dot lines along the whole column and row, and no guide colour off them.
+            int onCol = Enumerable.Range(0, 300).Count(y => Is(bm.GetPixel(col, y), guide)), onRow = Count(bm, row, 0, 399, guide);
+            Assert.InRange(onCol, 150, 299);
+            Assert.InRange(onRow, 200, 399);
+            Assert.Equal(onCol + onRow - (Is(bm.GetPixel(col, row), guide) ? 1 : 0), Enumerable.Range(0, 300).Sum(y => Count(bm, y, 0, 399, guide)));
+            m_view.ShowGuideLine = false;
+            bm = Screen();
+            Assert.Equal(0, Enumerable.Range(0, 300).Sum(y => Count(bm, y, 0, 399, guide)));
         }
 
         /// <summary>The pen panel beside the view, joined to it and to the document.</summary>
