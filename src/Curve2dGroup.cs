@@ -108,18 +108,18 @@ namespace LanveVio
             }
         }
         /// <summary>
-        /// nStartIndex is used both as the first curve to process and as the first field to try.
+        /// Every curve is split from field nStartIndex on.
         /// </summary>
         public void SplitByBox(Box2d[] boxes, Curve2dGroup[] curveGroups, int nStartIndex, double dError)
         {
-            for (int i = nStartIndex; i < m_arrayCurves.Count; i++)
+            for (int i = 0; i < m_arrayCurves.Count; i++)
             {
                 m_arrayCurves[i].SplitByBox(boxes, curveGroups, nStartIndex, dError);
             }
         }
         public void SplitByBox(Box2d[] boxes, Curve2dGroup[] curveGroups, int nStartIndex, double dError,double dOffset)
         {
-            for (int i = nStartIndex; i < m_arrayCurves.Count; i++)
+            for (int i = 0; i < m_arrayCurves.Count; i++)
             {
                 m_arrayCurves[i].SplitByBox(boxes, curveGroups, nStartIndex,dError,dOffset);
             }
@@ -199,7 +199,8 @@ namespace LanveVio
                 m_arrayCurves[index].AffineTransform(idAffineTran);
             }
            
-            UpdateBox(true);
+            UpdateBox(false);
+            m_ptCenOfSplitBox = Ez3KernelPrime.E3_AffineTranStdToReal(idAffineTran, m_ptCenOfSplitBox);
         }
         public void AffineTransform(JczTool.Calibrater.QAffineTran2d idAffineTran)
         {
@@ -208,7 +209,10 @@ namespace LanveVio
                 m_arrayCurves[index].AffineTransform(idAffineTran);
             }
 
-            UpdateBox(true);
+            UpdateBox(false);
+            double x = 0, y = 0;
+            idAffineTran.StdToRealPt(m_ptCenOfSplitBox.X, m_ptCenOfSplitBox.Y, ref x, ref y);
+            m_ptCenOfSplitBox = new Pt2d(x, y);
         }
         /// <summary>
         /// Groups curves whose Z values are equal after scaling by 100000 and truncating, which

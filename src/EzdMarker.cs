@@ -775,6 +775,7 @@ namespace LanveVio
                         if (!RoundLineAutoOffset(pts, dEndAdd[line.Pen], dEndCompAdd[line.Pen], ref pts, ref strErr))
                         {
                             JczTool.JLogFile.Log("RoundLineAutoOffset-->Fail,ERR:" + strErr);
+                            JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                             return false;
                         }
                     }
@@ -792,6 +793,7 @@ namespace LanveVio
                         if (!SoftCircleModeLineAndCircleGroup(pts, ref nDataType, ref ptDataArrayList, ref sErr))
                         {
                             JczTool.JLogFile.Log("SoftCircleModeLineAndCircleGroup-->Fail,ERR:" + sErr);
+                            JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                             return false;
                         }
 
@@ -975,6 +977,7 @@ namespace LanveVio
                                 if (!RoundLineAutoOffset(pts, dEndAdd, dEndCompAdd, ref pts, ref strErr))
                                 {
                                     JczTool.JLogFile.Log("RoundLineAutoOffset-->Fail,ERR:" + strErr);
+                                    JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                                     return false;
                                 }
                             }
@@ -990,6 +993,7 @@ namespace LanveVio
                                 if (!SoftCircleModeLineAndCircleGroup(pts, ref nDataType, ref ptDataArrayList, ref sErr))
                                 {
                                     JczTool.JLogFile.Log("SoftCircleModeLineAndCircleGroup-->Fail,ERR:" + sErr);
+                                    JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                                     return false;
                                 }
 
@@ -1147,6 +1151,7 @@ namespace LanveVio
                             if (!RoundLineAutoOffset(pts, dEndAdd, dEndCompAdd, ref pts, ref strErr))
                             {
                                 JczTool.JLogFile.Log("RoundLineAutoOffset-->Fail,ERR:" + strErr);
+                                JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                                 return false;
                             }
 
@@ -1164,6 +1169,7 @@ namespace LanveVio
                             if (!SoftCircleModeLineAndCircleGroup(pts, ref nDataType, ref ptDataArrayList, ref sErr))
                             {
                                 JczTool.JLogFile.Log("SoftCircleModeLineAndCircleGroup-->Fail,ERR:" + sErr);
+                                JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                                 return false;
                             }
 
@@ -1338,6 +1344,7 @@ namespace LanveVio
                                 if (!RoundLineAutoOffset(pts, dEndAdd, dEndCompAdd, ref pts, ref strErr))
                                 {
                                     JczTool.JLogFile.Log("RoundLineAutoOffset-->Fail,ERR:" + strErr);
+                                    JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                                     return false;
                                 }
                             }
@@ -1433,6 +1440,7 @@ namespace LanveVio
                             if (!RoundLineAutoOffset(pts, dEndAdd, dEndCompAdd, ref pts, ref strErr))
                             {
                                 JczTool.JLogFile.Log("RoundLineAutoOffset-->Fail,ERR:" + strErr);
+                                JczEz3Base.Ez3Kernel.E3_MarkerListEnd(m_idMarker);
                                 return false;
                             }
 
@@ -2229,7 +2237,8 @@ namespace LanveVio
                     {
                         JczMath.Pt2d[] ptArrayTemp = ptBufList[i];
                         // An arc run with fewer than 3 points cannot be fitted. It is merged with
-                        // its neighbours into one line run.
+                        // its neighbours into one line run; at the path's start or end it gives
+                        // its own outer point. The loop goes on with the run after the merged one.
                         if (ptArrayTemp.Length < 3)
                         {
                             List<JczMath.Pt2d> pts = new List<JczMath.Pt2d>();
@@ -2241,16 +2250,21 @@ namespace LanveVio
                                 nRemoveCount++;
                                 pts.AddRange(ptBufList[i - 1]);
                             }
+                            else
+                                pts.Add(ptArrayTemp[0]);
                             if (i != nTypeBufList.Count - 1)
                             {
                                 nRemoveCount++;
                                 pts.AddRange(ptBufList[i + 1]);
                             }
+                            else
+                                pts.Add(ptArrayTemp[ptArrayTemp.Length - 1]);
                             ptBufList.RemoveRange(nStart, nRemoveCount);
                             nTypeBufList.RemoveRange(nStart, nRemoveCount);
 
                             ptBufList.Insert(nStart, pts.ToArray());
                             nTypeBufList.Insert(nStart, 0);
+                            i = nStart;
                         }
                         else
                         {

@@ -457,9 +457,9 @@ namespace LanveVio
 
 		public bool SaveFile(string strFile, bool bSelect, bool bPreImage, string strAuthor, string strTime, string strNotes)
 		{
-			// The save result is not checked. The file name is recorded and the modified flag is
-			// cleared regardless.
-			Ez3Kernel.E3_SaveEntMgrToFile(strFile, m_idEM, bSelect, bPreImage, strAuthor, strTime, strNotes);
+			// A failed save keeps the file name and the modified flag as they were.
+			if (Ez3Kernel.E3_SaveEntMgrToFile(strFile, m_idEM, bSelect, bPreImage, strAuthor, strTime, strNotes) != E3_ERR.noerr)
+				return false;
 
 			m_strCurFileName = strFile;
 			m_bIsModify = false;

@@ -93,11 +93,11 @@ namespace LanveVio
             }
         }
         /// <summary>
-        /// nStartIndex is used both as the first item and as the first field.
+        /// Every item is split from field nStartIndex on.
         /// </summary>
         public void SplitByBox(Box2d[] boxes, Point2dGroup[] PointGroups, int nStartIndex, double dError)
         {
-            for (int i = nStartIndex; i < m_arrayPoint.Count; i++)
+            for (int i = 0; i < m_arrayPoint.Count; i++)
             {
                 m_arrayPoint[i].SplitByBox(boxes, PointGroups, nStartIndex, dError);
             }
@@ -121,7 +121,8 @@ namespace LanveVio
                 m_arrayPoint[index].AffineTransform(idAffineTran);
             }
 
-            UpdateBox(true);
+            UpdateBox(false);
+            m_ptCenOfSplitBox = Ez3KernelPrime.E3_AffineTranStdToReal(idAffineTran, m_ptCenOfSplitBox);
         }
         public void AffineTransform(JczTool.Calibrater.QAffineTran2d idAffineTran)
         {
@@ -130,7 +131,10 @@ namespace LanveVio
                 m_arrayPoint[index].AffineTransform(idAffineTran);
             }
 
-            UpdateBox(true);
+            UpdateBox(false);
+            double x = 0, y = 0;
+            idAffineTran.StdToRealPt(m_ptCenOfSplitBox.X, m_ptCenOfSplitBox.Y, ref x, ref y);
+            m_ptCenOfSplitBox = new Pt2d(x, y);
         }
         /// <summary>
         /// Z values are the same when equal after ×100000 and truncation. Example: 1.000004 and

@@ -108,7 +108,10 @@ namespace LanveVio.Tests
             mgr.CreateGuildLine(true, 7);
             mgr.SetMarkerPenBaseParam(2, "saved", Color.Red, true, false, 3);
             string file = TempFile(".lvd");
-            mgr.SaveFile(file, false, false, "me", "now", "notes");
+            mgr.IsModify = true;
+            Assert.False(mgr.SaveFile(Path.Combine(file + ".missing", "x.lvd"), false, false, "", "", ""));
+            Assert.Equal(("", true), (mgr.StrCurFileName, mgr.IsModify));
+            Assert.True(mgr.SaveFile(file, false, false, "me", "now", "notes"));
 
             JczEntMgr other = Rects(5);
             Assert.True(other.OpenFile(file));

@@ -92,11 +92,27 @@ namespace LanveVio.Tests
             Curve2dGroup[] groups = { new Curve2dGroup() };
             Group(Line(-5, 5, 5, 5)).SplitByBox(fields, groups, 0, 0.0001, 1);
 
-            // The shrunk field keeps the piece from 1 to 5; the copy taken before it is not
-            // handed back, so only that piece stands in the caller's group.
-            Assert.Equal(1, groups[0].CurveCount);
+            // The shrunk field keeps the piece from 1 to 5, and the full field the piece from 0.
+            Assert.Equal(2, groups[0].CurveCount);
             Assert.Equal(1, groups[0].Curve(0).Points[0].X, 6);
             Assert.Equal(5, groups[0].Curve(0).Points[1].X, 6);
+            Assert.Equal(0, groups[0].Curve(1).Points[0].X, 6);
+        }
+
+        [Fact]
+        public void GroupSplitFromALaterField_SplitsEveryItem()
+        {
+            Box2d[] fields = { new Box2d(0, 0, 10, 10), new Box2d(10, 0, 20, 10) };
+            Curve2dGroup[] groups = { new Curve2dGroup(), new Curve2dGroup() };
+            Group(Line(11, 1, 12, 1), Line(13, 1, 14, 1)).SplitByBox(fields, groups, 1, 0.0001);
+            Assert.Equal((0, 2), (groups[0].CurveCount, groups[1].CurveCount));
+
+            Point2dGroup all = new Point2dGroup();
+            all.AddPoint2d(new Point2d(0, 0, 0, 0, new[] { new Pt2d(11, 1) }));
+            all.AddPoint2d(new Point2d(0, 0, 0, 0, new[] { new Pt2d(13, 1) }));
+            Point2dGroup[] points = { new Point2dGroup(), new Point2dGroup() };
+            all.SplitByBox(fields, points, 1, 0.0001);
+            Assert.Equal((0, 2), (points[0].PointCount, points[1].PointCount));
         }
 
         [Fact]
@@ -217,13 +233,23 @@ namespace LanveVio.Tests
         }
 
         [Fact]
-        public void AffineTransformRecomputesTheCentre()
+        public void AffineTransformMovesTheStoredCentre()
         {
             Curve2dGroup g = Group(Line(0, 0, 2, 2));
+            g.CenOfSplitBox = new Pt2d(100, 100);
             g.AffineTransform(new QAffineTran2d(1, 0, 10, 0, 1, 20));
 
             Assert.Equal(new Pt2d(12, 22), g.Curve(0).Points[1]);
-            Assert.Equal(new Pt2d(11, 21), g.CenOfSplitBox);
+            Assert.Equal(new Pt2d(110, 120), g.CenOfSplitBox);
+            g.AffineTransform((JczEz3Base.Ez3Kernel.E3_ID)0);
+            Assert.Equal(new Pt2d(110, 120), g.CenOfSplitBox);
+
+            Point2dGroup pg = PointSets();
+            pg.CenOfSplitBox = new Pt2d(100, 100);
+            pg.AffineTransform(new QAffineTran2d(1, 0, 10, 0, 1, 20));
+            Assert.Equal(new Pt2d(110, 120), pg.CenOfSplitBox);
+            pg.AffineTransform((JczEz3Base.Ez3Kernel.E3_ID)0);
+            Assert.Equal(new Pt2d(110, 120), pg.CenOfSplitBox);
         }
 
         [Fact]

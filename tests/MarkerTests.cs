@@ -476,6 +476,18 @@ namespace LanveVio.Tests
                 // The arc's length at the pen's 1000 mm/s, after its 300 + 100 us laser delays.
                 Assert.Equal(2 * (arc[1] - arc[0]) * Math.PI / 180 + 0.4, ms[1] - ms[0], 2);
             }
+
+            // A run of one short step is marked as a line with its neighbours, keeping its own
+            // point at the path's start or end or when alone, and the arc after it is still fitted.
+            double[] arcAfter = Enumerable.Range(18, 19).SelectMany(i => new[] { 12 + 2 * Math.Cos(i * Math.PI / 18), 2 * Math.Sin(i * Math.PI / 18) }).ToArray();
+            foreach (double[] xy in new[] { new double[] { 0, 0, 0.1, 0, 5, 0, 10, 0 }, new double[] { 0, 0, 5, 0, 5.1, 0 }, new double[] { 0, 0, 0.1, 0 },
+                new double[] { 0, 0, 5, 0, 5.1, 0 }.Concat(arcAfter).ToArray() })
+            {
+                List<string> log = Logged(m, () => Assert.True(m.MarkCurveGroup(doc, Curves(Curve(0, xy)), 0, 0, 0)));
+                string[] kinds = log.Where(l => l.Contains(" -> ")).Select(l => l.Split(' ')[0] + " " + l.Split(' ')[1]).ToArray();
+                Assert.Equal(xy.Length > 8 ? new[] { "Path 4", "Arc" } : new[] { "Path " + xy.Length / 2 }, kinds.Select(k => k.StartsWith("Arc") ? "Arc" : k));
+                Assert.True(Pos(m).Dist(new Pt2d(xy[xy.Length - 2], xy[xy.Length - 1])) < 1e-6);
+            }
             m.Dispose();
             doc.Dispose();
         }
