@@ -922,7 +922,7 @@ namespace LanveVio
                 }
                 if ((CLIP_Flag_Start & CLIP_Flag_End) != 0)
                 {
-                    return CLIP_CLIPVIEW;
+                    return CLIP_NOVIEW;
                 }
 
                 // A vertical segment crossing a y edge is clamped in y directly, because the slope
@@ -1107,7 +1107,7 @@ namespace LanveVio
                 }
                 if ((CLIP_Flag_Start & CLIP_Flag_End) != 0)
                 {
-                    return CLIP_CLIPVIEW;
+                    return CLIP_NOVIEW;
                 }
 
                 if (((CLIP_Flag_Start | CLIP_Flag_End) & 0x1100) != 0)
@@ -1340,8 +1340,8 @@ namespace LanveVio
             {
                 pt = LPtoDP(ptLog);
             }
-            SolidBrush brush = new SolidBrush(pen.Color);
-            g.FillEllipse(brush, pt.X, pt.Y, 5, 5);
+            using (SolidBrush brush = new SolidBrush(pen.Color))
+                g.FillEllipse(brush, pt.X, pt.Y, 5, 5);
         }
 
         public virtual void DrawAllLogObject(Graphics g)
@@ -1439,6 +1439,7 @@ namespace LanveVio
                     }
                 }
             }
+            pt.Dispose();
         }
 
         public virtual void DrawWorkSpace(Graphics g)
@@ -1492,6 +1493,7 @@ namespace LanveVio
                         pen.DashStyle = DashStyle.Custom;
                         pen.DashPattern = new Single[] { 4, 4 };
                         g.DrawRectangle(pen, new Rectangle(ptCaliLeft.X, ptCaliRight.Y, ptCaliRight.X - ptCaliLeft.X, ptCaliLeft.Y - ptCaliRight.Y));
+                        pen.Dispose();
                     }
                 }
 
@@ -1508,6 +1510,8 @@ namespace LanveVio
 				// The buffer is recreated at the new client size, and the paint handlers copy it
 				// at (0, 0) as it is. 32 bits a pixel: Mono's double-buffered paint draws no
 				// 24-bit bitmap, so the window stayed blank there.
+				if (m_imageDrawBack != null)
+					m_imageDrawBack.Dispose();
 				m_imageDrawBack = new Bitmap(this.Width, this.Height, PixelFormat.Format32bppRgb); 
                 ForceDrawBackground();
                 if (OnViewRegionChanged != null)
@@ -1612,6 +1616,7 @@ namespace LanveVio
                 default:
                     break;
             }
+            pen.Dispose();
         }
     }
 }

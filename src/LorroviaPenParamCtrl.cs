@@ -947,6 +947,9 @@ namespace LanveVio
         /// </summary>
         private void ChangeParamState()
         {
+            // The enable and color rows (1 and 2) are locked only in read-only mode.
+            for (int i = 1; i < 3 && !m_bDisableChangeOnOff && i < this.qPropertyGridCtrl1.Item.Count; i++)
+                this.qPropertyGridCtrl1.Item[i].IsReadOnly = m_bOnlyRead;
             // OnlyRead takes precedence over the pen state: every row is locked, including the
             // enable and color rows that stay editable for a disabled pen.
             if(m_bOnlyRead)
@@ -965,8 +968,9 @@ namespace LanveVio
                 // color rows editable, so a disabled pen can still be switched back on, while
                 // everything from UseDefParam down is locked. PenNo and PenName keep the read-only
                 // flag they were given when added. Inserting or reordering rows above UseDefParam
-                // shifts every index used in this method.
-                for (int i = 4; i < this.qPropertyGridCtrl1.Item.Count; i++)
+                // shifts every index used in this method. With DisableChangeOnOff only PenName
+                // (row 0) comes before the parameter rows.
+                for (int i = m_bDisableChangeOnOff ? 1 : 4; i < this.qPropertyGridCtrl1.Item.Count; i++)
                 {
                     this.qPropertyGridCtrl1.Item[i].IsReadOnly = true;
                 }
@@ -977,12 +981,13 @@ namespace LanveVio
                 // is unlocked on its own. The rows after it are locked exactly while the pen uses
                 // the default parameters, so default values cannot be edited through this pen. The
                 // Count check covers a grid holding four rows or fewer, where index 4 does not
-                // exist.
-                if (this.qPropertyGridCtrl1.Item.Count > 4)
+                // exist. With DisableChangeOnOff there is no UseDefParam row, and the parameter
+                // rows start at 1.
+                if (!m_bDisableChangeOnOff && this.qPropertyGridCtrl1.Item.Count > 4)
                 {
                     this.qPropertyGridCtrl1.Item[4].IsReadOnly = false;
                 }
-                for (int i = 5; i < this.qPropertyGridCtrl1.Item.Count; i++)
+                for (int i = m_bDisableChangeOnOff ? 1 : 5; i < this.qPropertyGridCtrl1.Item.Count; i++)
                 {
                     this.qPropertyGridCtrl1.Item[i].IsReadOnly = m_penParam.UseDefParam;
                 }

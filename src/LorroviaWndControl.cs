@@ -112,6 +112,11 @@ namespace LanveVio
             get { return m_entMgr; }
             set
             {
+                if (m_entMgr != null)
+                {
+                    m_entMgr.OnEntMgrChanged -= this.ForceDrawBackground;
+                    m_entMgr.OnSelectEntChanged -= this.OnSelectEntChangedEvent;
+                }
                 m_entMgr = value;
                 if (m_entMgr != null)
                 {
@@ -245,8 +250,8 @@ namespace LanveVio
 
             if (IsFill)
             {
-                SolidBrush brsh = new SolidBrush(Drawcolor);
-                g.FillRectangle(brsh, new Rectangle(A.X+2, B.Y+2, B.X - A.X-4, A.Y - B.Y-4));
+                using (SolidBrush brsh = new SolidBrush(Drawcolor))
+                    g.FillRectangle(brsh, new Rectangle(A.X+2, B.Y+2, B.X - A.X-4, A.Y - B.Y-4));
             }
             else
             {
@@ -254,6 +259,7 @@ namespace LanveVio
                 pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
                 pen.DashPattern = new float[] { 2, 2 };
                 g.DrawRectangle(pen, new Rectangle(A.X+2, B.Y+2, B.X - A.X-4, A.Y - B.Y-4));
+                pen.Dispose();
             }
         }
         private void DrawCross(Graphics g, Pt2d PtCross, Color Drawcolor)
@@ -262,6 +268,7 @@ namespace LanveVio
             Pen pen = new Pen(Drawcolor, 2);
             g.DrawLine(pen, Pcenter.X - 25, Pcenter.Y, Pcenter.X + 25, Pcenter.Y);
             g.DrawLine(pen, Pcenter.X, Pcenter.Y - 25, Pcenter.X, Pcenter.Y + 25);
+            pen.Dispose();
         }
 
         //-----------------------------绘制出辅助图形
@@ -310,6 +317,7 @@ namespace LanveVio
 
                             }
                         }
+                        pen.Dispose();
                     }
                 }
             }
@@ -455,12 +463,14 @@ namespace LanveVio
                 Pt2d[] ptFrame = new Pt2d[9];
                 Point[] ptDev = new Point[9];
                 GetPickFrame(box, ptFrame, ptDev, PICK_BOX_SIZE);//获取拾取框
-                JGdi32.BitBlt(g, ptDev[8].X - 3, ptDev[8].Y - 3, 7, 7,
-                     new Bitmap(Resources.bitmap1), 0, 0, 6684742);//居中绘制
+                using (Bitmap bmpRes = Resources.bitmap1, bmp = new Bitmap(bmpRes))
+                    JGdi32.BitBlt(g, ptDev[8].X - 3, ptDev[8].Y - 3, 7, 7,
+                         bmp, 0, 0, 6684742);//居中绘制
+                using (Bitmap bmpRes = Resources.bmp00008, bmp = new Bitmap(bmpRes))
                 for (int i = 0; i < 8; i++)
                 {
                     JGdi32.BitBlt(g, ptDev[i].X - 3, ptDev[i].Y - 3, 7, 7,
-                        new Bitmap(Resources.bmp00008), 0, 0, 6684742);
+                        bmp, 0, 0, 6684742);
                 }
             }
         }
