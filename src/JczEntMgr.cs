@@ -469,17 +469,17 @@ namespace LanveVio
 		public bool OpenFile(string strFile)
 		{
 			// The caches are refreshed even when opening fails, so the display matches whatever
-			// the kernel now holds.
+			// the kernel now holds. The file name and the modified flag change only on success.
 			E3_ERR ret = Ez3Kernel.E3_OpenFileToEntMgr(strFile, m_idEM, false, false);
 
 			RefreshAllEnInfo();
 			RefreshCurPickEntInfo();
 			RefreshCurLayerInfo();
+			if (ret != E3_ERR.noerr)
+				return false;
 			m_strCurFileName = strFile;
 			m_bIsModify = false;
-			if (ret == E3_ERR.noerr)
-				return true;
-			return false;
+			return true;
 		}
 
 		public bool AddModeOpenFile(string strFile)
@@ -503,11 +503,11 @@ namespace LanveVio
 			if (EnRefreshCurPickEntInf)
 				RefreshCurPickEntInfo();
 			RefreshCurLayerInfo();
+			if (ret != E3_ERR.noerr)
+				return false;
 			m_strCurFileName = strFile;
 			m_bIsModify = false;
-			if (ret == E3_ERR.noerr)
-				return true;
-			return false;
+			return true;
 		}
 
 		public bool ImportFile(string strFile)

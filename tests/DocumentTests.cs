@@ -136,6 +136,7 @@ namespace LanveVio.Tests
             Assert.True(adding.ImportFile(ImageFile()));
             Assert.Equal((JEntType.BITMAP, 1), ((JEntType)adding.InfoAllEnt[7].type, adding.PickEntCount));
             Assert.False(adding.OpenFile(file + ".missing"));
+            Assert.Equal(("", true), (adding.StrCurFileName, adding.IsModify));
             Assert.Equal(8, adding.AllEntCount);
             adding.SaveFile(file, true, false, "", "", "");
             Assert.True(other.OpenFile(file));
