@@ -144,8 +144,7 @@ namespace LanveVio
                 ptlist.Add(points[index]);
             }
             ptlist.Add(ptStart);
-            Pt2d[] newpts = ptlist.ToArray();
-            points = newpts;
+            points = ptlist.ToArray();
             return true;
 
         }

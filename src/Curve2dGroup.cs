@@ -155,7 +155,6 @@ namespace LanveVio
                         // Refreshes the box before the inclusion test, since the points may have
                         // changed since it was last computed.
                         curve.UpdateBox();
-                        Box2d box = curve.Box;
                         bool bAdd = false;
                         for (int k = 0; k < boxn.Length; k++)
                         {
@@ -231,7 +230,7 @@ namespace LanveVio
             Curve2dGroup[] rstGroup = new Curve2dGroup[arrayZ.Count];
             for (int i = 0; i < m_arrayCurves.Count; i++)
             {
-                Curve2d curve = (Curve2d)m_arrayCurves[i];
+                Curve2d curve = m_arrayCurves[i];
                 int Z = (int)(curve.Z*100000);
                 int index = arrayZ.IndexOf(Z);
                 if (rstGroup[index] == null)

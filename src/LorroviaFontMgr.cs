@@ -97,7 +97,7 @@ namespace LanveVio
 	    {
 		    for(int i = 0; i < m_arrayFonts.Length; i++)
 		    {
-			    Ez3FontRecord font = (Ez3FontRecord)m_arrayFonts[i];
+			    Ez3FontRecord font = m_arrayFonts[i];
 			    if(nFontType == 0 && font.IsTTF)
 				    return i;
 			    if(nFontType == 1 && font.IsJSF)
@@ -124,7 +124,7 @@ namespace LanveVio
 		    int nCount = 0;
 		    for(int i = 0; i < m_arrayFonts.Length; i++)
 		    {
-			    Ez3FontRecord font = (Ez3FontRecord)m_arrayFonts[i];
+			    Ez3FontRecord font = m_arrayFonts[i];
 			    if(nFontType == 0 && font.IsTTF)
 			    {
 				    if(index == nCount)

@@ -214,12 +214,12 @@ namespace LanveVio
                 return null;
 
             int num = nEndSeg - nStartSeg;
-            Point2d Point2d = new Point2d(this, num + 2, nStartSeg);
+            Point2d point2d = new Point2d(this, num + 2, nStartSeg);
 
-            Point2d.Points[0] = GetPoint(fTS,nStartSeg);
-            Point2d.Points[Point2d.Points.Length - 1] = GetPoint(fTE,nEndSeg);
-            Point2d.UpdateBox();
-            return Point2d;
+            point2d.Points[0] = GetPoint(fTS,nStartSeg);
+            point2d.Points[point2d.Points.Length - 1] = GetPoint(fTE,nEndSeg);
+            point2d.UpdateBox();
+            return point2d;
         }
         /// <summary>
         /// Same field walk as Curve2d.SplitByBox. The points outside a crossed field go on to the
@@ -272,8 +272,8 @@ namespace LanveVio
                     else
                         nCount1++;
                 }
-                Pt2d[] num1 = new Pt2d[nCount1];
-                Pt2d[] num2 = new Pt2d[nCount2];
+                Pt2d[] ptsOut = new Pt2d[nCount1];
+                Pt2d[] ptsIn = new Pt2d[nCount2];
                 int m, n;
                 m = 0;
                 n = 0;
@@ -281,20 +281,20 @@ namespace LanveVio
                 {
                     if (bVisit[i])
                     {
-                        num2[n] = points[i];
+                        ptsIn[n] = points[i];
                         n++;
                     }
                     else
                     {
-                        num1[m] = points[i];
+                        ptsOut[m] = points[i];
                         m++;
                     }
                 }
                 
                 // This uses the Z and A properties, which return the same values as the fields.
-                PointGroups.AddPoint2d(new Point2d(type, pen, Z, A, num2));
+                PointGroups.AddPoint2d(new Point2d(type, pen, Z, A, ptsIn));
                 ArrayList arayCurves = new ArrayList();
-                arayCurves.Add(new Point2d(type, pen, Z, A, num1));
+                arayCurves.Add(new Point2d(type, pen, Z, A, ptsOut));
                 return arayCurves;
             }
             return null;

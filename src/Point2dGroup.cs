@@ -53,8 +53,8 @@ namespace LanveVio
             {
                 for (int i = 0; i < m_arrayPoint.Count; i++)
                 {
-                    Point2d Point2d = m_arrayPoint[i];
-                    group.AddPoint2d(new Point2d(Point2d));
+                    Point2d point2d = m_arrayPoint[i];
+                    group.AddPoint2d(new Point2d(point2d));
                 }
             }
             return group;
@@ -152,7 +152,7 @@ namespace LanveVio
             Point2dGroup[] rstGroup = new Point2dGroup[arrayZ.Count];
             for (int i = 0; i < m_arrayPoint.Count; i++)
             {
-                Point2d point2d = (Point2d)m_arrayPoint[i];
+                Point2d point2d = m_arrayPoint[i];
                 int Z = (int)(point2d.Z * 100000);
                 int index = arrayZ.IndexOf(Z);
                 if (rstGroup[index] == null)
