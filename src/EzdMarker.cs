@@ -283,8 +283,7 @@ namespace LanveVio
                 {
                     string strPath = System.Windows.Forms.Application.StartupPath + @"\Param";
                     strPath += string.Format("\\DefLmc.cor");
-                    bool bRet = Ez3KernelPrime.E3_FunCF9(m_idMarker, strPath, nMode,ptCoor, dScanField, dCaliField);
-                    return bRet;
+                    return Ez3KernelPrime.E3_FunCF9(m_idMarker, strPath, nMode,ptCoor, dScanField, dCaliField);
                 }
                 else
                 {
@@ -325,9 +324,7 @@ namespace LanveVio
                     // The grid starts at the lower-left corner -dFieldSize/2; the column step is
                     // dFieldSize/(col-1) and the row step dFieldSize/(row-1). Example: field 100
                     // with 5 columns gives origin -50 and step 25. row and col must be at least 2.
-                    bool bRet = Ez3KernelPrime.E3_SetMultiPointCor2(m_cfgMarker.CorrectFile, strPath, ptCoor, row, col, -dFieldSize / 2, -dFieldSize / 2, dFieldSize / (col - 1), dFieldSize / (row - 1));
-
-                    return bRet;
+                    return Ez3KernelPrime.E3_SetMultiPointCor2(m_cfgMarker.CorrectFile, strPath, ptCoor, row, col, -dFieldSize / 2, -dFieldSize / 2, dFieldSize / (col - 1), dFieldSize / (row - 1));
                 }
                 else
                 {
@@ -750,7 +747,6 @@ namespace LanveVio
             // loop count is 0 or less, nothing is sent.
             int nMaxMarkCount = MarkList.Max();
 
-            double dAccDist = 0;
             for (int i = 0; i < nMaxMarkCount; i++)
             {
                 for (int j = 0; j < curveGroup.CurveCount; j++)
@@ -765,8 +761,6 @@ namespace LanveVio
                     {
                         continue;
                     }
-                    double dAccDistMove = dAccDist;
-                    double accdm = dFreq[line.Pen];
                     JczMath.Pt2d[] pts = line.Points;
                     if (bACCMode[line.Pen] && MarkDataSoftOffset)
                     {
@@ -1273,22 +1267,22 @@ namespace LanveVio
 
             int offsetPenIndex = PenIndex + PenOffset;
 
-            LorroviaMarkPen MPbeta = new LorroviaMarkPen();
-            EM.GetMarkerPenParam(PenIndex, true, ref MPbeta);
-            LorroviaMarkPen MPalpha = new LorroviaMarkPen();
-            EM.GetMarkerPenParam(offsetPenIndex, true, ref MPalpha);
+            LorroviaMarkPen MP = new LorroviaMarkPen();
+            EM.GetMarkerPenParam(PenIndex, true, ref MP);
+            LorroviaMarkPen MP2 = new LorroviaMarkPen();
+            EM.GetMarkerPenParam(offsetPenIndex, true, ref MP2);
 
-            double dEndAdd = MPbeta.dAccDist;
-            double dEndCompAdd = MPbeta.dEndComp;
-            bool bACCMode = !MPbeta.bEnableACCMode;
-            double dFreq = MPbeta.dFreq;
-            bool bSkyWrite = MPbeta.bEnSkyWrite;
+            double dEndAdd = MP.dAccDist;
+            double dEndCompAdd = MP.dEndComp;
+            bool bACCMode = !MP.bEnableACCMode;
+            double dFreq = MP.dFreq;
+            bool bSkyWrite = MP.bEnSkyWrite;
 
-            double dEndAdd2 = MPalpha.dAccDist;
-            double dEndCompAdd2 = MPalpha.dEndComp;
-            bool bACCMode2 = !MPalpha.bEnableACCMode;
-            double dFreq2 = MPalpha.dFreq;
-            bool bSkyWrite2 = MPalpha.bEnSkyWrite;
+            double dEndAdd2 = MP2.dAccDist;
+            double dEndCompAdd2 = MP2.dEndComp;
+            bool bACCMode2 = !MP2.bEnableACCMode;
+            double dFreq2 = MP2.dFreq;
+            bool bSkyWrite2 = MP2.bEnSkyWrite;
 
             if (JczEz3Base.Ez3Kernel.E3_MarkerListReady(m_idMarker, EM.ID, 0) != JczEz3Base.Ez3Kernel.E3_ERR.E3_ERR_NOERROR)
             {
@@ -1361,9 +1355,9 @@ namespace LanveVio
                                 return false;
                             }
                             // Closed curves of either pen get the PenIndex pen's cooling delay.
-                            if (MPbeta.nProMode_CoolDelay > 0)
+                            if (MP.nProMode_CoolDelay > 0)
                             {
-                                JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MPbeta.nProMode_CoolDelay);
+                                JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MP.nProMode_CoolDelay);
                             }
                         }
                         else
@@ -1401,9 +1395,9 @@ namespace LanveVio
                                     }
                                 }
 
-                                if (MPbeta.nProMode_CoolDelay > 0)
+                                if (MP.nProMode_CoolDelay > 0)
                                 {
-                                    JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MPbeta.nProMode_CoolDelay);
+                                    JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MP.nProMode_CoolDelay);
                                 }
                             }
 
@@ -1457,14 +1451,14 @@ namespace LanveVio
                             return false;
                         }
                         // Each pen's own cooling delay is applied to its curves.
-                        if (line.Pen == offsetPenIndex && MPalpha.nProMode_CoolDelay > 0)
+                        if (line.Pen == offsetPenIndex && MP2.nProMode_CoolDelay > 0)
                         {
-                            JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MPalpha.nProMode_CoolDelay);
+                            JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MP2.nProMode_CoolDelay);
                         }
 
-                        if (line.Pen == PenIndex && MPbeta.nProMode_CoolDelay > 0)
+                        if (line.Pen == PenIndex && MP.nProMode_CoolDelay > 0)
                         {
-                            JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MPbeta.nProMode_CoolDelay);
+                            JczEz3Base.Ez3Kernel.E3_MarkerDelayUsToList(m_idMarker, 1000 * MP.nProMode_CoolDelay);
                         }
                     }
                 }
