@@ -472,7 +472,7 @@ namespace LanveVio
                 if (maxx > m_dLogMaxX)
                 {
                     m_dLogOriginX = m_dLogMinX;
-                    m_dViewScale = (m_dLogMaxX - m_dLogMinX) / (double)m_nDevWndWidth;
+                    m_dViewScale = (m_dLogMaxX - m_dLogMinX) / m_nDevWndWidth;
                 }
 
                 UpdateLogClipBound();
@@ -500,7 +500,7 @@ namespace LanveVio
                 if (maxy > m_dLogMaxY)
                 {
                     m_dLogOriginY = m_dLogMinY;
-                    m_dViewScale = (m_dLogMaxY - m_dLogMinY) / (double)m_nDevWndHeight;
+                    m_dViewScale = (m_dLogMaxY - m_dLogMinY) / m_nDevWndHeight;
                 }
 
                 UpdateLogClipBound();
@@ -544,8 +544,8 @@ namespace LanveVio
                 m_dLogOriginX = m_dLogMinX;
                 m_dLogOriginY = m_dLogMinY;
 
-                double sx = (m_dLogMaxX - m_dLogMinX) / (double)m_nDevWndWidth;
-                double sy = (m_dLogMaxY - m_dLogMinY) / (double)m_nDevWndHeight;
+                double sx = (m_dLogMaxX - m_dLogMinX) / m_nDevWndWidth;
+                double sy = (m_dLogMaxY - m_dLogMinY) / m_nDevWndHeight;
 
                 if (sx < sy)
                 {
@@ -575,8 +575,8 @@ namespace LanveVio
         /// </summary>
         public void SetLogWndCenAndSize(double x, double y, double w, double h)
         {
-            double sx = w / (double)m_nDevWndWidth;
-            double sy = h / (double)m_nDevWndHeight;
+            double sx = w / m_nDevWndWidth;
+            double sy = h / m_nDevWndHeight;
 
             double s = 0;
             if (sx < sy)
@@ -594,7 +594,7 @@ namespace LanveVio
 
         public double DevLenToLogLen(int len)
         {
-            return (double)(len * m_dViewScale);
+            return len * m_dViewScale;
         }
 
         /// <summary>
@@ -602,8 +602,7 @@ namespace LanveVio
         /// </summary>
         public int LogLenToDevLen(double len)
         {
-            int lenLP = (int)(len / m_dViewScale);
-            return lenLP;
+            return (int)(len / m_dViewScale);
         }
 
         /// <summary>
@@ -1166,8 +1165,7 @@ namespace LanveVio
                 if ((CLIP_Flag_Tmp & 1) != 0)
                 {
                     x = nMinx;
-                    int my = (y1 - y0) * (nMinx - x0);
-                    y = y0 + my / (x1 - x0);
+                    y = y0 + (y1 - y0) * (nMinx - x0) / (x1 - x0);
                 }
                 else if ((CLIP_Flag_Tmp & 0x1000) != 0)
                 {
@@ -1402,25 +1400,25 @@ namespace LanveVio
             double endx = startx + LogWndWidth + 2 * GridLineSpace;
             double endy = starty + LogWndHeight + 2 * GridLineSpace;
 
-            Pen pt = new Pen(Color.FromArgb(200, 200, 200), 1);
+            Pen pen = new Pen(Color.FromArgb(200, 200, 200), 1);
             // Type 0 draws full lines; any other value draws a 3-pixel cross at each grid point.
             if (GridType == 0)
             {
-                Pt2d x1 = new Pt2d();
-                Pt2d x2 = new Pt2d();
-                x1.Y = starty;
-                x2.Y = endy;
+                Pt2d ptStart = new Pt2d();
+                Pt2d ptEnd = new Pt2d();
+                ptStart.Y = starty;
+                ptEnd.Y = endy;
                 for (double x = startx; x < endx; x += GridLineSpace)
                 {
-                    x1.X = x2.X = x;
-                    DrawLogLine(g, pt, x1, x2, null, false);
+                    ptStart.X = ptEnd.X = x;
+                    DrawLogLine(g, pen, ptStart, ptEnd, null, false);
                 }
-                x1.X = startx;
-                x2.X = endx;
+                ptStart.X = startx;
+                ptEnd.X = endx;
                 for (double y = starty; y < endy; y += GridLineSpace)
                 {
-                    x1.Y = x2.Y = y;
-                    DrawLogLine(g, pt, x1, x2, null, false);
+                    ptStart.Y = ptEnd.Y = y;
+                    DrawLogLine(g, pen, ptStart, ptEnd, null, false);
                 }
             }
             else
@@ -1434,12 +1432,12 @@ namespace LanveVio
                         ptLog.Y = y;
                         Point ptDev = LPtoDP(ptLog);
 
-                        g.DrawLine(pt, ptDev.X - 1, ptDev.Y, ptDev.X + 1, ptDev.Y);
-                        g.DrawLine(pt, ptDev.X, ptDev.Y - 1, ptDev.X, ptDev.Y + 1);
+                        g.DrawLine(pen, ptDev.X - 1, ptDev.Y, ptDev.X + 1, ptDev.Y);
+                        g.DrawLine(pen, ptDev.X, ptDev.Y - 1, ptDev.X, ptDev.Y + 1);
                     }
                 }
             }
-            pt.Dispose();
+            pen.Dispose();
         }
 
         public virtual void DrawWorkSpace(Graphics g)

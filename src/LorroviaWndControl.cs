@@ -364,8 +364,8 @@ namespace LanveVio
                 // not apply.
                 if (CurMouseState == 4)
                 {
-                    int nCnt = 0, nPenPt = 0;
-                    m_entMgr.GetPickParam(ref nCnt, ref nPenPt);
+                    int nCnt = 0, nPenNo = 0;
+                    m_entMgr.GetPickParam(ref nCnt, ref nPenNo);
                     if (nCnt > 0)//拾取内容存在
                     {
                         int nMtxMode = 0;
@@ -382,8 +382,8 @@ namespace LanveVio
                 {
                     // When not dragging, the handles are drawn by inverting pixels. Drawing them a
                     // second time restores the background.
-                    int nCnt = 0, nPenPt = 0;
-                    Box2d box = m_entMgr.GetPickParam(ref nCnt, ref nPenPt);
+                    int nCnt = 0, nPenNo = 0;
+                    Box2d box = m_entMgr.GetPickParam(ref nCnt, ref nPenNo);
                     if (nCnt > 0 && box != null)//拾取内容存在
                     {
                         Pt2d[] ptFrame = new Pt2d[9];
@@ -392,15 +392,15 @@ namespace LanveVio
 
                         if (CurMouseState == 4)
                         {
-                            JGdi32.BitBlt(g, ptDev[8].X - 6, ptDev[8].Y - 6, 13, 13, new Bitmap(Resources.bmp00007), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[0].X - 7, ptDev[0].Y - 7, 14, 14, new Bitmap(Resources.bmp00002), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[2].X - 7, ptDev[2].Y - 7, 14, 14, new Bitmap(Resources.bmp00004), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[4].X - 7, ptDev[4].Y - 7, 14, 14, new Bitmap(Resources.bmp00003), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[6].X - 7, ptDev[6].Y - 7, 14, 14, new Bitmap(Resources.bmp00001), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[1].X - 7, ptDev[1].Y - 3, 14, 5, new Bitmap(Resources.bmp00005), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[5].X - 7, ptDev[5].Y - 3, 14, 5, new Bitmap(Resources.bmp00005), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[3].X - 3, ptDev[3].Y - 7, 5, 14, new Bitmap(Resources.bmp00006), 0, 0, 6684742);
-                            JGdi32.BitBlt(g, ptDev[7].X - 3, ptDev[7].Y - 7, 5, 14, new Bitmap(Resources.bmp00006), 0, 0, 6684742);
+                            JGdi32.BitBlt(g, ptDev[8].X - 6, ptDev[8].Y - 6, 13, 13, new Bitmap(Resources.bmp00007), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[0].X - 7, ptDev[0].Y - 7, 14, 14, new Bitmap(Resources.bmp00002), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[2].X - 7, ptDev[2].Y - 7, 14, 14, new Bitmap(Resources.bmp00004), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[4].X - 7, ptDev[4].Y - 7, 14, 14, new Bitmap(Resources.bmp00003), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[6].X - 7, ptDev[6].Y - 7, 14, 14, new Bitmap(Resources.bmp00001), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[1].X - 7, ptDev[1].Y - 3, 14, 5, new Bitmap(Resources.bmp00005), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[5].X - 7, ptDev[5].Y - 3, 14, 5, new Bitmap(Resources.bmp00005), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[3].X - 3, ptDev[3].Y - 7, 5, 14, new Bitmap(Resources.bmp00006), 0, 0, JGdi32.SRCINVERT);
+                            JGdi32.BitBlt(g, ptDev[7].X - 3, ptDev[7].Y - 7, 5, 14, new Bitmap(Resources.bmp00006), 0, 0, JGdi32.SRCINVERT);
                         }
                         else
                         {
@@ -456,8 +456,8 @@ namespace LanveVio
         }
         public void DrawNormalPickFrame(Graphics g)
         {
-            int nCnt = 0, nPenPt = 0;
-            Box2d box = EntMgr.GetPickParam(ref nCnt, ref nPenPt);
+            int nCnt = 0, nPenNo = 0;
+            Box2d box = EntMgr.GetPickParam(ref nCnt, ref nPenNo);
             if (nCnt > 0)
             {
                 Pt2d[] ptFrame = new Pt2d[9];
@@ -465,20 +465,20 @@ namespace LanveVio
                 GetPickFrame(box, ptFrame, ptDev, PICK_BOX_SIZE);//获取拾取框
                 using (Bitmap bmpRes = Resources.bitmap1, bmp = new Bitmap(bmpRes))
                     JGdi32.BitBlt(g, ptDev[8].X - 3, ptDev[8].Y - 3, 7, 7,
-                         bmp, 0, 0, 6684742);//居中绘制
+                         bmp, 0, 0, JGdi32.SRCINVERT);//居中绘制
                 using (Bitmap bmpRes = Resources.bmp00008, bmp = new Bitmap(bmpRes))
                 for (int i = 0; i < 8; i++)
                 {
                     JGdi32.BitBlt(g, ptDev[i].X - 3, ptDev[i].Y - 3, 7, 7,
-                        bmp, 0, 0, 6684742);
+                        bmp, 0, 0, JGdi32.SRCINVERT);
                 }
             }
         }
         //---------拾取框的焦点的不同种类，返回值-1表示没有点击上
         public int GetCurPickFocusIndex(Point pt)
         {
-            int nCnt = 0, nPenPt = 0;
-            Box2d box = m_entMgr.GetPickParam(ref nCnt, ref nPenPt);
+            int nCnt = 0, nPenNo = 0;
+            Box2d box = m_entMgr.GetPickParam(ref nCnt, ref nPenNo);
             if (nCnt > 0)//拾取内容存在
             {
                 Pt2d[] ptFrame = new Pt2d[9];
@@ -593,8 +593,8 @@ namespace LanveVio
         }
         public Matrix2d GetPickTretchTranformMatrix(Pt2d pt1, Pt2d pt2, ref int nMtxMode, int nFlag)
         {
-            int nCnt = 0, nPenPt = 0;
-            Box2d box = m_entMgr.GetPickParam(ref nCnt, ref nPenPt);
+            int nCnt = 0, nPenNo = 0;
+            Box2d box = m_entMgr.GetPickParam(ref nCnt, ref nPenNo);
             if (nCnt <= 0)
             {
                 return null;
@@ -890,13 +890,13 @@ namespace LanveVio
         {
             if (m_penParamCtrl != null)
             {
-                int nCnt = 0, nPenPt = 0;
-                m_entMgr.GetPickParam(ref nCnt, ref nPenPt);
+                int nCnt = 0, nPenNo = 0;
+                m_entMgr.GetPickParam(ref nCnt, ref nPenNo);
                 // The pen panel follows the selection only when something is picked. Clearing the
                 // selection leaves it unchanged.
                 if (nCnt > 0)
                 {
-                    m_penParamCtrl.OnCurrentPenChanged(this, nPenPt);
+                    m_penParamCtrl.OnCurrentPenChanged(this, nPenNo);
                 }
             }
             Invalidate();//重画
