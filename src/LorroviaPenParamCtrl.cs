@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using JczTool;
 using JczControl.JPropertyGrid;
-using JPropertyGrid = JczControl.JPropertyGrid;
 using JczMath;
 using JczEz3Base;
 using System.Drawing;
@@ -1007,261 +1006,261 @@ namespace LanveVio
 
             for (int i = 0; i < this.qPropertyGridCtrl1.Item.Count; i++)
             {
-                if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PenNo")
+                if (this.qPropertyGridCtrl1.Item[i].Name == "PenNo")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PenNo;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PenName")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PenName")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PenName;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PenColor")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PenColor")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PenColor;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "DisableMark")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "DisableMark")
                 {
                     // Same inversion as at creation: the row shows Enable Mark.
                     this.qPropertyGridCtrl1.Item[i].Value = !m_penParam.DisableMark;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "UseDefParam")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "UseDefParam")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.UseDefParam;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PenColor")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PenColor")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PenColor;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "MarkLoop")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "MarkLoop")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.MarkLoop;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "MarkSpeed")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "MarkSpeed")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.MarkSpeed;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FreqKHz")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FreqKHz")
                 {
                     // Same display scaling as at creation: FreqKHz divided by m_ShowRatio_Freq.
                     this.qPropertyGridCtrl1.Item[i].Value = (m_penParam.FreqKHz / m_ShowRatio_Freq);
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PowerRatio")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PowerRatio")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PowerRatio;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "QPulseWidth")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "QPulseWidth")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.QPulseWidth;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "Current")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "Current")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.Current;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "StartTC")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "StartTC")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.StartTC;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "LaserOffTC")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "LaserOffTC")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.LaserOffTC;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EndTC")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EndTC")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EndTC;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PolyTC")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PolyTC")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PolyTC;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "JumpSpeed")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "JumpSpeed")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.JumpSpeed;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "MinJumpDelayTCUs")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "MinJumpDelayTCUs")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.MinJumpDelayTCUs;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "MaxJumpDelayTCUs")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "MaxJumpDelayTCUs")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.MaxJumpDelayTCUs;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "JumpLengthLimit")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "JumpLengthLimit")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.JumpLengthLimit;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PointTime")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PointTime")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.dPointTimeMs;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PulsePointMode")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PulsePointMode")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.bPulsePointMode;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PulseNum")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PulseNum")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.nPulseNum;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnOptimizeMode")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnOptimizeMode")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.bEnableACCMode;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EndComp")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EndComp")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.dEndComp;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "AccDist")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "AccDist")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.dAccDist;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "BreakAngle")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "BreakAngle")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.dBreakAngle;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FocusDelta")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FocusDelta")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.dFocusDelta;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FocusCount")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FocusCount")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.nFocusCount;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FocusOffSet")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FocusOffSet")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.dFocusOffSet;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "CoolDelay")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "CoolDelay")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.nProMode_CoolDelay;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SkyWriteLaserOnShift")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SkyWriteLaserOnShift")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SkyWriteLaserOnShift;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnSkyWrite")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnSkyWrite")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnSkyWrite;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SkyWriteLimitAngle")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SkyWriteLimitAngle")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SkyWriteLimitAngle;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SkyWriteNpost")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SkyWriteNpost")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SkyWriteNpost;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SkyWriteNprev")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SkyWriteNprev")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SkyWriteNprev;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SkyWriteTimelag")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SkyWriteTimelag")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SkyWriteTimelag;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnSelfCurveTol")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnSelfCurveTol")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnSelfCurveTol;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SelfCurveTol")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SelfCurveTol")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SelfCurveTol;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnWobbleMode")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnWobbleMode")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnWobbleMode;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "WobbleDiameter")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "WobbleDiameter")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.WobbleDiameter;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "WobbleDiameterB")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "WobbleDiameterB")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.WobbleDiameterB;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "WobbleDist")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "WobbleDist")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.WobbleDist;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "WobbleType")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "WobbleType")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.WobbleType;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnPowerRampAcc")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnPowerRampAcc")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnPowerRampAcc;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PowerRampAccLen")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PowerRampAccLen")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PowerRampAccLen;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PowerRampAccStartRatio")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PowerRampAccStartRatio")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PowerRampAccStartRatio;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnPowerRampDec")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnPowerRampDec")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnPowerRampDec;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PowerRampDecLen")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PowerRampDecLen")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PowerRampDecLen;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "PowerRampDecStartRatio")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "PowerRampDecStartRatio")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.PowerRampDecStartRatio;
                 } 
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnSpeedRampAcc")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnSpeedRampAcc")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnSpeedRampAcc;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SpeedRampAccLen")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SpeedRampAccLen")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SpeedRampAccLen;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SpeedRampAccStartRatio")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SpeedRampAccStartRatio")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SpeedRampAccStartRatio;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnSpeedRampDec")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnSpeedRampDec")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnSpeedRampDec;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SpeedRampDecLen")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SpeedRampDecLen")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SpeedRampDecLen;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "SpeedRampDecStartRatio")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "SpeedRampDecStartRatio")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.SpeedRampDecStartRatio;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnFreqRampAcc")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnFreqRampAcc")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnFreqRampAcc;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FreqRampAccLen")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FreqRampAccLen")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.FreqRampAccLen;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FreqRampAccStartRatio")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FreqRampAccStartRatio")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.FreqRampAccStartRatio;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnFreqRampDec")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnFreqRampDec")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnFreqRampDec;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FreqRampDecLen")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FreqRampDecLen")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.FreqRampDecLen;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "FreqRampDecStartRatio")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "FreqRampDecStartRatio")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.FreqRampDecStartRatio;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "EnMarkStepMode")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "EnMarkStepMode")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.EnMarkStepMode;
                 }
-                else if (((JPropertyGrid.JPropertyDescriptor)(this.qPropertyGridCtrl1.Item[i])).Name == "MarkStepDis")
+                else if (this.qPropertyGridCtrl1.Item[i].Name == "MarkStepDis")
                 {
                     this.qPropertyGridCtrl1.Item[i].Value = m_penParam.MarkStepDis;
                 }
