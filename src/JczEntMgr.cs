@@ -412,7 +412,7 @@ namespace LanveVio
 
 			E3_ERR ret = Ez3KernelPrime.E3_GetEntBmpFileInfo(BmpEnt, ref strFile, ref bBidir, ref dBiDirOffset, ref bDrillMode, ref dDrillTime, ref bScanY, ref bPixelPower, ref bFixedDPI, ref nDpiX, ref nDpiY, ref bDynFile, ref bFixedX, ref bFixedY, ref dSizeX, ref dSizeY, ref nFixedPosition, ref bGray, ref bInvert, ref bDither, ref bOptimize, ref bLineOffset, ref bLineIncrement, ref nLineIncrement, ref nMinLowGrayPt, ref bDisableMarkLowGrayPt, ref dAccDist, ref dDecDist, ref GrayCurvePt, GrayCurveBuf, GrayScaleBuf);
 
-			if (ret != 0)
+			if (ret != E3_ERR.noerr)
 			{
 				return false;
 			}
@@ -442,7 +442,7 @@ namespace LanveVio
 			}
 
 			E3_ERR ret = Ez3KernelPrime.E3_GetEntBmpFileData(BmpEnt, ref ImageW, ref ImageH, ref ImageScanW, ref ImageBitCount, ref Imagedata);
-			if (ret != 0)
+			if (ret != E3_ERR.noerr)
 				return false;
 			return true;
 		}
@@ -450,7 +450,7 @@ namespace LanveVio
 		public bool SetBmpEntData(E3_ID BmpEnt, int ImageW, int ImageH, int ImageScanW, int ImageBitCount, byte[] Imagedata)
 		{
 			E3_ERR ret = Ez3KernelPrime.E3_SetEntBmpFileData(BmpEnt, ImageW, ImageH, ImageScanW, ImageBitCount, Imagedata);
-			if (ret != 0)
+			if (ret != E3_ERR.noerr)
 				return false;
 			return true;
 		}
@@ -1223,9 +1223,9 @@ namespace LanveVio
 			// Bit 3 (MARK_INPUTLOCK) is toggled while the other mode bits and base Z are
 			// preserved. The IO high and low words are then stored on the current layer.
 			if (EnInputLock == true)
-				nMarkMode |= 8;
+				nMarkMode |= MARK_INPUTLOCK;
 			else
-				nMarkMode &= ~8;
+				nMarkMode &= ~MARK_INPUTLOCK;
 
 			Ez3KernelPrime.E3_SetLayerBaseParam2(m_idEM, this.CurLayerIndex, nMarkMode, dz, true, JLangFile.Str("MODIFY", "Modify"));
 
@@ -1248,7 +1248,7 @@ namespace LanveVio
 			}
 
 			// A failed or skipped read leaves the mode at 0, which reports input lock as off.
-			EnInputLock = (nMarkMode & 8) != 0;
+			EnInputLock = (nMarkMode & MARK_INPUTLOCK) != 0;
 
 			E3_ID idLayer = GetAllLayerId()[nLayerIndex];
 			ushort wIoHigh = 0;
@@ -1272,8 +1272,8 @@ namespace LanveVio
 			// Bit 0 set means auto-scale is OFF, which is the inverse of the other flags. A mode
 			// value of 0 therefore reports AutoScale as true.
 			AutoScale = (nMarkMode & 1) == 0;
-			SpeedPriority = (nMarkMode & 2) != 0;
-			PensIndependent = (nMarkMode & 4) != 0;
+			SpeedPriority = (nMarkMode & MARK_SPEEDPRIORITY) != 0;
+			PensIndependent = (nMarkMode & MARK_PENSINDEPENDENT) != 0;
 			return;
 		}
 		//记录印字分条数据属性
@@ -1288,9 +1288,9 @@ namespace LanveVio
 			Ez3KernelPrime.E3_GetLayerBaseParam2(m_idEM, this.CurLayerIndex, ref nMarkMode,ref dz);
 
 			AutoScale = (nMarkMode & 1) == 0;
-			SpeedPriority = (nMarkMode & 2) != 0;
-			PensIndependent = (nMarkMode & 4) != 0;
-			NoMarkSelectData = (nMarkMode & 16) != 0;
+			SpeedPriority = (nMarkMode & MARK_SPEEDPRIORITY) != 0;
+			PensIndependent = (nMarkMode & MARK_PENSINDEPENDENT) != 0;
+			NoMarkSelectData = (nMarkMode & MARK_NOTSELECTMARK) != 0;
 			return;
 		}
 		//记录印字分条数据属性
@@ -1305,10 +1305,10 @@ namespace LanveVio
 			Ez3KernelPrime.E3_GetLayerBaseParam2(m_idEM, this.CurLayerIndex, ref nMarkMode,ref dz);
 
 			AutoScale = (nMarkMode & 1) == 0;
-			SpeedPriority = (nMarkMode & 2) != 0;
-			PensIndependent = (nMarkMode & 4) != 0;
-			NoMarkSelectData = (nMarkMode & 16) != 0;
-			BadMarkLayer= (nMarkMode & 32) != 0;
+			SpeedPriority = (nMarkMode & MARK_SPEEDPRIORITY) != 0;
+			PensIndependent = (nMarkMode & MARK_PENSINDEPENDENT) != 0;
+			NoMarkSelectData = (nMarkMode & MARK_NOTSELECTMARK) != 0;
+			BadMarkLayer= (nMarkMode & MARK_BADMARKLAYER) != 0;
 			return;
 		}
 
@@ -1324,10 +1324,10 @@ namespace LanveVio
 			Ez3KernelPrime.E3_GetLayerBaseParam2(m_idEM, this.CurLayerIndex, ref nMarkMode, ref dz);
 
 			AutoScale = (nMarkMode & 1) == 0;
-			SpeedPriority = (nMarkMode & 2) != 0;
-			PensIndependent = (nMarkMode & 4) != 0;
-			NoMarkSelectData = (nMarkMode & 16) != 0;
-			BadMarkLayer = (nMarkMode & 32) != 0;
+			SpeedPriority = (nMarkMode & MARK_SPEEDPRIORITY) != 0;
+			PensIndependent = (nMarkMode & MARK_PENSINDEPENDENT) != 0;
+			NoMarkSelectData = (nMarkMode & MARK_NOTSELECTMARK) != 0;
+			BadMarkLayer = (nMarkMode & MARK_BADMARKLAYER) != 0;
 			BarcodeLayer = (nMarkMode & MARK_BARCODELAYER) != 0;
 			return;
 		}
@@ -1347,14 +1347,14 @@ namespace LanveVio
 				nMarkMode |= 1;
 
 			if (SpeedPriority == true)
-				nMarkMode |= 2;
+				nMarkMode |= MARK_SPEEDPRIORITY;
 			else
-				nMarkMode &= ~2;
+				nMarkMode &= ~MARK_SPEEDPRIORITY;
 
 			if (PensIndependent == true)
-				nMarkMode |= 4;
+				nMarkMode |= MARK_PENSINDEPENDENT;
 			else
-				nMarkMode &= ~4;
+				nMarkMode &= ~MARK_PENSINDEPENDENT;
 
 			Ez3KernelPrime.E3_SetLayerBaseParam2(m_idEM, this.CurLayerIndex, nMarkMode, dz, true, JLangFile.Str("MODIFY", "Modify"));
 			return;
@@ -1372,19 +1372,19 @@ namespace LanveVio
 				nMarkMode |= 1;
 
 			if (SpeedPriority == true)
-				nMarkMode |= 2;
+				nMarkMode |= MARK_SPEEDPRIORITY;
 			else
-				nMarkMode &= ~2;
+				nMarkMode &= ~MARK_SPEEDPRIORITY;
 
 			if (PensIndependent == true)
-				nMarkMode |= 4;
+				nMarkMode |= MARK_PENSINDEPENDENT;
 			else
-				nMarkMode &= ~4;
+				nMarkMode &= ~MARK_PENSINDEPENDENT;
 
 			if (NoMarkSelectData == true)
-				nMarkMode |= 16;
+				nMarkMode |= MARK_NOTSELECTMARK;
 			else
-				nMarkMode &= ~16;
+				nMarkMode &= ~MARK_NOTSELECTMARK;
 
 			Ez3KernelPrime.E3_SetLayerBaseParam2(m_idEM, this.CurLayerIndex, nMarkMode, dz, true, JLangFile.Str("MODIFY", "Modify"));
 			return;
@@ -1402,24 +1402,24 @@ namespace LanveVio
 				nMarkMode |= 1;
 
 			if (SpeedPriority == true)
-				nMarkMode |= 2;
+				nMarkMode |= MARK_SPEEDPRIORITY;
 			else
-				nMarkMode &= ~2;
+				nMarkMode &= ~MARK_SPEEDPRIORITY;
 
 			if (PensIndependent == true)
-				nMarkMode |= 4;
+				nMarkMode |= MARK_PENSINDEPENDENT;
 			else
-				nMarkMode &= ~4;
+				nMarkMode &= ~MARK_PENSINDEPENDENT;
 
 			if (NoMarkSelectData == true)
-				nMarkMode |= 16;
+				nMarkMode |= MARK_NOTSELECTMARK;
 			else
-				nMarkMode &= ~16;
+				nMarkMode &= ~MARK_NOTSELECTMARK;
 
 			if (BadMarkLayer == true)
-				nMarkMode |= 32;
+				nMarkMode |= MARK_BADMARKLAYER;
 			else
-				nMarkMode &= ~32;
+				nMarkMode &= ~MARK_BADMARKLAYER;
 
 			Ez3KernelPrime.E3_SetLayerBaseParam2(m_idEM, this.CurLayerIndex, nMarkMode, dz, true, JLangFile.Str("MODIFY", "Modify"));
 			return;
@@ -1439,31 +1439,29 @@ namespace LanveVio
 				nMarkMode |= 1;
 
 			if (SpeedPriority == true)
-				nMarkMode |= 2;
+				nMarkMode |= MARK_SPEEDPRIORITY;
 			else
-				nMarkMode &= ~2;
+				nMarkMode &= ~MARK_SPEEDPRIORITY;
 
 			if (PensIndependent == true)
-				nMarkMode |= 4;
+				nMarkMode |= MARK_PENSINDEPENDENT;
 			else
-				nMarkMode &= ~4;
+				nMarkMode &= ~MARK_PENSINDEPENDENT;
 
 			if (NoMarkSelectData == true)
-				nMarkMode |= 16;
+				nMarkMode |= MARK_NOTSELECTMARK;
 			else
-				nMarkMode &= ~16;
+				nMarkMode &= ~MARK_NOTSELECTMARK;
 
 			if (BadMarkLayer == true)
-				nMarkMode |= 32;
+				nMarkMode |= MARK_BADMARKLAYER;
 			else
-				nMarkMode &= ~32;
+				nMarkMode &= ~MARK_BADMARKLAYER;
 
-			// The barcode-layer bit is 0x40, which is the same value as the mask cleared in the
-			// else branch.
 			if (BarcodeLayer == true)
 				nMarkMode |= MARK_BARCODELAYER;
 			else
-				nMarkMode &= ~64;
+				nMarkMode &= ~MARK_BARCODELAYER;
 
 			Ez3KernelPrime.E3_SetLayerBaseParam2(m_idEM, this.CurLayerIndex, nMarkMode, dz, true, JLangFile.Str("MODIFY", "Modify"));
 			return;
@@ -1653,7 +1651,7 @@ namespace LanveVio
 
 			E3_ERR ret=Ez3Kernel.E3_GetEntParam(EntID,
 				ref dMinX, ref dMinY, ref dMaxX, ref dMaxY, ref  dMinZ, ref dMaxZ, ref nType);
-			if (ret != 0)
+			if (ret != E3_ERR.noerr)
 				return false;
 			return true;
 		}
@@ -1968,15 +1966,15 @@ namespace LanveVio
 		 
 		public Pt2d[] GetEntBoxCen(string EntName)
 		{
-			List<Pt2d> box = new List<Pt2d>();
+			List<Pt2d> lstPtCen = new List<Pt2d>();
 			for (int i = 0; i < this.m_infoAllEnt.Length; i++)
 			{
 				if (m_infoAllEnt[i].Name() == EntName)
 				{
-					box.Add(new Pt2d((m_infoAllEnt[i].dMinx+ m_infoAllEnt[i].dMaxx)/2.0,(m_infoAllEnt[i].dMiny+m_infoAllEnt[i].dMaxy)/2.0));
+					lstPtCen.Add(new Pt2d((m_infoAllEnt[i].dMinx+ m_infoAllEnt[i].dMaxx)/2.0,(m_infoAllEnt[i].dMiny+m_infoAllEnt[i].dMaxy)/2.0));
 				}
 			}
-			return box.ToArray();
+			return lstPtCen.ToArray();
 		}
 		//hide one pen ent
 		public void HidePenEnt(int Pen,bool Hide)
@@ -2277,7 +2275,7 @@ namespace LanveVio
 		{
 			try
 			{
-				Box2d[] m_boxArr = new Box2d[m_idAlineList.Length];
+				Box2d[] boxArr = new Box2d[m_idAlineList.Length];
 
 				double dMaxX = 0;
 				double dMaxY = 0;
@@ -2301,24 +2299,24 @@ namespace LanveVio
 						strErr = "ALineGroupEnt->Fail,GetEntBaseInfo->" + ret.ToString();
 						return false;
 					}
-					m_boxArr[i] = new Box2d(box.A.x, box.A.y, box.B.x, box.B.y);
+					boxArr[i] = new Box2d(box.A.x, box.A.y, box.B.x, box.B.y);
 					if (i == 0)
 					{
-						dMaxX = m_boxArr[i].B.X;
-						dMaxY = m_boxArr[i].B.Y;
-						dMinX = m_boxArr[i].A.X;
-						dMinY = m_boxArr[i].A.Y;
+						dMaxX = boxArr[i].B.X;
+						dMaxY = boxArr[i].B.Y;
+						dMinX = boxArr[i].A.X;
+						dMinY = boxArr[i].A.Y;
 					}
 					else
 					{
-						if (m_boxArr[i].B.X > dMaxX)
-							dMaxX = m_boxArr[i].B.X;
-						if (m_boxArr[i].B.Y > dMaxY)
-							dMaxY = m_boxArr[i].B.Y;
-						if (m_boxArr[i].A.X < dMinX)
-							dMinX = m_boxArr[i].A.X;
-						if (m_boxArr[i].A.Y < dMinY)
-							dMinY = m_boxArr[i].A.Y;
+						if (boxArr[i].B.X > dMaxX)
+							dMaxX = boxArr[i].B.X;
+						if (boxArr[i].B.Y > dMaxY)
+							dMaxY = boxArr[i].B.Y;
+						if (boxArr[i].A.X < dMinX)
+							dMinX = boxArr[i].A.X;
+						if (boxArr[i].A.Y < dMinY)
+							dMinY = boxArr[i].A.Y;
 					}
 				}
 
@@ -2330,7 +2328,7 @@ namespace LanveVio
 					// and 6 aligns to min Y.
 					if (ALineMode == 0)
 					{
-						Pt2d ptOffSet = ptCenter - m_boxArr[i].GetCenterPt();
+						Pt2d ptOffSet = ptCenter - boxArr[i].GetCenterPt();
 						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], ptOffSet.X, ptOffSet.Y, 0, 0, 0);
 						if (ret != E3_ERR.noerr)
 						{
@@ -2340,7 +2338,7 @@ namespace LanveVio
 					}
 					else if (ALineMode == 1)
 					{
-						double dOffSetX = dMinX - m_boxArr[i].A.X;
+						double dOffSetX = dMinX - boxArr[i].A.X;
 						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], dOffSetX, 0, 0, 0, 0);
 						if (ret != E3_ERR.noerr)
 						{
@@ -2350,7 +2348,7 @@ namespace LanveVio
 					}
 					else if (ALineMode == 2)
 					{
-						Pt2d ptOffSet = ptCenter - m_boxArr[i].GetCenterPt();
+						Pt2d ptOffSet = ptCenter - boxArr[i].GetCenterPt();
 						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], ptOffSet.X, 0, 0, 0, 0);
 						if (ret != E3_ERR.noerr)
 						{
@@ -2360,7 +2358,7 @@ namespace LanveVio
 					}
 					else if (ALineMode == 3)
 					{
-						double dOffSetX = dMaxX - m_boxArr[i].B.X;
+						double dOffSetX = dMaxX - boxArr[i].B.X;
 						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], dOffSetX, 0, 0, 0, 0);
 						if (ret != E3_ERR.noerr)
 						{
@@ -2370,7 +2368,7 @@ namespace LanveVio
 					}
 					else if (ALineMode == 4)
 					{
-						double dOffSetY = dMaxY - m_boxArr[i].B.Y;
+						double dOffSetY = dMaxY - boxArr[i].B.Y;
 						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], 0, dOffSetY, 0, 0, 0);
 						if (ret != E3_ERR.noerr)
 						{
@@ -2380,7 +2378,7 @@ namespace LanveVio
 					}
 					else if (ALineMode == 5)
 					{
-						Pt2d ptOffSet = ptCenter - m_boxArr[i].GetCenterPt();
+						Pt2d ptOffSet = ptCenter - boxArr[i].GetCenterPt();
 						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], 0, ptOffSet.Y, 0, 0, 0);
 						if (ret != E3_ERR.noerr)
 						{
@@ -2391,8 +2389,8 @@ namespace LanveVio
 					else if (ALineMode == 6)
 					{
 						// This mode shifts in Y by the distance to the overall minimum Y.
-						double dOffSetX = dMinY - m_boxArr[i].A.Y;
-						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], 0, dOffSetX, 0, 0, 0);
+						double dOffSetY = dMinY - boxArr[i].A.Y;
+						E3_ERR ret = Ez3Kernel.E3_MoveRotateEnt(m_idAlineList[i], 0, dOffSetY, 0, 0, 0);
 						if (ret != E3_ERR.noerr)
 						{
 							strErr = "ALineGroupEnt->Fail,MoveRotateEnt->" + ret.ToString();
@@ -2499,8 +2497,8 @@ namespace LanveVio
 			int nPenNo = -1;
 			// GetPickParam returns a null box when nothing is picked, so that case ends the call
 			// early.
-			Box2d bodBoxPick = this.GetPickParam(ref pickCount, ref nPenNo);
-			if (bodBoxPick == null)
+			Box2d boxPick = this.GetPickParam(ref pickCount, ref nPenNo);
+			if (boxPick == null)
 				return false;
 			
 			E3_ID[] PickEntIdList;
@@ -2513,14 +2511,14 @@ namespace LanveVio
 			int y = 0;
 			double dSplitX = 0;
 			double dSplitY = 0;
-			bool bRowFirst = ((nArrayFlag & ARRAY_BIDIR) == ARRAY_BIDIR);
+			bool bBidir = ((nArrayFlag & ARRAY_BIDIR) == ARRAY_BIDIR);
 			bool bYFirst = ((nArrayFlag & ARRAY_YFIRST) == ARRAY_YFIRST);
 			if ((nArrayFlag & ARRAY_SPACINGEDGE) == ARRAY_SPACINGEDGE)
 			{
 				// With the edge-spacing flag, the step is the gap plus the selection size. For
 				// example, a 10-wide selection with xDist 2 gives a step of 12.
-				dSplitX = xDist + bodBoxPick.Width;
-				dSplitY = yDist + bodBoxPick.Height;
+				dSplitX = xDist + boxPick.Width;
+				dSplitY = yDist + boxPick.Height;
 			}
 			else
 			{
@@ -2544,7 +2542,7 @@ namespace LanveVio
 						x = i % xCount;
 						y = (i / xCount);
 						//列交错
-						if (bRowFirst && (x % 2 == 1))
+						if (bBidir && (x % 2 == 1))
 							y = yCount - 1 - y;
 					}
 					else
@@ -2554,15 +2552,15 @@ namespace LanveVio
 						// reverses x on odd rows.
 						x = i / yCount;
 						y = i % yCount;
-						if (bRowFirst && (y % 2 == 1))
+						if (bBidir && (y % 2 == 1))
 							x = xCount - 1 - x;
 					}
 					//复制
 					for (int j = 0; j < pickCount; j++)
 					{
-						E3_ID m_idNewEnt = Ez3KernelPrime.E3_CopyEntity(PickEntIdList[j]);
-						Ez3KernelPrime.E3_AddEntityToChild(m_idEM, m_idNewEnt, m_idCurLayer, false);
-						Ez3Kernel.E3_MoveRotateEnt(m_idNewEnt, x * dSplitX, y * dSplitY, 0, 0, 0);
+						E3_ID idNewEnt = Ez3KernelPrime.E3_CopyEntity(PickEntIdList[j]);
+						Ez3KernelPrime.E3_AddEntityToChild(m_idEM, idNewEnt, m_idCurLayer, false);
+						Ez3Kernel.E3_MoveRotateEnt(idNewEnt, x * dSplitX, y * dSplitY, 0, 0, 0);
 						// New copies are assumed to land at the end of the entity list. Their
 						// expected indices are tracked so they can be picked after the refresh.
 						curEntCount++;
