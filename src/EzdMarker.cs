@@ -726,14 +726,12 @@ namespace LanveVio
             double[] dEndAdd = new double[256];
             double[] dEndCompAdd = new double[256];
             bool[] bACCMode = new bool[256];
-            double[] dFreq = new double[256];
             bool[] bSkyWrite = new bool[256];
             for (int pen = 0; pen < 256; pen++)
             {
                 EM.GetMarkerPenParam(pen, true, ref MP);
                 MarkList[pen] = MP.MarkLoop;
                 ProCoolTime[pen] = MP.nProMode_CoolDelay;
-                dFreq[pen] = MP.Freq;
                 bSkyWrite[pen] = MP.bEnSkyWrite;
                 // bACCMode holds the inverse of bEnableACCMode. The software end extension below
                 // therefore applies only to pens with ACC mode off, and only when
