@@ -405,16 +405,17 @@ namespace LanveVio
         }
         /// <summary>
         /// Cuts first against the box shrunk by dOffset on each side, and then against the full
-        /// box. The pieces of both passes go into curveGroups.
+        /// box. The second pass uses a copy of the group taken before the first.
         /// </summary>
         ArrayList SplitByBox(Box2d boxSplit, Curve2dGroup curveGroups, double dError, double dOffset, ref bool bFinish)
         {
             if (dOffset == 0)
                 return SplitByBox(boxSplit, curveGroups, dError, ref bFinish);
             Box2d boxn = new Box2d(boxSplit.A.X + dOffset, boxSplit.A.Y + dOffset, boxSplit.B.X - dOffset, boxSplit.B.Y - dOffset);
+            Curve2dGroup curveGroupsn = curveGroups.GetCopy();
             Curve2d curve = new Curve2d(this);
             curve.SplitByBox(boxn, curveGroups, dError, ref bFinish);
-            return SplitByBox(boxSplit, curveGroups, dError, ref bFinish);
+            return SplitByBox(boxSplit, curveGroupsn, dError, ref bFinish);
         }
         /// <summary>
         /// Unlike the overload without offset, this tries every field in turn and passes no

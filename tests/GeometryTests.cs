@@ -86,17 +86,16 @@ namespace LanveVio.Tests
         }
 
         [Fact]
-        public void SplitByBoxWithOffset_CutsAgainstTheShrunkAndTheFullField()
+        public void SplitByBoxWithOffset_KeepsOnlyThePieceCutAtTheShrunkField()
         {
             Box2d[] fields = { new Box2d(0, 0, 10, 10) };
             Curve2dGroup[] groups = { new Curve2dGroup() };
             Group(Line(-5, 5, 5, 5)).SplitByBox(fields, groups, 0, 0.0001, 1);
 
-            // The shrunk field keeps the piece from 1 to 5, and the full field the piece from 0.
-            Assert.Equal(2, groups[0].CurveCount);
+            // The shrunk field keeps the piece from 1 to 5; the full field's cut goes to a copy.
+            Assert.Equal(1, groups[0].CurveCount);
             Assert.Equal(1, groups[0].Curve(0).Points[0].X, 6);
             Assert.Equal(5, groups[0].Curve(0).Points[1].X, 6);
-            Assert.Equal(0, groups[0].Curve(1).Points[0].X, 6);
         }
 
         [Fact]
